@@ -1,0 +1,9 @@
+namespace BackendLibrary.Backend.Network.Responses
+{
+    public enum PendingRejectedReason
+    {
+        Error,
+        LowCredit,
+        NotFound
+    }
+}

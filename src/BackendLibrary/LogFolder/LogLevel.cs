@@ -1,0 +1,11 @@
+namespace BackendLibrary.LogFolder
+{
+	public enum LogLevel
+	{
+		Error = 4,
+		Warn = 3,
+		Info = 2,
+		Debug = 1
+	}
+
+}

@@ -1,0 +1,11 @@
+namespace BackendLibrary.UserInterface
+{
+    public enum TextFieldErrorType
+    {
+        ExternalRegistrationStartScreenPhoneError,
+        ExternalRegistrationFormScreenPhoneError,
+        ExternalRegistrationFormScreenNameError,
+        ExternalRegistrationFormScreenSurnameError,
+        ExternalRegistrationFormSmsCodeError
+    }
+}

@@ -1,0 +1,7 @@
+namespace BackendLibrary.UserInterface
+{
+    public interface IMainScreenElement
+    {
+        MainScreenElementType GetScreenCardType(ApplicationScreenType type = ApplicationScreenType.Default);
+    }
+}
