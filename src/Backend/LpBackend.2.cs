@@ -20,7 +20,6 @@ using BackendLibrary.QuestionProxy;
 using BackendLibrary.Utils.i18n;
 using BackendLibrary.UtilsFolder;
 using BackendLibrary.UserInterface;
-using TorriDor.BackendLibrary.UserInterface;
 
 
 
@@ -37,7 +36,7 @@ namespace BackendLibrary
             if (card.PreviewImage.IsLoaded())
                 return card.PreviewImage;
             await
-                Task.Run(
+                System.Threading.Tasks.Task.Run(
                     () => new LoadImagesFromCacheTask(card.PreviewImage).DoTaskAndCatchExceptions());
             return card.PreviewImage.IsLoaded() ? card.PreviewImage : null;
         }
@@ -167,9 +166,9 @@ namespace BackendLibrary
             }
             Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
             if (question.Type == QuestionType.EditPhone)
-                Engine.ScheduleTaskImmediately(new RestorePointsTask(phone: answer, email: null, replaceAccessToken: false));
+                Engine.ScheduleTaskImmediately(new RestorePointsTask(phone: answer, email: null));
             else
-                Engine.ScheduleTaskImmediately(new RestorePointsTask(phone: null, email: answer, replaceAccessToken: false));
+                Engine.ScheduleTaskImmediately(new RestorePointsTask(phone: null, email: answer));
         }
 
         public void OnClickedInviteButtonOnInviteFriendFirstcreen(InviteFriendCard card)

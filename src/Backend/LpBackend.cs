@@ -7,20 +7,14 @@ using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
-using BackendLibrary.Backend.ModelFolder.Cards.Syvetor;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
-using BackendLibrary.CallbackCenter;
-using BackendLibrary.ConnectionFolder;
-using BackendLibrary.Backend.ConnectionFolder;
 using BackendLibrary.Frontend;
 using BackendLibrary.LogFolder;
 using BackendLibrary.QuestionProxy;
-using BackendLibrary.UI;
 using BackendLibrary.Utils.i18n;
-using Lotz.Xam.Messaging.Interfaces;
 
 namespace BackendLibrary
 {

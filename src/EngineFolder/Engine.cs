@@ -9,8 +9,6 @@ using BackendLibrary.Backend.EngineFolder.Tasks;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Billing;
 using BackendLibrary.Backend.ModelFolder.Geofencing;
-using BackendLibrary.Backend.ModelFolder.GiftCertificates;
-using BackendLibrary.Backend.ModelFolder.Internal;
 using BackendLibrary.Backend.PaymentProcessing;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;

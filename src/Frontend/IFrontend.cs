@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BackendLibrary.Backend;
-using BackendLibrary.Backend.BlackboxFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
@@ -9,7 +8,7 @@ using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.Utils.Messages;
-using BackendLibrary.SocialNetworks.SocialAccount;
+using SocialNetworkType = BackendLibrary.SocialNetworks.SocialAccount.SocialNetworkType;
 using BackendLibrary.UserInterface;
 
 namespace BackendLibrary.Frontend

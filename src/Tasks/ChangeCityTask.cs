@@ -1,6 +1,5 @@
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
-using BackendLibrary.Backend.EngineFolder.Providers;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.Network.Requests;

@@ -7,11 +7,9 @@ using BackendLibrary.Backend.ModelFolder;
 using System.Linq;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.ModelFolder.Questions;
-using BackendLibrary.Utils;
 using BackendLibrary.Utils.i18n;
 using System.Net.Http;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
-using BackendLibrary.Backend.Utils;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.Frontend;
 using BackendLibrary.UtilsFolder;
@@ -25,11 +23,9 @@ using BackendLibrary.Backend.PaymentProcessing.GetBoundBankCards;
 using BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.PaymentProcessing.PaymentIntent;
-using BackendLibrary.Backend.ModelFolder.Internal;
 using BackendLibrary.Backend.PaymentProcessing;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Blackbox;
-using BackendLibrary.Backend.EngineFolder.Messaging;
 
 
 namespace BackendLibrary

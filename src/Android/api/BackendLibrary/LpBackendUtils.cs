@@ -3,11 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using BackendLibrary.LogFolder;
 using BackendLibrary.Backend;
-using BackendLibrary.Backend.Utils.Text;
 using System.Collections.Generic;
 using BackendLibrary.Backend.Utils.Messages;
-using BackendLibrary.Backend.Utils.Geo;
-using BackendLibrary.Backend.Utils.Net;
 using BackendLibrary.Backend.EngineFolder;
 using System.Text.RegularExpressions;
 using BackendLibrary.Utils.i18n;
@@ -16,15 +13,11 @@ using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
-using GuestPages;
 using BackendLibrary.CacheFolder;
-using BackendLibrary.Backend.Utils.Settings;
-using BackendLibrary.Backend.Utils.IO;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.QuestionProxy;
-using BackendLibrary.Backend.EngineFolder.Analytics;
 using Newtonsoft.Json;
 
 namespace BackendLibrary
@@ -551,7 +544,7 @@ namespace BackendLibrary
                             }
                             CreateLocalNotification (message, card, image);
                             var task = new global::Backend.TasksFolder.PushReceivedTask(apsId, model.ClientId);
-                            Task.Run (() => task.DoActions());
+                            System.Threading.Tasks.Task.Run (() => task.DoActions());
                         }
                     }
                     break;

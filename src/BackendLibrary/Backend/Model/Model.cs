@@ -12,7 +12,6 @@ using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Backend.ModelFolder.Internal;
 using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.Network.Responses;
-using BackendLibrary.Backend.Utils;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;

@@ -10,7 +10,6 @@ using Android.Views;
 using BackendLibrary.Backend.ModelFolder.GiftCertificates;
 using BackendLibrary.Utils.i18n;
 using Frontend.Fragments;
-using Frontend.Sections;
 using System;
 using Toolbar = Android.Support.V7.Widget.Toolbar;
 using AlertDialogBuilder = Android.Support.V7.App.AlertDialog.Builder;

@@ -2,11 +2,9 @@ using System.Linq;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Questions;
-using BackendLibrary.Backend.Source.Utils;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
-using BackendLibrary.GlobalConstants;
 using BackendLibrary.Backend.EngineFolder;
 
 namespace BackendLibrary.Backend.TasksFolder
@@ -36,7 +34,7 @@ namespace BackendLibrary.Backend.TasksFolder
             //Sort sections in proper order.
             Engine.Instance.Model.SortSections();
 
-            LpLogger.MinLevelToServer = (int) Engine.Instance.Model.LogLevel;
+            LpLogger.MinLevelToServer = Engine.Instance.Model.LogLevel;
             CreateMessagesFromCached();
 
             if (Engine.Instance.Model.IsFeatureActive("delivery") &&

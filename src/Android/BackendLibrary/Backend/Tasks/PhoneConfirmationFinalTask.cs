@@ -6,7 +6,6 @@ using BackendLibrary.Backend.Network.Requests;
 using BackendLibrary.Backend.Network.Responses;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
-using BackendLibrary.GlobalConstants;
 using BackendLibrary.Utils.i18n;
 
 namespace BackendLibrary.Backend.TasksFolder

@@ -5,8 +5,6 @@ using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.Network.Requests;
 using BackendLibrary.Backend.Network.Responses;
-using BackendLibrary.Backend.Utils.City;
-using BackendLibrary.Backend.Utils.Language;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
 using Xamarin;

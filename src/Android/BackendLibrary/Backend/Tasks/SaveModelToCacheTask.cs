@@ -1,7 +1,6 @@
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.CacheFolder;
-using BackendLibrary.GlobalConstants;
 
 namespace BackendLibrary.Backend.TasksFolder
 {

@@ -8,7 +8,6 @@ using BackendLibrary.Backend.Network.Responses;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
-using BackendLibrary.GlobalConstants;
 
 namespace BackendLibrary.Backend.TasksFolder
 {

@@ -3,7 +3,6 @@ using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.Network.Requests;
 using BackendLibrary.LogFolder;
-using BackendLibrary.GlobalConstants;
 
 namespace BackendLibrary.Backend.TasksFolder
 {

@@ -7,7 +7,6 @@ using BackendLibrary.LogFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
-using BackendLibrary.Utils;
 
 namespace BackendLibrary.Backend.ModelFolder.Cards
 {

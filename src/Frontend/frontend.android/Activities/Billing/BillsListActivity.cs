@@ -9,7 +9,6 @@ using BackendLibrary.UserInterface;
 using Frontend.Activities.Main;
 using Frontend.Helpers;
 using System.Collections.Generic;
-using BackendLibrary.Backend.Engine5;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Billing;
 

@@ -1,7 +1,6 @@
 using System;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.EngineFolder.Network;
-using BackendLibrary.Backend.EngineFolder.Providers;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.Network.Responses;

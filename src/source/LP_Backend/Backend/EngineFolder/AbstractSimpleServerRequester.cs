@@ -3,7 +3,6 @@ using System.Net;
 using System.Threading.Tasks;
 using System.IO;
 using BackendLibrary.Backend.Exceptions;
-using BackendLibrary.Backend.Utils;
 using BackendLibrary.LogFolder;
 using RestSharp;
 

@@ -19,7 +19,7 @@ namespace BackendLibrary.Backend.Exceptions
                 }
                 var ex = new LpUnhandledException(exceptionObject + "\n" + unhandledExceptionEventArgs);
                 LpLogger.LOG_E("== UNHANDLED EXCEPTION WAS CAUGHT ==", ex);
-                await Task.Run(() => new SendLogsTask(true, false).DoTaskAndCatchExceptions());
+                await System.Threading.Tasks.Task.Run(() => new SendLogsTask(true, false).DoTaskAndCatchExceptions());
             }
             finally
             {

@@ -2,7 +2,6 @@ using System;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.Network.Responses;
 using BackendLibrary.LogFolder;
-using BackendLibrary.Backend.Utils.Globals;
 using BackendLibrary.Backend.Network.ResponseParser;
 
 namespace BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus

@@ -1,13 +1,11 @@
 using System;
 using System.Threading.Tasks;
 using BackendLibrary.Backend.EngineFolder;
-using BackendLibrary.Backend.Network;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.Network.Requests;
 using BackendLibrary.Backend.Network.Responses;
 using BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
-using BackendLibrary.Backend.Utils;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.LogFolder;
 using System.Xml.Serialization;

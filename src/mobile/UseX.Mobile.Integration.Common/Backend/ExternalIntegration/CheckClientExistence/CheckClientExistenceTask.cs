@@ -1,5 +1,3 @@
-using BackendLibrary.Backend.EngineFolder;
-using LpBackend = BackendLibrary.Backend.EngineFolder.Engine;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
@@ -35,24 +33,24 @@ namespace BackendLibrary.Backend.ExternalIntegration.CheckClientExistence
 
             if (string.IsNullOrWhiteSpace(responseString))
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateOkMessage(MessageLogicType.InternetRequiredToContinue, I18N.INET_REQUIRED_TO_CONTINUE);
                 return;
             }
 
             if (responseString == EIServerRequester.ERROR)
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateFirstLaunchFailedUpMessage();
                 return;
             }
 
             var response = new CheckClientExistenceResponse(responseString);
-            Engine.Instance.Frontend.HideLoadingIndicator();
+            LpBackend.Instance.Frontend.HideLoadingIndicator();
 
             if (response.Found)
             {
-                Engine.Instance.Frontend.ShowSmsAuthorizationScreen(_phoneToShow);
+                LpBackend.Instance.Frontend.ShowSmsAuthorizationScreen(_phoneToShow);
             }
             else
             {
@@ -62,7 +60,7 @@ namespace BackendLibrary.Backend.ExternalIntegration.CheckClientExistence
                 }
                 else
                 {
-                    Engine.Instance.Frontend.ShowExternalRegistrationFormScreen(_phoneToShow);                   
+                    LpBackend.Instance.Frontend.ShowExternalRegistrationFormScreen(_phoneToShow);                   
                 }
             }
         }

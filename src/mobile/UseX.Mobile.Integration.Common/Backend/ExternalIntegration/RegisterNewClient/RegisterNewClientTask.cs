@@ -1,4 +1,3 @@
-using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
@@ -34,23 +33,23 @@ namespace BackendLibrary.Backend.ExternalIntegration.RegisterNewClient
 
             if (string.IsNullOrWhiteSpace(responseString))
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateOkMessage(MessageLogicType.InternetRequiredToContinue, I18N.INET_REQUIRED_TO_CONTINUE);
                 return;
             }
 
             if (responseString == EIServerRequester.ERROR)
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateFirstLaunchFailedUpMessage();
                 return;
             }
 
             var response = new RegisterNewClientResponse(responseString);
-            Engine.Instance.Frontend.HideLoadingIndicator();
+            LpBackend.Instance.Frontend.HideLoadingIndicator();
             if (response.Accepted)
             {
-                Engine.Instance.Frontend.ShowSmsAuthorizationScreen(_phone);
+                LpBackend.Instance.Frontend.ShowSmsAuthorizationScreen(_phone);
             }
             else
             {

@@ -1,4 +1,3 @@
-using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
@@ -30,23 +29,23 @@ namespace BackendLibrary.Backend.ExternalIntegration.SmsCodeRequest
             
             if (string.IsNullOrWhiteSpace(responseString))
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateOkMessage(MessageLogicType.InternetRequiredToContinue, I18N.INET_REQUIRED_TO_CONTINUE);
                 return;
             }
 
             if (responseString == EIServerRequester.ERROR)
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateFirstLaunchFailedUpMessage();
                 return;
             }
 
             var response = new SmsCodeRequestResponse(responseString);
-            Engine.Instance.Frontend.HideLoadingIndicator();
+            LpBackend.Instance.Frontend.HideLoadingIndicator();
             if (response.Result)
             {
-                Engine.Instance.Frontend.RestartSmsAuthorizationTimer();
+                LpBackend.Instance.Frontend.RestartSmsAuthorizationTimer();
             }
             else
             {

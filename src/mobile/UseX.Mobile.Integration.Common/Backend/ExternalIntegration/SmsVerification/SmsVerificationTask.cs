@@ -32,14 +32,14 @@ namespace BackendLibrary.Backend.ExternalIntegration.SmsVerification
 
             if (string.IsNullOrWhiteSpace(responseString))
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateOkMessage(MessageLogicType.InternetRequiredToContinue, I18N.INET_REQUIRED_TO_CONTINUE);
                 return;
             }
 
             if (responseString == EIServerRequester.ERROR)
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateFirstLaunchFailedUpMessage();
                 return;
             }
@@ -52,7 +52,7 @@ namespace BackendLibrary.Backend.ExternalIntegration.SmsVerification
             }
             else
             {
-                Engine.Instance.Frontend.HideLoadingIndicator();
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
                 ApplicationMessage.CreateOkMessage(MessageLogicType.WrongSmsCode, I18N.WRONG_CODE);
             }
         }

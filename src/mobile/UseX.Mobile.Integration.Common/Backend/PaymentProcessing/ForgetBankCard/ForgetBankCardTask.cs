@@ -1,5 +1,4 @@
 using BackendLibrary.Backend.EngineFolder;
-using LpBackend = BackendLibrary.Backend.EngineFolder.Engine;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.TasksFolder;

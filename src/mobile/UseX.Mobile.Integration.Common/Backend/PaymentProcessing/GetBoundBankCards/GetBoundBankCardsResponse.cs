@@ -32,7 +32,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetBoundBankCards
                 var cardMask = element.GetAttributeValue("card-mask");
                 var bkToken = element.GetAttributeValue("token");
                 var need3ds = element.GetAttributeValue("token-status") == NEED_3DS;
-                var bankCard = new BankCard(bankCardId, cardMask, bkToken, need3ds);
+                var bankCard = new BankCard(bankCardId, cardMask, bkToken, need3ds, true);
                 BankCards.Add(bankCard);
             }
         }

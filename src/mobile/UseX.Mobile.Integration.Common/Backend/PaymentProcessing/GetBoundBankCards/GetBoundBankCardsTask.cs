@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using BackendLibrary.Backend.EngineFolder;
-using LpBackend = BackendLibrary.Backend.EngineFolder.Engine;
 using BackendLibrary.Backend.Exceptions;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.PaymentProcessing.PaymentIntent;

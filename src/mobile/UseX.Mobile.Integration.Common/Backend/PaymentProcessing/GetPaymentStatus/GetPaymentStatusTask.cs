@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using BackendLibrary.Backend.EngineFolder;
-using LpBackend = BackendLibrary.Backend.EngineFolder.Engine;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.LogFolder;
@@ -67,7 +66,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus
                         ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentIntentStatusError,
                                                            response.Message,
                                                            delegate { LpBackend.Instance.Frontend.NavigateBack(); });
-                        LpBackend.Instance.PaymentProcessingModel = null;
+                        Engine.Instance.PaymentProcessingModel = null;
                         break;
                     case GetPaymentStatusResponse.GetPaymentResponseStatus.InProgress:
                         if (LpDateTime.DateTimeTotalMillis(LpDateTime.Now) - _startTimestamp >= 100000) //Time elapsed more than 100 seconds
@@ -77,7 +76,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus
                             LpBackend.Instance.Frontend.HideLoadingIndicator();
                             LpBackend.Instance.Frontend.HidePaymentLoadingIndicator();
                             ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentIntentStatusError, I18N.PAYMENT_PROCESS_FAILED_BANK_ERROR, delegate { LpBackend.Instance.Frontend.NavigateBack(); });
-                            LpBackend.Instance.PaymentProcessingModel = null;
+                            Engine.Instance.PaymentProcessingModel = null;
                         }
                         else //RETRY
                         {

@@ -9,7 +9,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
-using BackendLibrary.Backend.ModelFolder.Catalog;
 using Frontend.Customviews;
 using Frontend.Fragments;
 using Frontend.Helpers;

@@ -59,7 +59,7 @@ namespace Frontend.Activities.ExternalRegistration
 
         protected override void OnEditTextError(string error, TextFieldErrorType type)
         {
-            if(type == TextFieldErrorType.ExternalRegistrationStartScreenError){
+            if(type == TextFieldErrorType.ExternalRegistrationStartScreenPhoneError){
                 _phoneInputWrapper.SetErrorEnabled(true);
                 _phoneInputWrapper.SetError(error);
             }

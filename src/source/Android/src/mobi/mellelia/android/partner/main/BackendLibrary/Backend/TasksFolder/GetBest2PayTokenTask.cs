@@ -6,7 +6,6 @@ namespace BackendLibrary.Backend.TasksFolder
     using Backend.ModelFolder;
     using Backend.Network.Requests;
     using Backend.Network.Responses;
-    using Backend.Utils;
     using Exceptions;
     using LogFolder;
 

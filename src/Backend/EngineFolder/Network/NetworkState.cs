@@ -1,0 +1,8 @@
+namespace BackendLibrary.Backend.EngineFolder.Network
+{
+    public enum NetworkState
+    {
+        NormalConnection,
+        NoInternetConnection
+    }
+}

@@ -1,0 +1,7 @@
+namespace BackendLibrary.Backend.Utils.Messages
+{
+    public enum RateAppOnMarketAnswerType
+    {
+        Later
+    }
+}

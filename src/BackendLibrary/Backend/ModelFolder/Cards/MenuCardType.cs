@@ -1,0 +1,10 @@
+namespace BackendLibrary.Backend.ModelFolder.Cards
+{
+    public enum MenuCardType
+    {
+        MenuItem,
+        Coupon,
+        Offer,
+        ShowCouponCard
+    }
+}

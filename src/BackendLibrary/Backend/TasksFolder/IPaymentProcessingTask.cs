@@ -1,0 +1,9 @@
+namespace BackendLibrary.Backend.TasksFolder
+{
+    /// <summary>
+    /// Задача оплаты: ее сбой - ошибка оплаты.
+    /// </summary>
+    public interface IPaymentProcessingTask
+    {
+    }
+}

@@ -1,0 +1,40 @@
+namespace BackendLibrary
+{
+    public enum ApplicationScreenType
+    {
+        Default,
+        SplashScreen,
+        MainScreen,
+        FullSectionScreen,
+        CardScreen,
+        PresentScreen,
+        OfferScreen,
+        CardValidationScreen,
+        LoyaltyCardValidationScreen,
+        BonusCardValidationScreen,
+        DiscountCardValidationScreen,
+        PayWithPointsCardScreen,
+        PayWithPointsCardValidationScreen,
+        SumInputScreen,
+        FormCardScreen,
+        InviteFriendScreen,
+        FollowGroup,
+        TripadvisorScreen,
+        OutletScreen,
+        PosOnMapScreen,
+        MultiItemScreen,
+        DeliveryMainMenuScreen,
+        DeliveryCategoryScreen,
+        DeliveryMenuItemScreen,
+        DeliveryCartScreen,
+        DeliveryFormScreen,
+        BillScreen,
+        BillingsListScreen,
+        ExternalRegistration,
+        SettingsScreen,
+        PersonalInfoScreen,
+        InfoScreen,
+        TechSupportScreen,
+        DebugScreen
+    }
+}

@@ -1,0 +1,7 @@
+namespace BackendLibrary.Utils.i18n
+{
+    public enum PeriodType
+    {
+        Interval
+    }
+}

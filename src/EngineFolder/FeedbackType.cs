@@ -1,0 +1,7 @@
+namespace BackendLibrary.Backend.EngineFolder
+{
+    public enum FeedbackType
+    {
+        None
+    }
+}

@@ -1,0 +1,10 @@
+namespace BackendLibrary.Backend.ModelFolder
+{
+    public enum PendingType
+    {
+        BonusCard,
+        DiscountCard,
+        PayWithPointsCard,
+        Present
+    }
+}

@@ -1,0 +1,8 @@
+namespace BackendLibrary.Backend.ModelFolder
+{
+    public enum UpdateType
+    {
+        Polite,
+        Force
+    }
+}
