@@ -288,6 +288,14 @@ namespace Android.App
             }
         }
 
+        internal static void CancelNotifications()
+        {
+            lock (Gate)
+            {
+                PostedNotifications.Clear();
+            }
+        }
+
         internal static void StartActivity(Intent intent)
         {
             Post(() => Launch(intent));

@@ -229,6 +229,11 @@ namespace Android.App
             notification.Id = id;
             ActivityThread.AddNotification(notification);
         }
+
+        public void CancelAll()
+        {
+            ActivityThread.CancelNotifications();
+        }
     }
 
     [Flags]

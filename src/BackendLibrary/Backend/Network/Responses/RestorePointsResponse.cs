@@ -1,0 +1,21 @@
+using BackendLibrary.Backend.Network.ResponseParser;
+
+namespace BackendLibrary.Backend.Network.Responses
+{
+    public class RestorePointsResponse : Response
+    {
+        public bool Success { get; private set; }
+        public string ResultText { get; private set; }
+
+        public RestorePointsResponse(string responseString)
+            : base(responseString)
+        {
+        }
+
+        public override void Parse()
+        {
+            Success = RootElement.Bool("success");
+            ResultText = RootElement.GetCData("result-text");
+        }
+    }
+}

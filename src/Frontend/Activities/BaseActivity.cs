@@ -1,0 +1,174 @@
+using Android.App;
+using Android.Graphics;
+using Android.OS;
+using Android.Support.V7.App;
+using Android.Views;
+using Android.Widget;
+using BackendLibrary;
+using BackendLibrary.Backend.EngineFolder;
+using BackendLibrary.UserInterface;
+using BackendLibrary.UtilsFolder;
+using Frontend.Customviews;
+using Frontend.Helpers;
+
+namespace Frontend.Activities
+{
+    /// <summary>
+    /// The base of every screen. It tells LpFrontend which screen the user sees, and the engine when the whole application goes to
+    /// the background (no screen of it is started any more) and when it comes back.
+    /// </summary>
+    public class BaseActivity : AppCompatActivity
+    {
+        private static int _startedActivitiesCount;
+        private static Engine _minimizedEngine;
+        private AlertDialog _loadingIndicator;
+
+        protected bool _showPointsAction = true;
+
+        /// <summary>
+        /// The screen the user sees: the last one resumed, until it stops.
+        /// </summary>
+        internal static BaseActivity Current { get; private set; }
+
+        /// <summary>
+        /// Set while an intent with ClearTop closes the screens above its target: the application is not minimised then.
+        /// </summary>
+        internal static bool IsClearingTop;
+
+        /// <summary>
+        /// Screens still to close after the current one was closed (navigating back more than one screen).
+        /// </summary>
+        internal static int ScreensToClose;
+
+        protected NavigationButtonsView NavigationButtons { get; set; }
+
+        public bool PreventQuitingOnMinimazeDailogIsShowingNow { get; set; }
+
+        public override void SetContentView(int layoutResID)
+        {
+            base.SetContentView(layoutResID);
+            InitNavigation();
+        }
+
+        protected virtual void InitNavigation()
+        {
+            NavigationButtons = FindViewById<NavigationButtonsView>(Resource.Id.navigation_buttons);
+        }
+
+        /// <summary>
+        /// The client's points in the action bar, unless the screen turns them off.
+        /// </summary>
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            if (_showPointsAction && !LpBackend.Instance.IsFeatureActive("hide_points_everywhere"))
+            {
+                var points = (TextView)LayoutInflater.From(this).Inflate(Resource.Layout.points_action, null, false);
+                points.Text = LpBackend.Instance.Model.GetPointsAmount().ToString();
+                menu.FindItem(Resource.Id.points_action).SetActionView(points).SetVisible(true);
+            }
+            return true;
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            if (_startedActivitiesCount++ == 0 && _minimizedEngine != null && _minimizedEngine == Engine.Instance)
+            {
+                _minimizedEngine = null;
+                Engine.Instance.OnApplicationResumed();
+            }
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            Current = this;
+            IsClearingTop = false;
+            LpFrontend.Context = this;
+            if (ScreensToClose > 0)
+            {
+                ScreensToClose--;
+                Finish();
+                return;
+            }
+            LpBackend.Instance.OnScreenNavigatedForGoogleAnalytics();
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            HideLoadingIndicator();
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+            if (Current == this)
+            {
+                Current = null;
+            }
+            if (--_startedActivitiesCount == 0 && !IsClearingTop && LpBackend.IsEngineRunning())
+            {
+                _minimizedEngine = Engine.Instance;
+                Engine.Instance.OnApplicationMinimized();
+            }
+        }
+
+        protected virtual void OnContentUpdated(Bundle param = null)
+        {
+        }
+
+        protected virtual void OnProgressBarUpdated(int progressValue)
+        {
+        }
+
+        protected virtual void OnEditTextError(string error, TextFieldErrorType type)
+        {
+        }
+
+        internal void UpdateContent(Bundle param)
+        {
+            OnContentUpdated(param);
+        }
+
+        internal void UpdateProgressBar(int progressValue)
+        {
+            OnProgressBarUpdated(progressValue);
+        }
+
+        internal void ShowEditTextError(string error, TextFieldErrorType type)
+        {
+            OnEditTextError(error, type);
+        }
+
+        internal void ShowLoadingIndicator(string text)
+        {
+            HideLoadingIndicator();
+            _loadingIndicator = new AlertDialog.Builder(this).SetMessage(text).SetCancelable(false).Show();
+        }
+
+        internal void HideLoadingIndicator()
+        {
+            _loadingIndicator?.Dismiss();
+            _loadingIndicator = null;
+        }
+
+        public void LoadImage(ImageView imageView, byte[] image, Consts.ImageTypesToLoad imageType)
+        {
+            imageView.SetImageBitmap(BitmapFactory.DecodeByteArray(image, 0, image.Length));
+        }
+
+        public void LoadLPImage(ImageView imageView, LPImage image, Consts.ImageTypesToLoad imageType)
+        {
+            LoadImage(imageView, image.Image, imageType);
+        }
+
+        /// <summary>
+        /// Notifications of the last run that the user did not open are out of date now.
+        /// </summary>
+        protected void CancellUnwatchedNotifications()
+        {
+            ((NotificationManager)GetSystemService(NotificationService)).CancelAll();
+        }
+    }
+}

@@ -1,0 +1,377 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Support.V4.App;
+using Android.Widget;
+using BackendLibrary;
+using BackendLibrary.Backend;
+using BackendLibrary.Backend.ModelFolder;
+using BackendLibrary.Backend.ModelFolder.Billing;
+using BackendLibrary.Backend.ModelFolder.Cards;
+using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
+using BackendLibrary.Backend.ModelFolder.GiftCertificates;
+using BackendLibrary.Backend.ModelFolder.Questions;
+using BackendLibrary.Backend.PaymentProcessing.Internal;
+using BackendLibrary.Backend.Utils.Messages;
+using BackendLibrary.Frontend;
+using BackendLibrary.LogFolder;
+using BackendLibrary.UserInterface;
+using BackendLibrary.Utils.i18n;
+using Frontend.Activities;
+using Frontend.Activities.Billing;
+using Frontend.Activities.Delivery;
+using Frontend.Activities.ExternalRegistration;
+using Frontend.Activities.SmsAuthorization;
+using Frontend.Customviews;
+using Frontend.Helpers;
+using QRCoder;
+using AlertDialog = Android.Support.V7.App.AlertDialog;
+using SocialNetworkType = BackendLibrary.SocialNetworks.SocialAccount.SocialNetworkType;
+using Uri = Android.Net.Uri;
+
+namespace Frontend
+{
+    /// <summary>
+    /// The screens as the backend sees them: a screen is shown by starting its activity with the extras the activity reads, and
+    /// updated through the activity when it is the one the user sees. Everything that touches views runs on the UI thread.
+    /// </summary>
+    public class LpFrontend : IFrontend
+    {
+        public enum ValidationType
+        {
+            DISCOUNTCARD,
+            BONUSCARD
+        }
+
+        private const int QrCodePixelsPerModule = 10;
+        private static readonly ILpGoogleAnalyticsTracker GoogleAnalyticsTracker = new LpGoogleAnalyticsTracker();
+        private static AlertDialog _hint;
+
+        /// <summary>
+        /// The screen that was resumed last (the loading screen sets itself when it is created).
+        /// </summary>
+        public static Context Context { get; set; }
+
+        /// <summary>
+        /// The name of the activity the user sees ("frontend.activities.MainScreenActivity"), null when the application is in the background.
+        /// </summary>
+        public static string ActiveActivity
+        {
+            get
+            {
+                var activity = BaseActivity.Current;
+                return activity == null ? null : activity.GetType().Namespace.ToLower() + "." + activity.GetType().Name;
+            }
+        }
+
+        public static void LogTasksAndBackStackStatistics(Context context, string place)
+        {
+            LpLogger.LOG_I(context.GetType().Name + "." + place + ": active activity " + ActiveActivity + ", engine running " + LpBackend.IsEngineRunning());
+        }
+
+        /// <summary>
+        /// A notification that opens the application (a push message that came while the application was not running).
+        /// </summary>
+        public static void CreateLocalNotification(string message, AbstractCard card, byte[] image)
+        {
+            var context = Application.Context;
+            var intent = new Intent(context, typeof(StartApplication)).AddFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
+            var builder = new NotificationCompat.Builder(context).SetContentTitle(LpPlatformConfiguration.ApplicationName).SetContentText(message)
+                .SetStyle(new NotificationCompat.BigTextStyle().BigText(message)).SetSmallIcon(Resource.Drawable.system_small_icon).SetAutoCancel(true)
+                .SetContentIntent(TaskStackBuilder.Create(context).AddNextIntent(intent).GetPendingIntent(0, (int)PendingIntentFlags.UpdateCurrent));
+            if (image != null)
+            {
+                builder.SetLargeIcon(BitmapFactory.DecodeByteArray(image, 0, image.Length));
+            }
+            ((NotificationManager)context.GetSystemService(Context.NotificationService)).Notify(card == null ? 0 : card.Id, builder.Build());
+        }
+
+        private static void OnUiThread(Action action)
+        {
+            ((Activity)Context).RunOnUiThread(action);
+        }
+
+        /// <summary>
+        /// The action runs on the UI thread if the user sees a screen of that type then.
+        /// </summary>
+        private static void OnActivity<T>(Action<T> action) where T : BaseActivity
+        {
+            OnUiThread(() =>
+            {
+                if (BaseActivity.Current is T activity)
+                {
+                    action(activity);
+                }
+            });
+        }
+
+        private static Intent Screen<T>() where T : Activity
+        {
+            return new Intent(Context, typeof(T));
+        }
+
+        private static void Show(Intent intent)
+        {
+            BaseActivity.IsClearingTop |= intent.Flags.HasFlag(ActivityFlags.ClearTop);
+            Context.StartActivity(intent);
+        }
+
+        /// <summary>
+        /// The loading screen, which starts, restarts or closes the application by the flag it is given.
+        /// </summary>
+        private static void ShowStartActivity(string flag)
+        {
+            Show(Screen<StartActivity>().PutExtra(flag, true).AddFlags(ActivityFlags.ClearTop));
+        }
+
+        private static Bundle CardBundle(int cardId)
+        {
+            var bundle = new Bundle();
+            bundle.PutInt("CARD_ID", cardId);
+            return bundle;
+        }
+
+        private static byte[] QrCode(string text)
+        {
+            return new PngByteQRCode(QRCodeGenerator.GenerateQrCode(text, QRCodeGenerator.ECCLevel.M)).GetGraphic(QrCodePixelsPerModule);
+        }
+
+        private static void NotAvailable([CallerMemberName] string screen = null)
+        {
+            LpLogger.LOG_W(screen + ": this screen is not available in the application");
+        }
+
+        private static void ShowHint<T>(Hint hint, Action onClose) where T : BaseActivity
+        {
+            var texts = new HintText[] { hint.Text1, hint.Text2, hint.Text3 }.Where(text => text != null).Select(text => text.Value);
+            OnActivity<T>(activity => _hint = new AlertDialog.Builder(activity).SetTitle(hint.Header).SetMessage(string.Join("\n", texts))
+                .SetCancelable(false).SetPositiveButton(I18N.OK, (sender, args) => onClose()).Show());
+        }
+
+        private static void RemoveHint()
+        {
+            OnUiThread(() => _hint?.Dismiss());
+        }
+
+        public void ShowLoadingScreen() => ShowStartActivity("FLAG_RESTART_APPLICATION");
+        public void ShowInfoScreen() => NotAvailable();
+        public void ShowPersonalInfoScreen(bool canGoBack, WhenShow whenShow) => NotAvailable();
+        public void ShowMainScreen() => Show(Screen<MainScreenActivity>().AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop));
+        public void ShowDebugScreen() => NotAvailable();
+        public void ShowSumInputScreen(bool showDot, string text, LoyaltyCard card) => NotAvailable();
+
+        public void ShowBonusCardValidationScreen(string textToShowOnValidationScreen, string sumString, string qrString, string sumText)
+        {
+            Show(Screen<SpecialCardValidationActivity>().PutExtra("VALIDATION_TYPE", (int)ValidationType.BONUSCARD)
+                .PutExtra("QR_CODE", QrCode(qrString)).PutExtra("QR_CODE_STRING", qrString)
+                .PutExtra("VALIDATION_SCREEN_MAIN_TEXT", textToShowOnValidationScreen)
+                .PutExtra("VALIDATION_SCREEN_TITLE_TEXT", string.IsNullOrEmpty(sumString) ? null : sumText + " " + sumString));
+        }
+
+        public void ShowDiscountCardValidationScreen(string textToShowOnValidationScreen, string discountCardNumberString, string qrString)
+        {
+            Show(Screen<SpecialCardValidationActivity>().PutExtra("VALIDATION_TYPE", (int)ValidationType.DISCOUNTCARD)
+                .PutExtra("QR_CODE", QrCode(qrString)).PutExtra("QR_CODE_STRING", qrString)
+                .PutExtra("VALIDATION_SCREEN_MAIN_TEXT", textToShowOnValidationScreen)
+                .PutExtra("VALIDATION_SCREEN_TITLE_TEXT", discountCardNumberString));
+        }
+
+        public void ShowPayWithPointsCardScreen(PayWithPointsCard payWithPointsCard) => NotAvailable();
+        public void ShowPayWithPointsCardValidationScreen(PayWithPointsCard payWithPointsCard, string textToShowOnValidationScreen, string qrCodeString) => NotAvailable();
+        public void ShowPresentScreen(Present present) => NotAvailable();
+        public void ShowPresentValidationScreen(Present present, string textToShowOnValidationScreen, string qrCodeString, bool needToShowQRCode,
+            string digitalValidationCode) => NotAvailable();
+        public void ShowOfferScreen(Offer offer) => NotAvailable();
+        public void ShowFollowGroupVkontakteScreen(FollowGroupVkontakteCard followGroupVkontakteCard) => NotAvailable();
+        public void ShowFollowGroupFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
+        public void ShowLikeFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
+        public void ShowFollowTripadvisorScreen(AddReviewTripadvisorCard addReviewTripadvisorCard) => NotAvailable();
+        public void ShowMakeCallCardScreen(MakeCallCard makeCallCard) => NotAvailable();
+        public void ShowOpenUrlCardScreen(OpenUrlCard openUrlCard) => NotAvailable();
+        public void ShowPosOnMapCardScreen(PosOnMapCard posOnMap) => NotAvailable();
+        public void ShowPosOnMapNavigationScreen(Outlet outlet) => NotAvailable();
+        public void ShowDeliveryOrMenuScreen() => NotAvailable();
+        public void ShowDeliveryCategoryScreen(MenuCategory category) => Show(Screen<CategoryActivity>().PutExtra("DELIVERY_CATEGORY_ID", category.Id));
+        public void ShowDeliveryItemScreen(MenuCard menuItem) => Show(Screen<ItemActivity>().PutExtra("DELIVERY_MENU_ITEM_ID", menuItem.Id));
+        public void ShowDeliveryCartScreen() => Show(Screen<CartActivity>());
+        public void ShowDeliveryOrderFormScreen(List<Question> questions, string text) => NotAvailable();
+        public void ShowSlideshowScreen() => NotAvailable();
+        public void ShowFormCardScreen(FormCard card) => NotAvailable();
+        public void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false) => NotAvailable();
+        public void ShowRestoreAccountTechsupportScreen(string text) => NotAvailable();
+        public void ShowPopup(string messageText) => OnUiThread(() => Toast.MakeText(Context, messageText, ToastLength.Long).Show());
+        public IMessageWithTextField CreateMessageWithTextField(Message message) => new LpMessageWithTextField(message);
+        public IMessageSelectAnswer CreateMessageWithSelection(Message message) => new LpMessageWithSelection(message);
+        public IMessageWithCheckBox CreateMessageWithCheckBox(Message message) => new LpMessageWithCheckBox(message);
+        public IMessageWithStarsAndTextField CreateMessageWithStarsAndTextField(Message message) => new LpMessageWithStarsAndTextField(message);
+        public IPlainMessage CreatePlainTextMessage(Message message) => new LpMessage(message);
+        public IMessageWithPoints CreatePointsOnlyMessage(Message serverMessage) => new LpMessage(serverMessage);
+        public IMessageWithPoints CreatePointsWithTextMessage(Message serverMessage) => new LpMessage(serverMessage);
+        public void ShowFirstPresentHintOnMainScreen(Hint hint) => ShowHint<MainScreenActivity>(hint, HintsCenter.CloseFirstPresentHintOnMainScreen);
+        public void ShowBonusCardHintOnMainScreen(Hint hint) => ShowHint<MainScreenActivity>(hint, HintsCenter.CloseBonusCardHintOnMainScreen);
+        public void ShowPointsHintOnPresentScreen(int cardId, Hint hint) => NotAvailable();
+        public void ShowGetPresentHintOnPresentScreen(int cardId, Hint hint) => NotAvailable();
+        public void ShowValidateBonusCardHintOnSumInputScreen(Hint hint) => NotAvailable();
+        public void ShowExitPresentValidationHintOnMainScreen(Hint hint) => ShowHint<MainScreenActivity>(hint, HintsCenter.CloseExitPresentValidationHint);
+        public void ShowDigitalQrCodeButtonHintOnLoyaltyCardScreen(Hint hint) => ShowHint<SpecialCardValidationActivity>(hint, LpBackend.Instance.OnDigitalQrCodeHintClosed);
+        public void RemoveAllHintsFromSumInputScreen() => RemoveHint();
+        public void RemoveAllHintsFromMainScreen() => RemoveHint();
+        public void RemoveAllHintsFromPresentScreen() => RemoveHint();
+        public void RemoveAllHintsFromLoyaltyValidationScreen() => RemoveHint();
+        public void UpdateMainScreen() => OnActivity<MainScreenActivity>(activity => activity.UpdateContent(null));
+        public void UpdatePreviewImage(Card card) => OnActivity<MainScreenActivity>(activity => activity.UpdateContent(CardBundle(card.Id)));
+        public void UpdateCategoryPreviewImage(MenuCategory menuCategory) => NotAvailable();
+        public void UpdateMenuItemPreviewImage(MenuCard menuItem) => OnActivity<CategoryActivity>(activity => activity.UpdateContent(CardBundle(menuItem.Id)));
+        public void UpdateMenuItemBigImage(MenuCard menuItem) => OnActivity<ItemActivity>(activity => activity.UpdateContent(CardBundle(menuItem.Id)));
+        public void UpdateCartListOnDeliveryCartScreen() => OnActivity<CartActivity>(activity => activity.UpdateContent(null));
+        public void SetLoadingScreenProgressBarValue(int percent) => OnActivity<StartActivity>(activity => activity.UpdateProgressBar(percent));
+        public void MakeCall(string phone) => Show(new Intent("android.intent.action.DIAL", Uri.Parse("tel:" + phone)));
+        public void OpenUrl(string url, bool openInFullBrowser) => Show(new Intent(Intent.ActionView, Uri.Parse(url)));
+        public void OnCouponImageLoaded(Card coupon) => NotAvailable();
+        public void OpenRateAppOnMarket(string urlToMarket) => Show(new Intent(Intent.ActionView, Uri.Parse(urlToMarket)));
+        public void RestartApplication() => ShowStartActivity("FLAG_RESTART_APPLICATION");
+        public void ExitApplication() => ShowStartActivity("FLAG_EXIT_APPLICATION");
+        public void OpenCheckConnectionSettings() => Show(new Intent("android.settings.WIRELESS_SETTINGS"));
+
+        public ApplicationScreenType GetCurrentScreenType()
+        {
+            switch (BaseActivity.Current)
+            {
+                case StartActivity _:
+                    return ApplicationScreenType.SplashScreen;
+                case MainScreenActivity _:
+                    return ApplicationScreenType.MainScreen;
+                case SpecialCardValidationActivity _:
+                    return ApplicationScreenType.LoyaltyCardValidationScreen;
+                case ShowQrCodeActivity _:
+                    return ApplicationScreenType.InviteFriendScreen;
+                case TechSupportActivity _:
+                    return ApplicationScreenType.TechSupportScreen;
+                case ExternalRegistrationGreetingActivity _:
+                case ExternalRegistrationRegisterActivity _:
+                case SmsAuthorizationActivity _:
+                    return ApplicationScreenType.ExternalRegistration;
+                case CategoryActivity _:
+                    return ApplicationScreenType.DeliveryCategoryScreen;
+                case ItemActivity _:
+                    return ApplicationScreenType.DeliveryMenuItemScreen;
+                case CartActivity _:
+                    return ApplicationScreenType.DeliveryCartScreen;
+                case BillsListActivity _:
+                    return ApplicationScreenType.BillingsListScreen;
+                case BillActivity _:
+                    return ApplicationScreenType.BillScreen;
+                default:
+                    return ApplicationScreenType.Default;
+            }
+        }
+
+        public void ShowPayBySmsCardScreen(PayBySmsCard payBySmsCard) => NotAvailable();
+        public void ShowDeliveryCartPanel() => OnActivity<BaseDelivery>(activity => activity.ShowCartBar());
+        public void HideDeliveryCartPanel() => OnActivity<BaseDelivery>(activity => activity.HideCartBar());
+        public void ShowDeliveryAddToCartControl() => OnActivity<BaseDelivery>(activity => activity.ShowDeliveryAddToCartControl());
+        public void ShowDeliveryAddRemoveControl() => OnActivity<BaseDelivery>(activity => activity.ShowDeliveryAddRemoveControl());
+        public void ShowQRCodeCardValidationScreen(string textToShowOnValidationScreen, string qrString, ShowQRCodeCard showQrCodeCard) => NotAvailable();
+        public void ShowLoadingIndicator(string text) => OnActivity<BaseActivity>(activity => activity.ShowLoadingIndicator(text));
+        public void HideLoadingIndicator() => OnActivity<BaseActivity>(activity => activity.HideLoadingIndicator());
+
+        public void OpenSendSmsMessageScreen(string smsText, string phoneNumber)
+        {
+            Show(new Intent("android.intent.action.SENDTO", Uri.Parse("smsto:" + phoneNumber)).PutExtra("sms_body", smsText));
+        }
+
+        public bool IsNativeAppExist(SocialNetworkType type) => new SocialHelper(type).IsNativeApplicationExist();
+        public void SocialNetworkLogin(SocialNetworkType type, InviteFriendCard card) => NotAvailable();
+        public void ShowInviteFriendPostMessage(SocialNetworkType type, InviteFriendCard card) => NotAvailable();
+
+        public void ShowNativePostMessage(SocialNetworkType type, InviteFriendCard card)
+        {
+            new SocialHelper(type).PostMessageWithNativeApp(new SocialMessage { Message = card.PreviewText, Link = card.QrCodeLink });
+        }
+
+        public void ShowPhoneConfirmationEnterPhoneScreen(string textWhyConfirm) => NotAvailable();
+        public void ShowPhoneConfirmationEnterCodeScreen() => NotAvailable();
+        public void ShowMainScreenFullSectionAndroid(Section section) => NotAvailable();
+        public void ShowSettingsScreen() => NotAvailable();
+        public void ShowTechsupportScreen() => Show(Screen<TechSupportActivity>());
+        public void ShowInviteFriendFirstScreen(InviteFriendCard card) => NotAvailable();
+
+        public void ShowInviteFriendSecondScreen(InviteFriendCard card, string qrCodeString)
+        {
+            Show(Screen<ShowQrCodeActivity>().PutExtra("QR_CODE", QrCode(qrCodeString)).PutExtra("QR_CODE_STRING", qrCodeString));
+        }
+
+        public void UpdateChildSectionImage(ChildSection section) => OnActivity<MainScreenActivity>(activity => activity.UpdateContent(null));
+        public void NavigateBack() => OnActivity<BaseActivity>(activity => activity.Finish());
+
+        public void NavigateBackTwoScreens()
+        {
+            OnActivity<BaseActivity>(activity =>
+            {
+                BaseActivity.ScreensToClose = 1;
+                activity.Finish();
+            });
+        }
+
+        public ISmartSelectCityMessage CreateSmartSelectDistrictMessage(ApplicationMessage message) => new LpSmartSelectCityMessage(message);
+        public void ShowGiftCertificateImagesScreen() => Show(Screen<GiftCertificateActivity>());
+
+        public void ShowGiftCertificateItemScreen(GiftCertificateImage certificateImage)
+        {
+            Show(Screen<GiftCertificateActivity>().PutExtra("SCREEN_TYPE", (int)GiftCertificateActivity.PageType.ItemScreen));
+        }
+
+        public void ShowGiftCertificateFormScreen(GiftCertificateItem giftCertificateItem, GiftCertificateImage certificateImage, string email)
+        {
+            var parameters = new Bundle();
+            parameters.PutString("EMAIL", email);
+            Show(Screen<GiftCertificateActivity>().PutExtra("SCREEN_TYPE", (int)GiftCertificateActivity.PageType.FormScreen)
+                .PutExtra("GIFT_CERTIFICATE_PARAMS", parameters));
+        }
+
+        public void UpdateGiftCertificateImage(GiftCertificateImage giftCertificate)
+        {
+            OnActivity<GiftCertificateActivity>(activity => activity.UpdateContent(CardBundle(giftCertificate.Id)));
+        }
+
+        /// <summary>
+        /// The backend has told the user already: the e-mail field takes the focus to be corrected.
+        /// </summary>
+        public void OnIncorrectEmailOnGiftCertificateFormScreen()
+        {
+            OnActivity<GiftCertificateActivity>(activity => activity.FindViewById(Resource.Id.etGiftCertificateEmail).RequestFocus());
+        }
+
+        public void ShowBankCardsListScreen() => Show(Screen<BankCardListActivity>());
+
+        public void ShowBankCardInputInfomationScreen(double sum = -1, bool needToShowSumInput = false)
+        {
+            Show(Screen<BankCardInputInformationActivity>().PutExtra("SUM_INPUT_AMOUNT", sum).PutExtra("NEED_TO_SHOW_SUM_INPUT", needToShowSumInput));
+        }
+
+        public void ShowPaymentLoadingIndicator() => ShowLoadingIndicator(I18N.PLEASE_WAIT);
+        public void HidePaymentLoadingIndicator() => HideLoadingIndicator();
+        public void OpenPaymentProcessingWebPage(string html, bool needToRememberCard) => NotAvailable();
+        public void UpdateBankCardsListScreen() => OnActivity<BankCardListActivity>(activity => activity.UpdateContent(null));
+        public void UpdateGeofenceZones() => LpApplication.UpdateGeofenceZonesAndInitGeofencing();
+        public void ShowDigitalLoyaltyCardCode(string code) => OnActivity<SpecialCardValidationActivity>(activity => activity.ShowDigitalCodeContainer(code));
+        public void ShowLoyaltyCardQrCode() => OnActivity<SpecialCardValidationActivity>(activity => activity.ShowQrCodeContainer());
+        public void ShowBillingsListScreen() => Show(Screen<BillsListActivity>());
+        public void ShowBillScreen(Bill bill) => Show(Screen<BillActivity>().PutExtra("ITEM_ID", bill.Id));
+        public void ShowOneCardPaymentScreen(BankCard bankCard, double amount) => Show(Screen<CardsPaymentActivity>().PutExtra("SUM_INPUT_AMOUNT", amount));
+        public void ShowMultiplyCardsPaymentScreen(List<BankCard> bankCards, double amount) => Show(Screen<CardsPaymentActivity>().PutExtra("SUM_INPUT_AMOUNT", amount));
+        public void ShowExternalRegistrationStartScreen() => Show(Screen<ExternalRegistrationGreetingActivity>());
+        public void ShowExternalRegistrationFormScreen(string phoneNumber) => Show(Screen<ExternalRegistrationRegisterActivity>().PutExtra("MESSAGE_PHONE", phoneNumber));
+        public void ShowSmsAuthorizationScreen(string phone) => Show(Screen<SmsAuthorizationActivity>().PutExtra("MESSAGE_PHONE", phone));
+        public void SetTextFieldError(string error, TextFieldErrorType type) => OnActivity<BaseActivity>(activity => activity.ShowEditTextError(error, type));
+        public void RestartSmsAuthorizationTimer() => OnActivity<SmsAuthorizationActivity>(activity => activity.RestartTimer());
+        public ILpGoogleAnalyticsTracker GetLpGoogleAnalyticsTracker() => GoogleAnalyticsTracker;
+        public void ShowTriggerOpenUrlCardScreen(OpenUrlCard card) => NotAvailable();
+    }
+}
