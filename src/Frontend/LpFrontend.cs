@@ -162,9 +162,23 @@ namespace Frontend
         public void ShowLoadingScreen() => ShowStartActivity("FLAG_RESTART_APPLICATION");
         public void ShowInfoScreen() => NotAvailable();
         public void ShowPersonalInfoScreen(bool canGoBack, WhenShow whenShow) => NotAvailable();
-        public void ShowMainScreen() => Show(Screen<MainScreenActivity>().AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop));
+        /// <summary>
+        /// The main screen, with only the loading screen beneath it: the screens of the loading flow (external registration) close.
+        /// </summary>
+        public void ShowMainScreen()
+        {
+            OnUiThread(() =>
+            {
+                var loadingFlow = BaseActivity.Open.Where(screen => !(screen is StartActivity || screen is MainScreenActivity)).ToList();
+                Show(Screen<MainScreenActivity>().AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop));
+                loadingFlow.ForEach(screen => screen.Finish());
+            });
+        }
         public void ShowDebugScreen() => NotAvailable();
-        public void ShowSumInputScreen(bool showDot, string text, LoyaltyCard card) => NotAvailable();
+        public void ShowSumInputScreen(bool showDot, string text, LoyaltyCard card)
+        {
+            Show(Screen<SumInputActivity>().PutExtra("CARD_ID", card.Id).PutExtra("SUM_INPUT_TEXT", text));
+        }
 
         public void ShowBonusCardValidationScreen(string textToShowOnValidationScreen, string sumString, string qrString, string sumText)
         {
@@ -247,6 +261,8 @@ namespace Frontend
                     return ApplicationScreenType.SplashScreen;
                 case MainScreenActivity _:
                     return ApplicationScreenType.MainScreen;
+                case SumInputActivity _:
+                    return ApplicationScreenType.SumInputScreen;
                 case SpecialCardValidationActivity _:
                     return ApplicationScreenType.LoyaltyCardValidationScreen;
                 case ShowQrCodeActivity _:

@@ -68,8 +68,8 @@ namespace Frontend
             public const int childSectionElement = 2131034164;
             public const int content_frame = 2131034176;
             public const int cvvInput = 2131034221;
-            public const int date_text_text_view = 2131034254;
-            public const int date_title_text_view = 2131034253;
+            public const int date_text_text_view = 2131034256;
+            public const int date_title_text_view = 2131034255;
             public const int deleteButton = 2131034147;
             public const int digital_code = 2131034245;
             public const int digital_code_container = 2131034244;
@@ -79,10 +79,10 @@ namespace Frontend
             public const int etGiftCertificateEmail = 2131034174;
             public const int etSumInput = 2131034128;
             public const int feedbackElement = 2131034169;
-            public const int icon = 2131034248;
+            public const int icon = 2131034250;
             public const int iconBankPs = 2131034145;
-            public const int identity_text_text_view = 2131034250;
-            public const int identity_title_text_view = 2131034249;
+            public const int identity_text_text_view = 2131034252;
+            public const int identity_title_text_view = 2131034251;
             public const int imageElement = 2131034194;
             public const int ivCardImage = 2131034155;
             public const int ivCardType = 2131034216;
@@ -137,7 +137,9 @@ namespace Frontend
             public const int star_4 = 2131034208;
             public const int star_5 = 2131034209;
             public const int sumInput = 2131034219;
-            public const int textElement = 2131034255;
+            public const int sum_input = 2131034249;
+            public const int sum_input_text = 2131034248;
+            public const int textElement = 2131034257;
             public const int text_screen_title = 2131034180;
             public const int ts_call_link = 2131034239;
             public const int tvBillCost = 2131034117;
@@ -176,8 +178,8 @@ namespace Frontend
             public const int tvSavedCardNumber = 2131034217;
             public const int tvSectionHeader = 2131034228;
             public const int useAgain = 2131034223;
-            public const int version_text_text_view = 2131034252;
-            public const int version_title_text_view = 2131034251;
+            public const int version_text_text_view = 2131034254;
+            public const int version_title_text_view = 2131034253;
             public const int vgItemPricesContainer = 2131034132;
         }
 
@@ -222,8 +224,9 @@ namespace Frontend
             public const int show_qr_code_activity_screen_layout = 2130903076;
             public const int sms_confirmation_greething_layout = 2130903077;
             public const int special_card_validation_activity_screen_layout = 2130903078;
-            public const int tech_support_layout = 2130903079;
-            public const int textelement = 2130903080;
+            public const int sum_input_layout = 2130903079;
+            public const int tech_support_layout = 2130903080;
+            public const int textelement = 2130903081;
         }
 
         public partial class String

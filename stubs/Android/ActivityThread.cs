@@ -25,6 +25,7 @@ namespace Android.App
         private static readonly List<Intent> OtherAppIntents = new List<Intent>();
         private static Thread thread;
         private static bool stopping;
+        private static bool busy;
         private static Exception crash;
 
         internal static Assembly AppAssembly;
@@ -93,24 +94,20 @@ namespace Android.App
             return result;
         }
 
-        /// <summary>Waits until the UI queue is empty; an exception that escaped work on the UI thread (a crash) is rethrown here.</summary>
+        /// <summary>Waits until the UI queue is empty and its last action has ended; an exception that escaped work on the UI thread (a crash) is rethrown here.</summary>
         public static void WaitForIdle()
         {
-            while (true)
+            lock (Gate)
             {
-                RunOnMainSync(() => { });
-                lock (Gate)
+                while (Thread.CurrentThread != thread && thread != null && (Queue.Count > 0 || busy))
                 {
-                    if (Queue.Count == 0 || Thread.CurrentThread == thread)
-                    {
-                        var error = crash;
-                        crash = null;
-                        if (error != null)
-                        {
-                            ExceptionDispatchInfo.Capture(error).Throw();
-                        }
-                        return;
-                    }
+                    Monitor.Wait(Gate);
+                }
+                var error = crash;
+                crash = null;
+                if (error != null)
+                {
+                    ExceptionDispatchInfo.Capture(error).Throw();
                 }
             }
         }
@@ -118,6 +115,12 @@ namespace Android.App
         public static Activity CurrentActivity
         {
             get { lock (Gate) return Stack.LastOrDefault(); }
+        }
+
+        /// <summary>Stand-in only: the views that the activity's options menu shows in its action bar.</summary>
+        public static IEnumerable<View> ActionViews(Activity activity)
+        {
+            return (activity.Menu as Menu)?.ActionViews ?? new View[0];
         }
 
         /// <summary>The back stack, bottom first.</summary>
@@ -176,6 +179,45 @@ namespace Android.App
                 {
                     CreateMenu(activity);
                     activity.OnOptionsItemSelected(activity.Menu.FindItem(Android.Resource.Id.Home));
+                }
+            });
+            WaitForIdle();
+        }
+
+        /// <summary>Stand-in only: the Home key: the top activity gets OnUserLeaveHint, OnPause and OnStop.</summary>
+        public static void Minimize()
+        {
+            RunOnMainSync(() =>
+            {
+                var activity = CurrentActivity;
+                if (activity != null)
+                {
+                    activity.OnUserLeaveHint();
+                    if (activity.Resumed)
+                    {
+                        activity.Resumed = false;
+                        activity.OnPause();
+                    }
+                    if (activity.Started)
+                    {
+                        activity.Started = false;
+                        activity.OnStop();
+                    }
+                }
+            });
+            WaitForIdle();
+        }
+
+        /// <summary>Stand-in only: the app brought back from the recent apps: the top activity gets OnRestart, OnStart and OnResume.</summary>
+        public static void Resume()
+        {
+            RunOnMainSync(() =>
+            {
+                var activity = CurrentActivity;
+                if (activity != null && !activity.Started && !activity.Finishing)
+                {
+                    activity.OnRestart();
+                    Show(activity);
                 }
             });
             WaitForIdle();
@@ -246,6 +288,7 @@ namespace Android.App
                         return;
                     }
                     action = Queue.Dequeue();
+                    busy = true;
                 }
                 try
                 {
@@ -258,6 +301,11 @@ namespace Android.App
                     {
                         crash ??= e;
                     }
+                }
+                lock (Gate)
+                {
+                    busy = false;
+                    Monitor.PulseAll(Gate);
                 }
             }
         }
@@ -395,7 +443,7 @@ namespace Android.App
             }
         }
 
-        private static void CreateMenu(Activity activity)
+        internal static void CreateMenu(Activity activity)
         {
             if (activity.Menu == null)
             {

@@ -63,6 +63,16 @@ namespace Android.App
             Finish();
         }
 
+        /// <summary>The options menu is created again: at once if the activity is resumed, else when it is shown next.</summary>
+        public void InvalidateOptionsMenu()
+        {
+            Menu = null;
+            if (Resumed)
+            {
+                ActivityThread.CreateMenu(this);
+            }
+        }
+
         public virtual bool OnCreateOptionsMenu(IMenu menu)
         {
             return true;
@@ -74,6 +84,7 @@ namespace Android.App
         }
 
         protected internal virtual void OnCreate(Bundle savedInstanceState) { }
+        protected internal virtual void OnRestart() { }
         protected internal virtual void OnStart() { }
         protected internal virtual void OnResume() { }
         protected internal virtual void OnPause() { }
@@ -81,8 +92,8 @@ namespace Android.App
         protected internal virtual void OnDestroy() { }
         protected internal virtual void OnNewIntent(Intent intent) { }
 
-        /// <summary>Never called by this stand-in: in-app navigation does not count as the user leaving.</summary>
-        protected virtual void OnUserLeaveHint() { }
+        /// <summary>Called only when the user leaves the app (ActivityThread.Minimize): in-app navigation does not count.</summary>
+        protected internal virtual void OnUserLeaveHint() { }
     }
 
     public class Application : ContextWrapper

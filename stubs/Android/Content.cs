@@ -143,7 +143,7 @@ namespace Android.Content
 
         internal System.Type ComponentType { get; private set; }
 
-        public string Action { get; internal set; }
+        public string Action { get; set; }
 
         public Android.Net.Uri Data { get; }
 

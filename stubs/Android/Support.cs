@@ -419,7 +419,7 @@ namespace Android.Support.V7.App
             Dismiss();
         }
 
-        /// <summary>The button set for DialogButtonType Positive/Negative/Neutral (null if none): a tap runs its handler and dismisses the dialog.</summary>
+        /// <summary>The button set for DialogButtonType Positive/Negative/Neutral (null if none; gone if its text is empty, as on Android): a tap runs its handler and dismisses the dialog.</summary>
         public Button GetButton(int whichButton)
         {
             return buttons.TryGetValue(whichButton, out var button) ? button : null;
@@ -463,7 +463,7 @@ namespace Android.Support.V7.App
                 dialog.SetCancelable(cancelable);
                 foreach (var b in buttons)
                 {
-                    var button = new Button(context) { Text = b.Item2 };
+                    var button = new Button(context) { Text = b.Item2, Visibility = string.IsNullOrEmpty(b.Item2) ? ViewStates.Gone : ViewStates.Visible };
                     button.Click += (sender, args) =>
                     {
                         b.Item3?.Invoke(dialog, new DialogClickEventArgs(b.Item1));

@@ -2,6 +2,7 @@
 // Android.Views.Animations. Views keep their state; nothing is measured or drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -309,6 +310,11 @@ namespace Android.Views
     {
         private readonly Dictionary<int, MenuItem> items = new Dictionary<int, MenuItem>();
 
+        internal IEnumerable<View> ActionViews
+        {
+            get { return items.Values.Where(i => i.Visible && i.ActionView != null).Select(i => i.ActionView); }
+        }
+
         public IMenuItem FindItem(int id)
         {
             if (!items.TryGetValue(id, out var item))
@@ -327,13 +333,19 @@ namespace Android.Views
 
             public int ItemId { get; }
 
+            internal View ActionView { get; private set; }
+
+            internal bool Visible { get; private set; } = true;
+
             public IMenuItem SetActionView(View view)
             {
+                ActionView = view;
                 return this;
             }
 
             public IMenuItem SetVisible(bool visible)
             {
+                Visible = visible;
                 return this;
             }
         }

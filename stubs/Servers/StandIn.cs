@@ -20,6 +20,7 @@ namespace Servers
         private readonly TcpListener _listener;
         private readonly List<TcpClient> _connections = new List<TcpClient>();
         private readonly X509Certificate2 _certificate;
+        private readonly List<KeyValuePair<string, XElement>> _requests = new List<KeyValuePair<string, XElement>>();
         private readonly PartnerData _data;
         private readonly State _state = new State();
         private readonly ExternalIntegrationServer _externalIntegration;
@@ -32,6 +33,9 @@ namespace Servers
 
         /// <summary>Snapshot of every client the loyalty server registered.</summary>
         public List<Client> Clients => _state.Snapshot(s => s.Clients.Values.ToList());
+
+        /// <summary>Stand-in only (for tests): every request answered, in order: ("METHOD url", the decrypted XML of a POST, else null).</summary>
+        public List<KeyValuePair<string, XElement>> Requests => _state.Snapshot(s => _requests.ToList());
 
         /// <summary>Every SMS the stand-in "sent", in order: (phone, code).</summary>
         public List<KeyValuePair<string, string>> SmsCodes => _state.Snapshot(s => s.SmsCodes.ToList());
@@ -52,7 +56,7 @@ namespace Servers
         {
             var standIn = new StandIn(port, dataFile);
             standIn._listener.Start();
-            standIn.AcceptLoop();
+            _ = standIn.AcceptLoop();
             return standIn;
         }
 
@@ -65,7 +69,7 @@ namespace Servers
             }
         }
 
-        private async void AcceptLoop()
+        private async Task AcceptLoop()
         {
             while (true)
             {
@@ -136,17 +140,22 @@ namespace Servers
                         var target = parts[1].StartsWith("http") ? parts[1]
                             : scheme + "://" + (headers.TryGetValue("Host", out var host) ? host : authority) + parts[1];
                         Answer answer;
+                        XElement request = null;
                         try
                         {
                             lock (_state)
                             {
-                                answer = Handle(parts[0], new Uri(target), body);
+                                answer = Handle(parts[0], new Uri(target), body, out request);
                             }
                         }
                         catch (Exception ex)
                         {
                             Console.Error.WriteLine("Servers: " + parts[0] + " " + target + ": " + ex);
                             answer = new Answer(500, "text/plain", Encoding.UTF8.GetBytes(ex.Message));
+                        }
+                        lock (_state)
+                        {
+                            _requests.Add(new KeyValuePair<string, XElement>(parts[0] + " " + target, request));
                         }
                         Console.WriteLine("Servers: " + parts[0] + " " + target + " " + answer.Status);
                         var close = headers.TryGetValue("Connection", out var connection) && connection.Equals("close", StringComparison.OrdinalIgnoreCase);
@@ -175,8 +184,9 @@ namespace Servers
             }
         }
 
-        private Answer Handle(string method, Uri url, byte[] body)
+        private Answer Handle(string method, Uri url, byte[] body, out XElement request)
         {
+            request = null;
             var address = url.GetLeftPart(UriPartial.Path);
             if (address == "http://www.apple.com/library/test/success.html")
             {
@@ -211,7 +221,8 @@ namespace Servers
             {
                 server = _payments.Respond;
             }
-            var reply = method == "POST" && server != null ? server(type, XElement.Parse(WireCrypto.Decrypt(body))) : null;
+            request = method == "POST" && server != null ? XElement.Parse(WireCrypto.Decrypt(body)) : null;
+            var reply = request != null ? server(type, request) : null;
             if (reply == null)
             {
                 return Answer.Text(404, "text/plain", "Not found: " + url);

@@ -16,10 +16,12 @@ namespace BackendLibrary.Backend.EngineFolder
     public static class FailEventsHandler
     {
         /// <summary>
-        /// Обрабатывает сбой задачи. false - сбой остается Worker (необходимая задача, причина неизвестна).
+        /// Обрабатывает сбой задачи (сбой запроса, результат которого ждали через Result, приходит в AggregateException).
+        /// false - сбой остается Worker (необходимая задача, причина неизвестна).
         /// </summary>
         public static bool OnTaskFailed(Task task, Exception exception)
         {
+            exception = (exception as AggregateException)?.InnerException ?? exception;
             if (task is IPaymentProcessingTask)
             {
                 LpBackend.Instance.Frontend.HideLoadingIndicator();

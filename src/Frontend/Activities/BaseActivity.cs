@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Graphics;
+using System.Collections.Generic;
 using Android.OS;
 using Android.Support.V7.App;
 using Android.Views;
@@ -40,9 +41,26 @@ namespace Frontend.Activities
         /// </summary>
         internal static int ScreensToClose;
 
+        /// <summary>
+        /// The screens created and not yet destroyed.
+        /// </summary>
+        internal static readonly List<BaseActivity> Open = new List<BaseActivity>();
+
         protected NavigationButtonsView NavigationButtons { get; set; }
 
         public bool PreventQuitingOnMinimazeDailogIsShowingNow { get; set; }
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Open.Add(this);
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            Open.Remove(this);
+        }
 
         public override void SetContentView(int layoutResID)
         {

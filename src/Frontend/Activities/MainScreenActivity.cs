@@ -5,6 +5,7 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
+using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Utils.i18n;
 using Frontend.Activities.Main;
 using Frontend.Helpers;
@@ -49,9 +50,19 @@ namespace Frontend.Activities
             OnContentUpdated();
         }
 
+        /// <summary>
+        /// Messages that came while another screen was shown are shown here.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            Engine.Instance.MessageCenter.TryToShowNextMessage();
+        }
+
         protected override void OnContentUpdated(Bundle bundle = null)
         {
             SupportActionBar.Title = LpBackend.Instance.ApplicationName;
+            InvalidateOptionsMenu();
             _cardsAdapter.Update();
             ShowNavigationItem(Resource.Id.tvNavigationSettings, LpBackend.Instance.NeedToShowNavigationDrawerSettings());
             ShowNavigationItem(Resource.Id.tvNavigationInviteFriend, LpBackend.Instance.NeedToShowNavigationDrawerInviteFriend());

@@ -470,8 +470,7 @@ namespace BackendLibrary
         #endregion Delivery Page
 
         public static string FormatTime(int value) {
-            string strSeconds = (value % 60).ToString().Length == 1 ? "0" + value % 60 : (value % 60).ToString();
-            return string.Format("{0}:{1}", "00", strSeconds);
+            return string.Format("{0:00}:{1:00}", value / 60, value % 60);
         }
 
 		public enum CardType {

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Servers;
+using Xunit;
+
+namespace Partner.Tests
+{
+    /// <summary>
+    /// The start-up jobs (issue 8) as the user meets them: each test runs the servers stand-in here and the app on the device.
+    /// </summary>
+    public sealed class StartUpTests : IDisposable
+    {
+        private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "partner.xml");
+        private readonly string _home = Directory.CreateTempSubdirectory("partner-home-").FullName;
+        private readonly List<Phone> _phones = new List<Phone>();
+        private StandIn _servers = StandIn.Start(0, Data);
+
+        private Phone Launch(int port = 0, string home = null)
+        {
+            _phones.Add(new Phone(home ?? _home, port == 0 ? _servers.Port : port));
+            return _phones[_phones.Count - 1];
+        }
+
+        private List<string> Requests(int from = 0)
+        {
+            return _servers.Requests.Skip(from).Select(r => r.Key).ToList();
+        }
+
+        private void Eventually(Func<bool> condition, string what)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(condition(), what + ": " + string.Join("\n", Requests()));
+        }
+
+        [Fact]
+        public void FirstLaunchRegistersWithTheChosenLanguageAndCityAndShowsTheMainScreen()
+        {
+            var screens = Launch().FirstLaunch(_servers, "Русский", "Saint Petersburg");
+            Assert.Contains("ProgressBar  30%\ndialog  \"Choose your language\"", screens);
+            Assert.Contains("ProgressBar  40%\ndialog  \"Choose your city\"", screens);
+            Assert.Contains("tvNavigationTechsupport  TextView  \"Поддержка\"", screens);
+            Assert.Equal(new[] { 2, 2 }, _servers.Clients.Select(c => new[] { c.LanguageId, c.CityId }).Single());
+            Assert.Contains(Requests(), r => r.EndsWith("/register"));
+        }
+
+        [Fact]
+        public void NextLaunchShowsTheMainScreenFromTheCacheThenSyncs()
+        {
+            Launch().FirstLaunch(_servers);
+            _phones[0].Dispose();
+            var seen = _servers.Requests.Count;
+            Assert.Contains("\"Bonus card: 5% back in points\"", Launch().Wait("MainScreenActivity"));
+            Eventually(() => Requests(seen).Any(r => r.EndsWith("/sync")), "a sync");
+            Assert.DoesNotContain(Requests(seen), r => r.EndsWith("/register") || r.EndsWith("/get-partner-info") || r.EndsWith("/get-i18n"));
+        }
+
+        [Fact]
+        public void TheBackgroundSyncAppliesTheBonusCardPendingToThePoints()
+        {
+            var phone = Launch();
+            Assert.Contains("points_action  TextView  \"0\"", phone.FirstLaunch(_servers));
+            phone.Do("tap \"Bonus card: 5% back in points\"");
+            phone.Wait("SumInputActivity");
+            phone.Do("type sum_input 500");
+            phone.Do("tap long_accent_button");
+            phone.Wait("The code works once");
+            phone.Do("answer positive");
+            phone.Do("tap long_accent_button");
+            phone.Wait("points_action  TextView  \"25\"");
+            Assert.Equal(25, _servers.Clients.Single().Points);
+        }
+
+        [Fact]
+        public void WithTheServersUnreachableTheMessageShowsAndTryAgainRestartsTheLoading()
+        {
+            var port = _servers.Port;
+            _servers.Stop();
+            var phone = Launch(port);
+            phone.Wait("INET_REQUIRED_TO_CONTINUE");
+            _servers = StandIn.Start(port, Data);
+            phone.Do("answer positive");
+            Assert.Contains("\"Bonus card: 5% back in points\"", phone.FirstLaunch(_servers));
+        }
+
+        [Fact]
+        public void ImagesAreDownloadedIntoTheCacheAndTheNextLaunchLoadsThemFromIt()
+        {
+            Assert.Contains("ivCardImage  ImageView  [image 1x1]", Launch().FirstLaunch(_servers));
+            Func<string[]> cached = () => Directory.GetFiles(_home, "image_*", SearchOption.AllDirectories);
+            var images = Requests().Where(r => r.StartsWith("GET http://img")).Select(r => r.Split('?')[0].Split('/').Last()).ToList();
+            Eventually(() => images.All(image => cached().Any(file => file.EndsWith("_" + image))), "the images in the cache");
+            _phones[0].Dispose();
+            var kept = cached().Select(file => file.Substring(file.LastIndexOf('_') + 1)).ToList();
+            var seen = _servers.Requests.Count;
+            Assert.Contains("ivCardImage  ImageView  [image 1x1]", Launch().Wait("MainScreenActivity"));
+            Eventually(() => Requests(seen).Any(r => r.EndsWith("/sync")), "a sync");
+            Assert.DoesNotContain(Requests(seen), r => kept.Any(image => r.Contains("/" + image + "?")));
+        }
+
+        [Fact]
+        public void TheAppsLogsAreSentToTheServer()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            Func<IEnumerable<string>> records = () => _servers.Requests.Where(r => r.Key.EndsWith("/log")).SelectMany(r => r.Value.Descendants("message"))
+                .Select(message => message.Value.Split('\n')[0]);
+            Eventually(() => records().Any(), "a log with records");
+            Assert.All(records(), record => Assert.Contains(record, phone.Log));
+        }
+
+        [Fact]
+        public void MinimizeAndResumePingAndSyncAndBackOnTheLoadingScreenClosesTheApp()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("minimize");
+            Assert.StartsWith("(", phone.Do("screen"));
+            var seen = _servers.Requests.Count;
+            phone.Do("resume");
+            Assert.StartsWith("MainScreenActivity", phone.Do("screen"));
+            Eventually(() => Requests(seen).Any(r => r.Contains("/ping?")) && Requests(seen).Any(r => r.EndsWith("/sync")), "a ping and a sync");
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            var home = Directory.CreateTempSubdirectory("partner-home-").FullName;
+            var loading = Launch(((IPEndPoint)silent.LocalEndpoint).Port, home);
+            Assert.StartsWith("StartActivity", loading.Do("screen"));
+            loading.Do("back");
+            Assert.StartsWith("(", loading.Do("screen"));
+            Assert.NotEmpty(Directory.GetFiles(home, "crashlogs", SearchOption.AllDirectories));
+            silent.Stop();
+            Directory.Delete(home, true);
+        }
+
+        public void Dispose()
+        {
+            _phones.ForEach(phone => phone.Dispose());
+            _servers.Stop();
+            Directory.Delete(_home, true);
+        }
+    }
+}
