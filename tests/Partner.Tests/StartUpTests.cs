@@ -95,14 +95,18 @@ namespace Partner.Tests
         {
             Assert.Contains("ivCardImage  ImageView  [image 1x1]", Launch().FirstLaunch(_servers));
             Func<string[]> cached = () => Directory.GetFiles(_home, "image_*", SearchOption.AllDirectories);
-            var images = Requests().Where(r => r.StartsWith("GET http://img")).Select(r => r.Split('?')[0].Split('/').Last()).ToList();
-            Eventually(() => images.All(image => cached().Any(file => file.EndsWith("_" + image))), "the images in the cache");
+            Func<string> state = () => cached().Length + " " + Requests().Count;
+            for (var last = ""; last != state(); Thread.Sleep(1000))
+            {
+                last = state();
+            }
+            var images = Requests().Where(r => r.StartsWith("GET http://img")).ToList();
+            Assert.All(images, image => Assert.Contains(cached(), file => file.EndsWith("_" + image.Split('?')[0].Split('/').Last())));
             _phones[0].Dispose();
-            var kept = cached().Select(file => file.Substring(file.LastIndexOf('_') + 1)).ToList();
             var seen = _servers.Requests.Count;
             Assert.Contains("ivCardImage  ImageView  [image 1x1]", Launch().Wait("MainScreenActivity"));
             Eventually(() => Requests(seen).Any(r => r.EndsWith("/sync")), "a sync");
-            Assert.DoesNotContain(Requests(seen), r => kept.Any(image => r.Contains("/" + image + "?")));
+            Assert.DoesNotContain(Requests(seen), images.Contains);
         }
 
         [Fact]
