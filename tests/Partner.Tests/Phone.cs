@@ -54,9 +54,9 @@ namespace Partner.Tests
 
         /// <summary>
         /// The first launch of the partner's app: the language and the city, the club card's phone with the SMS code the
-        /// servers sent, no promo code, the welcome messages, the main screen. Returns the screens it waited for.
+        /// servers sent (after a wrong one, if given), no promo code, the welcome messages, the main screen. Returns the screens it waited for.
         /// </summary>
-        public string FirstLaunch(StandIn servers, string language = "English", string city = "Moscow")
+        public string FirstLaunch(StandIn servers, string language = "English", string city = "Moscow", string wrongCode = null)
         {
             var screens = Wait("Choose your language");
             Do("answer " + language);
@@ -66,6 +66,13 @@ namespace Partner.Tests
             Do("type phone_input +7 999 000-00-01");
             Do("tap long_accent_button");
             Wait("sms_code_input");
+            if (wrongCode != null)
+            {
+                Do("type sms_code_input " + wrongCode);
+                Do("tap long_accent_button");
+                screens += Wait("Wrong code");
+                Do("answer positive");
+            }
             Do("type sms_code_input " + servers.SmsCodes[servers.SmsCodes.Count - 1].Value);
             Do("tap long_accent_button");
             Wait("message_text_field");

@@ -52,6 +52,25 @@ namespace Partner.Tests
         }
 
         [Fact]
+        public void AWrongSmsCodeIsRefusedAndTheRightOneRegistersTheClubCard()
+        {
+            Assert.Contains("dialog\n  \"Wrong code\"", Launch().FirstLaunch(_servers, wrongCode: "0000"));
+            Assert.True(_servers.Clients.Single().ExternalAuthorized);
+        }
+
+        [Fact]
+        public void WhenTheServerNoLongerKnowsTheClientTheNextLaunchRegistersAgain()
+        {
+            Launch().FirstLaunch(_servers);
+            _phones[0].Dispose();
+            var port = _servers.Port;
+            _servers.Stop();
+            _servers = StandIn.Start(port, Data);
+            Launch().Wait("phone_input");
+            Assert.Contains(Requests(), r => r.EndsWith("/register"));
+        }
+
+        [Fact]
         public void NextLaunchShowsTheMainScreenFromTheCacheThenSyncs()
         {
             Launch().FirstLaunch(_servers);
