@@ -12,7 +12,7 @@ namespace Partner.Tests
     /// The device stand-in (Device.dll) as a child process with its own HOME and the proxy settings, driven by its typed
     /// commands; an answer that reports a failure ("! ...") fails the test, with the end of the app's log.
     /// </summary>
-    internal sealed class Phone : IDisposable
+    public sealed class Phone : IDisposable
     {
         private readonly Process _device;
         private readonly StringBuilder _log = new StringBuilder();

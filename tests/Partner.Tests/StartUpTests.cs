@@ -13,33 +13,8 @@ namespace Partner.Tests
     /// <summary>
     /// The start-up jobs (issue 8) as the user meets them: each test runs the servers stand-in here and the app on the device.
     /// </summary>
-    public sealed class StartUpTests : IDisposable
+    public sealed class StartUpTests : DeviceTests
     {
-        private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "partner.xml");
-        private readonly string _home = Directory.CreateTempSubdirectory("partner-home-").FullName;
-        private readonly List<Phone> _phones = new List<Phone>();
-        private StandIn _servers = StandIn.Start(0, Data);
-
-        private Phone Launch(int port = 0, string home = null)
-        {
-            _phones.Add(new Phone(home ?? _home, port == 0 ? _servers.Port : port));
-            return _phones[_phones.Count - 1];
-        }
-
-        private List<string> Requests(int from = 0)
-        {
-            return _servers.Requests.Skip(from).Select(r => r.Key).ToList();
-        }
-
-        private void Eventually(Func<bool> condition, string what)
-        {
-            for (var i = 0; i < 200 && !condition(); i++)
-            {
-                Thread.Sleep(100);
-            }
-            Assert.True(condition(), what + ": " + string.Join("\n", Requests()));
-        }
-
         [Fact]
         public void FirstLaunchRegistersWithTheChosenLanguageAndCityAndShowsTheMainScreen()
         {
@@ -160,13 +135,6 @@ namespace Partner.Tests
             Assert.NotEmpty(Directory.GetFiles(home, "crashlogs", SearchOption.AllDirectories));
             silent.Stop();
             Directory.Delete(home, true);
-        }
-
-        public void Dispose()
-        {
-            _phones.ForEach(phone => phone.Dispose());
-            _servers.Stop();
-            Directory.Delete(_home, true);
         }
     }
 }

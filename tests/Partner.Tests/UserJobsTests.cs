@@ -1,0 +1,77 @@
+using System.Linq;
+using Xunit;
+
+namespace Partner.Tests
+{
+    /// <summary>
+    /// What the user does from the main screen, after a first launch: cards, bills, gift certificates, support, push messages.
+    /// </summary>
+    public sealed class UserJobsTests : DeviceTests
+    {
+        [Fact]
+        public void TheDiscountCardShowsItsQrCodeAndDoneSendsThePending()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap \"Discount card: 10% off\"");
+            Assert.Contains("qr_code  ImageView  [image 330x330]", phone.Wait("SpecialCardValidationActivity"));
+            phone.Do("tap long_accent_button");
+            phone.Wait("MainScreenActivity");
+            Eventually(() => _servers.Clients.Single().PendingResults.Any(result => result.Key.StartsWith("2:") && result.Value == null),
+                "the discount card's pending accepted");
+        }
+
+        [Fact]
+        public void TheBillsListOpensABill()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap \"Pay your bills\"");
+            Assert.Contains("tvBillNumber  TextView  \"No. 002\"", phone.Wait("BillsListActivity"));
+            phone.Do("item llCategoriesList 2");
+            Assert.Contains("tvBillCost  TextView  \"2 000 ₽\"", phone.Wait("BillActivity"));
+        }
+
+        [Fact]
+        public void AGiftCertificateIsPaidWithANewCardThatIsRemembered()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap \"Gift certificates\"");
+            phone.Wait("GiftCertificateActivity");
+            phone.Do("tap \"Happy birthday\"");
+            phone.Do("tap \"1000 ₽\"");
+            phone.Do("type etGiftCertificateEmail friend@mail.example");
+            phone.Do("tap btnGiftCertificateBuy");
+            phone.Wait("BankCardInputInformationActivity");
+            phone.Do("type cardNumberInput 4111 1111 1111 1111");
+            phone.Do("type actualityPeriodInput 12/30");
+            phone.Do("type cvvInput 123");
+            phone.Do("tap long_accent_button");
+            phone.Wait("Payment completed");
+            Assert.Single(_servers.Clients.Single().BankCards);
+        }
+
+        [Fact]
+        public void SupportOpensTheOnlineChatWithAPersonalToken()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap tvNavigationTechsupport");
+            phone.Wait("android.intent.action.VIEW  https://support.example/chat?token=");
+        }
+
+        [Fact]
+        public void APushMessageShowsInTheAppOrAsANotificationWhenItIsInTheBackground()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("push Coffee is on us today");
+            Assert.Contains("dialog\n  \"Coffee is on us today\"", phone.Wait("Coffee is on us today"));
+            phone.Do("answer positive");
+            phone.Do("minimize");
+            phone.Do("push Happy hour at 5");
+            Assert.Contains("notification  \"Partner\"  \"Happy hour at 5\"", phone.Wait("Happy hour at 5"));
+        }
+    }
+}
