@@ -58,6 +58,14 @@ namespace Partner.Tests
         /// </summary>
         public string FirstLaunch(StandIn servers, string language = "English", string city = "Moscow", string wrongCode = null)
         {
+            var screens = FirstLaunchToThePromoCode(servers, language, city, wrongCode);
+            Do("answer negative");
+            return screens + FirstLaunchFromThePromoCode();
+        }
+
+        /// <summary>The first launch up to the question for a promo code.</summary>
+        public string FirstLaunchToThePromoCode(StandIn servers, string language = "English", string city = "Moscow", string wrongCode = null)
+        {
             var screens = Wait("Choose your language");
             Do("answer " + language);
             screens += Wait("Choose your city");
@@ -75,13 +83,17 @@ namespace Partner.Tests
             }
             Do("type sms_code_input " + servers.SmsCodes[servers.SmsCodes.Count - 1].Value);
             Do("tap long_accent_button");
-            Wait("message_text_field");
-            Do("answer negative");
+            return screens + Wait("message_text_field");
+        }
+
+        /// <summary>The first launch after the question for a promo code: the welcome messages, the main screen.</summary>
+        public string FirstLaunchFromThePromoCode()
+        {
             Wait("Welcome to Coffee House!");
             Do("answer positive");
             Wait("New: breakfast until 11");
             Do("answer negative");
-            return screens + Wait("MainScreenActivity");
+            return Wait("MainScreenActivity");
         }
 
         private string Read()

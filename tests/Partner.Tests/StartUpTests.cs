@@ -34,6 +34,21 @@ namespace Partner.Tests
         }
 
         [Fact]
+        public void AWrongPromoCodeIsAskedAgainAndTheRightOneGivesItsPoints()
+        {
+            var phone = Launch();
+            phone.FirstLaunchToThePromoCode(_servers);
+            phone.Do("type message_text_field 1234");
+            phone.Do("answer positive");
+            phone.Wait("No such promo code");
+            phone.Do("type message_text_field 2024");
+            phone.Do("answer positive");
+            phone.FirstLaunchFromThePromoCode();
+            phone.Wait("points_action  TextView  \"100\"");
+            Assert.Equal(100, _servers.Clients.Single().Points);
+        }
+
+        [Fact]
         public void WhenTheServerNoLongerKnowsTheClientTheNextLaunchRegistersAgain()
         {
             Launch().FirstLaunch(_servers);

@@ -33,23 +33,39 @@ namespace Partner.Tests
         }
 
         [Fact]
-        public void AGiftCertificateIsPaidWithANewCardThatIsRemembered()
+        public void AGiftCertificateIsPaidWithANewCardThatIsRememberedForTheNextOne()
         {
             var phone = Launch();
             phone.FirstLaunch(_servers);
+            BuyACertificate(phone);
+            phone.Wait("BankCardInputInformationActivity");
+            phone.Do("type cardNumberInput 4111 1111 1111 1112");
+            phone.Do("type actualityPeriodInput 12/30");
+            phone.Do("type cvvInput 123");
+            phone.Do("tap long_accent_button");
+            phone.Wait("Wrong expiry date");
+            phone.Do("answer positive");
+            phone.Do("type cardNumberInput 4111 1111 1111 1111");
+            phone.Do("tap long_accent_button");
+            phone.Wait("Payment completed");
+            phone.Do("answer positive");
+            Assert.Single(_servers.Clients.Single().BankCards);
+            BuyACertificate(phone);
+            Assert.Contains("\"Your bank card 411111******1111\"", phone.Wait("Your bank card"));
+            var seen = _servers.Requests.Count;
+            phone.Do("answer positive");
+            phone.Wait("Payment completed");
+            Assert.DoesNotContain(Requests(seen), r => r.Contains("best2pay"));
+        }
+
+        private static void BuyACertificate(Phone phone)
+        {
             phone.Do("tap \"Gift certificates\"");
             phone.Wait("GiftCertificateActivity");
             phone.Do("tap \"Happy birthday\"");
             phone.Do("tap \"1000 ₽\"");
             phone.Do("type etGiftCertificateEmail friend@mail.example");
             phone.Do("tap btnGiftCertificateBuy");
-            phone.Wait("BankCardInputInformationActivity");
-            phone.Do("type cardNumberInput 4111 1111 1111 1111");
-            phone.Do("type actualityPeriodInput 12/30");
-            phone.Do("type cvvInput 123");
-            phone.Do("tap long_accent_button");
-            phone.Wait("Payment completed");
-            Assert.Single(_servers.Clients.Single().BankCards);
         }
 
         [Fact]
