@@ -58,10 +58,18 @@ namespace Partner.Tests
             Assert.DoesNotContain(Requests(seen), r => r.Contains("best2pay"));
         }
 
-        private static void BuyACertificate(Phone phone)
+        /// <summary>The certificates come with the background sync after the main screen: till then a tap on their card does nothing.</summary>
+        private void BuyACertificate(Phone phone)
         {
-            phone.Do("tap \"Gift certificates\"");
-            phone.Wait("GiftCertificateActivity");
+            Eventually(() =>
+            {
+                var screen = phone.Do("screen");
+                if (screen.StartsWith("MainScreenActivity"))
+                {
+                    phone.Do("tap \"Gift certificates\"");
+                }
+                return screen.StartsWith("GiftCertificateActivity");
+            }, "the gift certificates");
             phone.Do("tap \"Happy birthday\"");
             phone.Do("tap \"1000 ₽\"");
             phone.Do("type etGiftCertificateEmail friend@mail.example");
