@@ -82,7 +82,7 @@ namespace BackendLibrary
 
         public Section GetSection(int sectionId)
         {
-            return Engine.Instance.Model.Sections.FirstOrDefault(section => section.Id == sectionId);
+            return Section.GetSectionById(sectionId);
         }
 
         public string CurrencyFormat(string value)
