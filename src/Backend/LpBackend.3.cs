@@ -153,9 +153,7 @@ namespace BackendLibrary
 
         public void OnSelectedOnSelectLanguageMessage(int languageId)
         {
-            Engine.Instance.Model.SelectedLanguageId = languageId;
-            Engine.Instance.PersistenceFields.SelectedLanguageId = languageId;
-            PersistenceCache.SavePersistenceFields();
+            SelectLanguage(languageId);
             Engine.ScheduleTask(new ChangeLanguageTask(true));
             Engine.ScheduleTask(new GetI18NTask(true));
             if (Engine.Instance.Model.ShouldAskCity())
@@ -170,11 +168,60 @@ namespace BackendLibrary
 
         public void OnSelectedOnSelectCityMessage(int cityId)
         {
+            SelectCity(cityId);
+            Engine.ScheduleTask(new ChangeCityTask(true));
+            Engine.ScheduleFirstLaunchNecessaryTasks();
+        }
+
+        /// <summary>
+        /// Another language chosen in the settings: the server is told, then the texts come in that language.
+        /// </summary>
+        public void OnSelectedLanguageOnSettingsScreen(int languageId)
+        {
+            SelectLanguage(languageId);
+            Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
+            Engine.ScheduleTaskImmediately(new ChangeLanguageTask(false));
+        }
+
+        /// <summary>
+        /// Another city chosen in the settings: the server gives the client its id there, then the city's cards come with the sync.
+        /// </summary>
+        public void OnSelectedCityOnSettingsScreen(int cityId)
+        {
+            SelectCity(cityId);
+            Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
+            Engine.ScheduleTaskImmediately(new ChangeCityTask(false));
+        }
+
+        private static void SelectLanguage(int languageId)
+        {
+            Engine.Instance.Model.SelectedLanguageId = languageId;
+            Engine.Instance.PersistenceFields.SelectedLanguageId = languageId;
+            PersistenceCache.SavePersistenceFields();
+        }
+
+        private static void SelectCity(int cityId)
+        {
             Engine.Instance.Model.SelectedCityId = cityId;
             Engine.Instance.PersistenceFields.SelectedCityId = cityId;
             PersistenceCache.SavePersistenceFields();
-            Engine.ScheduleTask(new ChangeCityTask(true));
-            Engine.ScheduleFirstLaunchNecessaryTasks();
+        }
+
+        /// <summary>
+        /// The points are restored by the client's phone, else by its e-mail, else by support.
+        /// </summary>
+        public void ShowRestoreAccountScreen()
+        {
+            Question question = PersonalInfoQuestions.FirstOrDefault(q => q.Type == QuestionType.EditPhone)
+                                ?? PersonalInfoQuestions.FirstOrDefault(q => q.Type == QuestionType.EditEmail);
+            if (question == null)
+            {
+                Frontend.ShowRestoreAccountTechsupportScreen(I18N.MOVE_POINTS_BY_TECHSUPPORT);
+            }
+            else
+            {
+                Frontend.ShowRestoreAccountScreen(question, I18N.ASK_RESTORE_POINTS_AT_FIRST_INSTALL);
+            }
         }
 
         private void ExitValidationScreen()

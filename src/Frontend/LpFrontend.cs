@@ -154,13 +154,27 @@ namespace Frontend
                 .SetCancelable(false).SetPositiveButton(I18N.OK, (sender, args) => onClose()).Show());
         }
 
+        /// <summary>
+        /// The main screen and a section in full show the same cards.
+        /// </summary>
+        private static void UpdateSectionScreens(Bundle bundle)
+        {
+            OnActivity<BaseActivity>(activity =>
+            {
+                if (activity is MainScreenActivity || activity is FullSectionActivity)
+                {
+                    activity.UpdateContent(bundle);
+                }
+            });
+        }
+
         private static void RemoveHint()
         {
             OnUiThread(() => _hint?.Dismiss());
         }
 
         public void ShowLoadingScreen() => ShowStartActivity("FLAG_RESTART_APPLICATION");
-        public void ShowInfoScreen() => NotAvailable();
+        public void ShowInfoScreen() => Show(Screen<InfoActivity>());
         public void ShowPersonalInfoScreen(bool canGoBack, WhenShow whenShow) => NotAvailable();
         /// <summary>
         /// The main screen, with only the loading screen beneath it: the screens of the loading flow (external registration) close.
@@ -174,7 +188,7 @@ namespace Frontend
                 loadingFlow.ForEach(screen => screen.Finish());
             });
         }
-        public void ShowDebugScreen() => NotAvailable();
+        public void ShowDebugScreen() => Show(Screen<DebugActivity>());
         public void ShowSumInputScreen(bool showDot, string text, LoyaltyCard card)
         {
             Show(Screen<SumInputActivity>().PutExtra("CARD_ID", card.Id).PutExtra("SUM_INPUT_TEXT", text));
@@ -210,12 +224,20 @@ namespace Frontend
         public void ShowOpenUrlCardScreen(OpenUrlCard openUrlCard) => NotAvailable();
         public void ShowPosOnMapCardScreen(PosOnMapCard posOnMap) => NotAvailable();
         public void ShowPosOnMapNavigationScreen(Outlet outlet) => NotAvailable();
-        public void ShowDeliveryOrMenuScreen() => NotAvailable();
+        public void ShowDeliveryOrMenuScreen() => Show(Screen<MenuActivity>());
         public void ShowDeliveryCategoryScreen(MenuCategory category) => Show(Screen<CategoryActivity>().PutExtra("DELIVERY_CATEGORY_ID", category.Id));
         public void ShowDeliveryItemScreen(MenuCard menuItem) => Show(Screen<ItemActivity>().PutExtra("DELIVERY_MENU_ITEM_ID", menuItem.Id));
         public void ShowDeliveryCartScreen() => Show(Screen<CartActivity>());
-        public void ShowDeliveryOrderFormScreen(List<Question> questions, string text) => NotAvailable();
-        public void ShowSlideshowScreen() => NotAvailable();
+
+        /// <summary>
+        /// The form asks the menu's questions for the order (LpBackend.DeliveryQuestions).
+        /// </summary>
+        public void ShowDeliveryOrderFormScreen(List<Question> questions, string text)
+        {
+            Show(Screen<OrderFormActivity>().PutExtra("DELIVERY_FORM_TEXT", text));
+        }
+
+        public void ShowSlideshowScreen() => Show(Screen<SlideshowActivity>());
         public void ShowFormCardScreen(FormCard card) => NotAvailable();
         public void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false) => NotAvailable();
         public void ShowRestoreAccountTechsupportScreen(string text) => NotAvailable();
@@ -238,9 +260,9 @@ namespace Frontend
         public void RemoveAllHintsFromMainScreen() => RemoveHint();
         public void RemoveAllHintsFromPresentScreen() => RemoveHint();
         public void RemoveAllHintsFromLoyaltyValidationScreen() => RemoveHint();
-        public void UpdateMainScreen() => OnActivity<MainScreenActivity>(activity => activity.UpdateContent(null));
-        public void UpdatePreviewImage(Card card) => OnActivity<MainScreenActivity>(activity => activity.UpdateContent(CardBundle(card.Id)));
-        public void UpdateCategoryPreviewImage(MenuCategory menuCategory) => NotAvailable();
+        public void UpdateMainScreen() => UpdateSectionScreens(null);
+        public void UpdatePreviewImage(Card card) => UpdateSectionScreens(CardBundle(card.Id));
+        public void UpdateCategoryPreviewImage(MenuCategory menuCategory) => OnActivity<MenuActivity>(activity => activity.UpdateContent(null));
         public void UpdateMenuItemPreviewImage(MenuCard menuItem) => OnActivity<CategoryActivity>(activity => activity.UpdateContent(CardBundle(menuItem.Id)));
         public void UpdateMenuItemBigImage(MenuCard menuItem) => OnActivity<ItemActivity>(activity => activity.UpdateContent(CardBundle(menuItem.Id)));
         public void UpdateCartListOnDeliveryCartScreen() => OnActivity<CartActivity>(activity => activity.UpdateContent(null));
@@ -261,6 +283,14 @@ namespace Frontend
                     return ApplicationScreenType.SplashScreen;
                 case MainScreenActivity _:
                     return ApplicationScreenType.MainScreen;
+                case FullSectionActivity _:
+                    return ApplicationScreenType.FullSectionScreen;
+                case SettingsActivity _:
+                    return ApplicationScreenType.SettingsScreen;
+                case InfoActivity _:
+                    return ApplicationScreenType.InfoScreen;
+                case DebugActivity _:
+                    return ApplicationScreenType.DebugScreen;
                 case SumInputActivity _:
                     return ApplicationScreenType.SumInputScreen;
                 case SpecialCardValidationActivity _:
@@ -273,12 +303,16 @@ namespace Frontend
                 case ExternalRegistrationRegisterActivity _:
                 case SmsAuthorizationActivity _:
                     return ApplicationScreenType.ExternalRegistration;
+                case MenuActivity _:
+                    return ApplicationScreenType.DeliveryMainMenuScreen;
                 case CategoryActivity _:
                     return ApplicationScreenType.DeliveryCategoryScreen;
                 case ItemActivity _:
                     return ApplicationScreenType.DeliveryMenuItemScreen;
                 case CartActivity _:
                     return ApplicationScreenType.DeliveryCartScreen;
+                case OrderFormActivity _:
+                    return ApplicationScreenType.DeliveryFormScreen;
                 case BillsListActivity _:
                     return ApplicationScreenType.BillingsListScreen;
                 case BillActivity _:
@@ -313,8 +347,8 @@ namespace Frontend
 
         public void ShowPhoneConfirmationEnterPhoneScreen(string textWhyConfirm) => NotAvailable();
         public void ShowPhoneConfirmationEnterCodeScreen() => NotAvailable();
-        public void ShowMainScreenFullSectionAndroid(Section section) => NotAvailable();
-        public void ShowSettingsScreen() => NotAvailable();
+        public void ShowMainScreenFullSectionAndroid(Section section) => Show(Screen<FullSectionActivity>().PutExtra("SECTION_ID", section.Id));
+        public void ShowSettingsScreen() => Show(Screen<SettingsActivity>());
         public void ShowTechsupportScreen() => Show(Screen<TechSupportActivity>());
         public void ShowInviteFriendFirstScreen(InviteFriendCard card) => NotAvailable();
 
@@ -323,7 +357,7 @@ namespace Frontend
             Show(Screen<ShowQrCodeActivity>().PutExtra("QR_CODE", QrCode(qrCodeString)).PutExtra("QR_CODE_STRING", qrCodeString));
         }
 
-        public void UpdateChildSectionImage(ChildSection section) => OnActivity<MainScreenActivity>(activity => activity.UpdateContent(null));
+        public void UpdateChildSectionImage(ChildSection section) => UpdateSectionScreens(null);
         public void NavigateBack() => OnActivity<BaseActivity>(activity => activity.Finish());
 
         public void NavigateBackTwoScreens()

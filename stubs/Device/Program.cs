@@ -16,7 +16,7 @@ namespace Device
 {
     public static class Program
     {
-        private const string Help = "screen | tap <id or \"text\"> | type <id> <text> | item <list id> <n> | back | " +
+        private const string Help = "screen | tap <id or \"text\"> | type <id or \"hint\"> <text> | item <list id> <n> | back | " +
             "answer <button text | positive | negative | neutral | n> | push <message> | minimize | resume | launch | wait <text> [seconds] | quit";
 
         private static readonly TextWriter Answers = new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
@@ -44,7 +44,7 @@ namespace Device
                         Run(() => screen.Tap(screen.Find(Rest(1), words[1].StartsWith("\""))));
                         break;
                     case "type":
-                        Run(() => screen.Type(screen.Find(words[1], false), Rest(2)));
+                        Run(() => screen.Type(screen.Find(Unquote(words[1]), words[1].StartsWith("\"")), Rest(2)));
                         break;
                     case "item":
                         Run(() => screen.Item(screen.Find(words[1], false), int.Parse(words[2])));

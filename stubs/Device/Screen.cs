@@ -162,11 +162,12 @@ namespace Device
             return roots.SelectMany(Visible);
         }
 
-        /// <summary>The view with that id name, or (quoted, or no such id) the one that shows that text.</summary>
+        /// <summary>The view with that id name, or (quoted, or no such id) the one that shows that text, or a field with that hint.</summary>
         internal View Find(string target, bool byText)
         {
             var id = names.FirstOrDefault(n => n.Value == target).Key;
-            return ActivityThread.RunOnMainSync(() => Touchable().FirstOrDefault(v => !byText && id != 0 ? v.Id == id : (v as TextView)?.Text == target))
+            return ActivityThread.RunOnMainSync(() => Touchable().FirstOrDefault(v => !byText && id != 0 ? v.Id == id
+                : v is TextView text && (text.Text == target || text is EditText && text.Hint == target)))
                 ?? throw new ArgumentException("nothing on the screen is " + target);
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using Servers;
 using Xunit;
 
@@ -38,6 +39,41 @@ namespace Partner.Tests
                 Thread.Sleep(100);
             }
             Assert.True(condition(), what + ": " + string.Join("\n", Requests()));
+        }
+
+        /// <summary>The servers start again with the partner's data as changed.</summary>
+        protected void StartServersWith(Action<XElement> change)
+        {
+            var data = XElement.Load(Data);
+            change(data);
+            var file = Path.Combine(_home, "partner.xml");
+            data.Save(file);
+            _servers.Stop();
+            _servers = StandIn.Start(0, file);
+        }
+
+        /// <summary>Waits until the app has sent nothing for a second; the count of the requests then.</summary>
+        protected int Quiet()
+        {
+            for (var last = -1; last != _servers.Requests.Count; Thread.Sleep(1000))
+            {
+                last = _servers.Requests.Count;
+            }
+            return _servers.Requests.Count;
+        }
+
+        /// <summary>Taps the card on the main screen until it opens its screen (its data comes with the background sync).</summary>
+        protected void Open(Phone phone, string card, string screen)
+        {
+            Eventually(() =>
+            {
+                var shown = phone.Do("screen");
+                if (shown.StartsWith("MainScreenActivity"))
+                {
+                    phone.Do("tap \"" + card + "\"");
+                }
+                return shown.StartsWith(screen);
+            }, card);
         }
 
         public void Dispose()

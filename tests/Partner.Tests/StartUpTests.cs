@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Linq;
 using Servers;
 using Xunit;
 
@@ -46,6 +47,21 @@ namespace Partner.Tests
             phone.FirstLaunchFromThePromoCode();
             phone.Wait("points_action  TextView  \"100\"");
             Assert.Equal(100, _servers.Clients.Single().Points);
+        }
+
+        [Fact]
+        public void WithTheSlideshowFeatureAFirstLaunchPassesTheWelcomeSlidesToTheMainScreen()
+        {
+            StartServersWith(data => data.Element("sync").Element("features").Add(new XElement("feature", "welcome-screen-slideshow")));
+            var phone = Launch();
+            phone.FirstLaunchToThePromoCode(_servers);
+            phone.Do("answer negative");
+            Assert.Contains("ivSlide  ImageView  @drawable/welcome_slide_1", phone.Wait("SlideshowActivity"));
+            phone.Do("tap long_accent_button");
+            phone.Do("tap long_accent_button");
+            Assert.Contains("@drawable/welcome_slide_3", phone.Do("screen"));
+            phone.Do("tap long_accent_button");
+            phone.FirstLaunchFromThePromoCode();
         }
 
         [Fact]

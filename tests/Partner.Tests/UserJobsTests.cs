@@ -61,15 +61,7 @@ namespace Partner.Tests
         /// <summary>The certificates come with the background sync after the main screen: till then a tap on their card does nothing.</summary>
         private void BuyACertificate(Phone phone)
         {
-            Eventually(() =>
-            {
-                var screen = phone.Do("screen");
-                if (screen.StartsWith("MainScreenActivity"))
-                {
-                    phone.Do("tap \"Gift certificates\"");
-                }
-                return screen.StartsWith("GiftCertificateActivity");
-            }, "the gift certificates");
+            Open(phone, "Gift certificates", "GiftCertificateActivity");
             phone.Do("tap \"Happy birthday\"");
             phone.Do("tap \"1000 ₽\"");
             phone.Do("type etGiftCertificateEmail friend@mail.example");

@@ -7,6 +7,8 @@ using Android.Views;
 using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Backend.EngineFolder;
+using BackendLibrary.Backend.ModelFolder.Questions;
+using BackendLibrary.QuestionProxy;
 using BackendLibrary.UserInterface;
 using BackendLibrary.UtilsFolder;
 using Frontend.Customviews;
@@ -179,6 +181,33 @@ namespace Frontend.Activities
         public void LoadLPImage(ImageView imageView, LPImage image, Consts.ImageTypesToLoad imageType)
         {
             LoadImage(imageView, image.Image, imageType);
+        }
+
+        /// <summary>
+        /// The questions as fields in the container, with their answers so far (a text-only question is its text); the proxies
+        /// read the answers back.
+        /// </summary>
+        protected List<IQuestionProxy> AddQuestionFields(ViewGroup container, List<Question> questions)
+        {
+            var proxies = new List<IQuestionProxy>();
+            foreach (var question in questions)
+            {
+                var textOnly = question.Type == QuestionType.TextOnly;
+                var layout = textOnly ? Resource.Layout.textelement : Resource.Layout.question_field;
+                var field = (TextView)LayoutInflater.From(this).Inflate(layout, container, false);
+                if (textOnly)
+                {
+                    field.Text = question.Text;
+                }
+                else
+                {
+                    field.Hint = question.Text;
+                    field.Text = question.EnteredAnswer?.ToString();
+                }
+                container.AddView(field);
+                proxies.Add(new QuestionProxy(field, question.Type, question.Id));
+            }
+            return proxies;
         }
 
         /// <summary>

@@ -33,9 +33,7 @@ namespace Frontend.Activities
             cardsList.AddItemDecoration(new ApplicationCardsItemDecorator(this));
             cardsList.SetAdapter(_cardsAdapter);
 
-            var techsupport = FindViewById<TextView>(Resource.Id.tvNavigationTechsupport);
-            techsupport.Text = I18N.NAVIGATION_TECHSUPPORT;
-            techsupport.Click += (sender, args) => LpBackend.Instance.OnClickedTechsupportOnNavigationDrawer();
+            FindViewById(Resource.Id.tvNavigationTechsupport).Click += (sender, args) => LpBackend.Instance.OnClickedTechsupportOnNavigationDrawer();
             FindViewById(Resource.Id.tvNavigationSettings).Click += (sender, args) => LpBackend.Instance.OnClickedSettingOnNavigationDrawer();
             FindViewById(Resource.Id.tvNavigationInviteFriend).Click += (sender, args) => LpBackend.Instance.OnClickedInviteFriendOnNavigationDrawer();
             FindViewById(Resource.Id.tvNavigationSplitOrder).Click +=
@@ -64,6 +62,7 @@ namespace Frontend.Activities
             SupportActionBar.Title = LpBackend.Instance.ApplicationName;
             InvalidateOptionsMenu();
             _cardsAdapter.Update();
+            FindViewById<TextView>(Resource.Id.tvNavigationTechsupport).Text = I18N.NAVIGATION_TECHSUPPORT;
             ShowNavigationItem(Resource.Id.tvNavigationSettings, LpBackend.Instance.NeedToShowNavigationDrawerSettings());
             ShowNavigationItem(Resource.Id.tvNavigationInviteFriend, LpBackend.Instance.NeedToShowNavigationDrawerInviteFriend());
             ShowNavigationItem(Resource.Id.tvNavigationSplitOrder, LpBackend.Instance.NeedToShowNavigationDrawerSplitOrder());

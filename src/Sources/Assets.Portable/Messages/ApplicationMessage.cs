@@ -4,7 +4,6 @@ using System.Linq;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
-using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Frontend;
@@ -113,17 +112,7 @@ namespace BackendLibrary.Backend.Utils.Messages
             ShowPlain(MessageLogicType.AskRestorePointsAtFirstInstall, I18N.ASK_RESTORE_POINTS_AT_FIRST_INSTALL, I18N.OK, () =>
             {
                 Engine.ContinueLoadingCompletedMethod();
-                List<Question> questions = LpBackend.Instance.PersonalInfoQuestions;
-                Question question = questions.FirstOrDefault(q => q.Type == QuestionType.EditPhone)
-                                    ?? questions.FirstOrDefault(q => q.Type == QuestionType.EditEmail);
-                if (question == null)
-                {
-                    LpBackend.Instance.Frontend.ShowRestoreAccountTechsupportScreen(I18N.MOVE_POINTS_BY_TECHSUPPORT);
-                }
-                else
-                {
-                    LpBackend.Instance.Frontend.ShowRestoreAccountScreen(question, I18N.ASK_RESTORE_POINTS_AT_FIRST_INSTALL);
-                }
+                LpBackend.Instance.ShowRestoreAccountScreen();
             }, I18N.NOT_NOW, Engine.ContinueLoadingCompletedMethod);
         }
 

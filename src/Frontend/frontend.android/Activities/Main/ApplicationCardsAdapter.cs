@@ -96,7 +96,7 @@ namespace Frontend.Activities.Main
         }
 
         /// <summary>
-        /// The section's header, with a button that opens a parent section in full when it has more cards than it shows.
+        /// The section's header, with a button on the main screen that opens a parent section in full when it has more cards than it shows.
         /// </summary>
         public virtual void ProceedWithSectionHeaderElement(AdapterViewHolder viewHolder, IMainScreenElement element)
         {
@@ -105,8 +105,8 @@ namespace Frontend.Activities.Main
 
             var parentSection = section as ParentSection;
             var moreButton = viewHolder.FindViewById<Button>(Resource.Id.btnSectionAction);
-            moreButton.Visibility = parentSection != null && parentSection.Cards.Count > parentSection.CardsCountToShow
-                ? ViewStates.Visible : ViewStates.Gone;
+            moreButton.Visibility = GetScreenType() == ApplicationScreenType.MainScreen && parentSection != null
+                && parentSection.Cards.Count > parentSection.CardsCountToShow ? ViewStates.Visible : ViewStates.Gone;
             moreButton.Text = I18N.MORE_INFO;
             SetClickable(moreButton, section.Id);
         }
@@ -118,7 +118,7 @@ namespace Frontend.Activities.Main
         {
         }
 
-        private void ProceedWithCardElement(AdapterViewHolder viewHolder, string text, LPImage image, int id)
+        protected void ProceedWithCardElement(AdapterViewHolder viewHolder, string text, LPImage image, int id)
         {
             viewHolder.FindViewById<TextView>(Resource.Id.tvCardText).Text = text;
             LoadImageIfLoaded(viewHolder.FindViewById<ImageView>(Resource.Id.ivCardImage), image);

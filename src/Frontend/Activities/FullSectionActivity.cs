@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Android.Support.V7.Widget;
+using Android.Views;
+using BackendLibrary;
+using Frontend.Activities.Main;
+
+namespace Frontend.Activities
+{
+    /// <summary>
+    /// A section in full (extra SECTION_ID): all its cards, tapped as on the main screen.
+    /// </summary>
+    [Activity(Theme = "@style/SyveTorTheme", LaunchMode = LaunchMode.SingleTop, ScreenOrientation = ScreenOrientation.Portrait)]
+    public class FullSectionActivity : BaseActivity
+    {
+        private FullSectionCardsAdapter _cardsAdapter;
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            SetContentView(Resource.Layout.full_section_layout);
+            SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+
+            var sectionId = Intent.GetIntExtra("SECTION_ID", -1);
+            SupportActionBar.Title = LpBackend.Instance.GetSection(sectionId).HeaderText;
+
+            _cardsAdapter = new FullSectionCardsAdapter(sectionId);
+            var cardsList = FindViewById<RecyclerView>(Resource.Id.rvFullSectionCards);
+            cardsList.SetLayoutManager(new LinearLayoutManager(this));
+            cardsList.AddItemDecoration(new ApplicationCardsItemDecorator(this));
+            cardsList.SetAdapter(_cardsAdapter);
+        }
+
+        protected override void OnContentUpdated(Bundle bundle = null)
+        {
+            InvalidateOptionsMenu();
+            _cardsAdapter.Update();
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId == Android.Resource.Id.Home)
+            {
+                Finish();
+                return true;
+            }
+            return base.OnOptionsItemSelected(item);
+        }
+
+        private class FullSectionCardsAdapter : ApplicationCardsAdapter
+        {
+            public FullSectionCardsAdapter(int sectionId) : base(sectionId)
+            {
+            }
+
+            public override ApplicationScreenType GetScreenType()
+            {
+                return ApplicationScreenType.FullSectionScreen;
+            }
+
+            protected override IList<AdapterItem> GetAdapterItemList()
+            {
+                return ConvertToAdapterItems(LpBackend.Instance.GetFullSectionScreenCards((int)_elementsPackId));
+            }
+        }
+    }
+}
