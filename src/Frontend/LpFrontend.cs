@@ -46,7 +46,9 @@ namespace Frontend
         public enum ValidationType
         {
             DISCOUNTCARD,
-            BONUSCARD
+            BONUSCARD,
+            PAYWITHPOINTS,
+            PRESENT
         }
 
         private const int QrCodePixelsPerModule = 10;
@@ -149,7 +151,7 @@ namespace Frontend
 
         private static void ShowHint<T>(Hint hint, Action onClose) where T : BaseActivity
         {
-            var texts = new HintText[] { hint.Text1, hint.Text2, hint.Text3 }.Where(text => text != null).Select(text => text.Value);
+            var texts = new HintText[] { hint.Text1, hint.Text2, hint.Text3 }.Where(text => !string.IsNullOrEmpty(text?.Value)).Select(text => text.Value);
             OnActivity<T>(activity => _hint = new AlertDialog.Builder(activity).SetTitle(hint.Header).SetMessage(string.Join("\n", texts))
                 .SetCancelable(false).SetPositiveButton(I18N.OK, (sender, args) => onClose()).Show());
         }
@@ -166,6 +168,11 @@ namespace Frontend
                     activity.UpdateContent(bundle);
                 }
             });
+        }
+
+        private static void ShowCardScreen(Card card)
+        {
+            Show(Screen<CardActivity>().PutExtra("CARD_ID", card.Id));
         }
 
         private static void RemoveHint()
@@ -210,12 +217,29 @@ namespace Frontend
                 .PutExtra("VALIDATION_SCREEN_TITLE_TEXT", discountCardNumberString));
         }
 
-        public void ShowPayWithPointsCardScreen(PayWithPointsCard payWithPointsCard) => NotAvailable();
-        public void ShowPayWithPointsCardValidationScreen(PayWithPointsCard payWithPointsCard, string textToShowOnValidationScreen, string qrCodeString) => NotAvailable();
-        public void ShowPresentScreen(Present present) => NotAvailable();
+        public void ShowPayWithPointsCardScreen(PayWithPointsCard payWithPointsCard) => ShowCardScreen(payWithPointsCard);
+
+        public void ShowPayWithPointsCardValidationScreen(PayWithPointsCard payWithPointsCard, string textToShowOnValidationScreen, string qrCodeString)
+        {
+            Show(Screen<SpecialCardValidationActivity>().PutExtra("VALIDATION_TYPE", (int)ValidationType.PAYWITHPOINTS)
+                .PutExtra("QR_CODE", QrCode(qrCodeString)).PutExtra("QR_CODE_STRING", qrCodeString)
+                .PutExtra("VALIDATION_SCREEN_MAIN_TEXT", textToShowOnValidationScreen).PutExtra("VALIDATION_SCREEN_TITLE_TEXT", payWithPointsCard.PreviewText));
+        }
+
+        public void ShowPresentScreen(Present present) => ShowCardScreen(present);
+
+        /// <summary>
+        /// The present's QR code, or its digital code when the cashier takes that instead.
+        /// </summary>
         public void ShowPresentValidationScreen(Present present, string textToShowOnValidationScreen, string qrCodeString, bool needToShowQRCode,
-            string digitalValidationCode) => NotAvailable();
-        public void ShowOfferScreen(Offer offer) => NotAvailable();
+            string digitalValidationCode)
+        {
+            var screen = Screen<SpecialCardValidationActivity>().PutExtra("VALIDATION_TYPE", (int)ValidationType.PRESENT).PutExtra("CARD_ID", present.Id)
+                .PutExtra("QR_CODE", QrCode(qrCodeString)).PutExtra("VALIDATION_SCREEN_MAIN_TEXT", textToShowOnValidationScreen);
+            Show(needToShowQRCode ? screen : screen.PutExtra("DIGITAL_CODE", digitalValidationCode));
+        }
+
+        public void ShowOfferScreen(Offer offer) => ShowCardScreen(offer);
         public void ShowFollowGroupVkontakteScreen(FollowGroupVkontakteCard followGroupVkontakteCard) => NotAvailable();
         public void ShowFollowGroupFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
         public void ShowLikeFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
@@ -251,9 +275,9 @@ namespace Frontend
         public IMessageWithPoints CreatePointsWithTextMessage(Message serverMessage) => new LpMessage(serverMessage);
         public void ShowFirstPresentHintOnMainScreen(Hint hint) => ShowHint<MainScreenActivity>(hint, HintsCenter.CloseFirstPresentHintOnMainScreen);
         public void ShowBonusCardHintOnMainScreen(Hint hint) => ShowHint<MainScreenActivity>(hint, HintsCenter.CloseBonusCardHintOnMainScreen);
-        public void ShowPointsHintOnPresentScreen(int cardId, Hint hint) => NotAvailable();
-        public void ShowGetPresentHintOnPresentScreen(int cardId, Hint hint) => NotAvailable();
-        public void ShowValidateBonusCardHintOnSumInputScreen(Hint hint) => NotAvailable();
+        public void ShowPointsHintOnPresentScreen(int cardId, Hint hint) => ShowHint<CardActivity>(hint, HintsCenter.ClosePointsHint);
+        public void ShowGetPresentHintOnPresentScreen(int cardId, Hint hint) => ShowHint<CardActivity>(hint, () => HintsCenter.CloseGetPresentHintOnPresentScreen(cardId));
+        public void ShowValidateBonusCardHintOnSumInputScreen(Hint hint) => ShowHint<SumInputActivity>(hint, HintsCenter.CloseValidateBonusCardHint);
         public void ShowExitPresentValidationHintOnMainScreen(Hint hint) => ShowHint<MainScreenActivity>(hint, HintsCenter.CloseExitPresentValidationHint);
         public void ShowDigitalQrCodeButtonHintOnLoyaltyCardScreen(Hint hint) => ShowHint<SpecialCardValidationActivity>(hint, LpBackend.Instance.OnDigitalQrCodeHintClosed);
         public void RemoveAllHintsFromSumInputScreen() => RemoveHint();
@@ -269,7 +293,7 @@ namespace Frontend
         public void SetLoadingScreenProgressBarValue(int percent) => OnActivity<StartActivity>(activity => activity.UpdateProgressBar(percent));
         public void MakeCall(string phone) => Show(new Intent("android.intent.action.DIAL", Uri.Parse("tel:" + phone)));
         public void OpenUrl(string url, bool openInFullBrowser) => Show(new Intent(Intent.ActionView, Uri.Parse(url)));
-        public void OnCouponImageLoaded(Card coupon) => NotAvailable();
+        public void OnCouponImageLoaded(Card coupon) => OnActivity<CardActivity>(activity => activity.UpdateContent(CardBundle(coupon.Id)));
         public void OpenRateAppOnMarket(string urlToMarket) => Show(new Intent(Intent.ActionView, Uri.Parse(urlToMarket)));
         public void RestartApplication() => ShowStartActivity("FLAG_RESTART_APPLICATION");
         public void ExitApplication() => ShowStartActivity("FLAG_EXIT_APPLICATION");
@@ -283,6 +307,8 @@ namespace Frontend
                     return ApplicationScreenType.SplashScreen;
                 case MainScreenActivity _:
                     return ApplicationScreenType.MainScreen;
+                case CardActivity card:
+                    return card.ScreenType;
                 case FullSectionActivity _:
                     return ApplicationScreenType.FullSectionScreen;
                 case SettingsActivity _:

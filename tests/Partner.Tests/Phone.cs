@@ -66,11 +66,23 @@ namespace Partner.Tests
         /// <summary>The first launch up to the question for a promo code.</summary>
         public string FirstLaunchToThePromoCode(StandIn servers, string language = "English", string city = "Moscow", string wrongCode = null)
         {
+            return FirstLaunchThroughTheSmsCode(servers, language, city, wrongCode) + Wait("message_text_field");
+        }
+
+        /// <summary>The first launch up to the club card's SMS code sent.</summary>
+        public string FirstLaunchThroughTheSmsCode(StandIn servers, string language = "English", string city = "Moscow", string wrongCode = null)
+        {
             var screens = Wait("Choose your language");
             Do("answer " + language);
             screens += Wait("Choose your city");
             Do("answer " + city);
-            Wait("phone_input");
+            return screens + ClubCard(servers, wrongCode);
+        }
+
+        /// <summary>The club card's phone, then the SMS code the servers sent (after a wrong one, if given).</summary>
+        public string ClubCard(StandIn servers, string wrongCode = null)
+        {
+            var screens = Wait("phone_input");
             Do("type phone_input +7 999 000-00-01");
             Do("tap long_accent_button");
             Wait("sms_code_input");
@@ -83,7 +95,7 @@ namespace Partner.Tests
             }
             Do("type sms_code_input " + servers.SmsCodes[servers.SmsCodes.Count - 1].Value);
             Do("tap long_accent_button");
-            return screens + Wait("message_text_field");
+            return screens;
         }
 
         /// <summary>The first launch after the question for a promo code: the welcome messages, the main screen.</summary>

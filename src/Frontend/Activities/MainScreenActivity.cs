@@ -5,6 +5,7 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
+using BackendLibrary.Backend;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Utils.i18n;
 using Frontend.Activities.Main;
@@ -49,12 +50,16 @@ namespace Frontend.Activities
         }
 
         /// <summary>
-        /// Messages that came while another screen was shown are shown here.
+        /// Messages that came while another screen was shown are shown here, else the main screen's hints.
         /// </summary>
         protected override void OnResume()
         {
             base.OnResume();
             Engine.Instance.MessageCenter.TryToShowNextMessage();
+            if (!HintsCenter.TryToShowBonusCardHintOnMainScreen())
+            {
+                HintsCenter.TryToShowFirstPresentHintOnMainScreen();
+            }
         }
 
         protected override void OnContentUpdated(Bundle bundle = null)

@@ -3,6 +3,8 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Widget;
 using BackendLibrary;
+using BackendLibrary.Backend;
+using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Utils.i18n;
 
 namespace Frontend.Activities
@@ -21,6 +23,18 @@ namespace Frontend.Activities
             FindViewById<TextView>(Resource.Id.sum_input_text).Text = Intent.GetStringExtra("SUM_INPUT_TEXT");
             var sum = FindViewById<EditText>(Resource.Id.sum_input);
             NavigationButtons.SetOneLongAccentButton(I18N.NEXT, (sender, args) => LpBackend.Instance.OnClickedNextButtonOnSumInputScreen(sum.Text, card));
+        }
+
+        /// <summary>
+        /// How to use the bonus card, while the client has not used it yet.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (LpBackend.Instance.GetCard(Intent.GetIntExtra("CARD_ID", 0)) is BonusCard)
+            {
+                HintsCenter.TryToShowValidateBonusCardHintOnSumInputScreen();
+            }
         }
     }
 }

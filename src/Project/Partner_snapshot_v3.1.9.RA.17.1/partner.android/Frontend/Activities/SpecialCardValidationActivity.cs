@@ -8,6 +8,7 @@ using Android.Widget;
 
 using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder.Cards;
+using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 
 using Frontend.Fragments;
@@ -40,6 +41,13 @@ namespace Frontend.Activities
             }
             if (this.Intent.GetIntExtra("VALIDATION_TYPE", -1) == (int)LpFrontend.ValidationType.BONUSCARD) {
                 _card = LpBackend.Instance.BonusCard;
+            }
+            if (this.Intent.GetIntExtra("VALIDATION_TYPE", -1) == (int)LpFrontend.ValidationType.PAYWITHPOINTS) {
+                _card = LpBackend.Instance.PayWithPointsCard;
+            }
+            if (this.Intent.GetIntExtra("VALIDATION_TYPE", -1) == (int)LpFrontend.ValidationType.PRESENT) {
+                _card = LpBackend.Instance.GetCard(this.Intent.GetIntExtra("CARD_ID", -1));
+                LpBackend.Instance.OnValidationScreenOpened();
             }
 
             _qrCode = FindViewById<ImageView> (Resource.Id.qr_code);
@@ -96,7 +104,11 @@ namespace Frontend.Activities
                 FindViewById( Resource.Id.space_view ).LayoutParameters.Height = 0;
             }
 
-            ShowQrCodeContainer();
+            if (this.Intent.HasExtra("DIGITAL_CODE")) {
+                ShowDigitalCodeContainer(this.Intent.GetStringExtra("DIGITAL_CODE"));
+            } else {
+                ShowQrCodeContainer();
+            }
         }
 
         public void ShowQrCodeContainer() {
@@ -151,6 +163,16 @@ namespace Frontend.Activities
             if (_card is DiscountCard) 
             {
                 LpBackend.Instance.OnClickedDoneButtonOnDiscountCardValidationScreen();
+            }
+
+            if (_card is PayWithPointsCard)
+            {
+                LpBackend.Instance.OnClickedDoneButtonOnPayWithPointsCardValidationScreen();
+            }
+
+            if (_card is Present)
+            {
+                LpBackend.Instance.OnClickedDoneButtonOnPresentValidationScreen(_card.Id);
             }
         }
 
