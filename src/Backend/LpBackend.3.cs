@@ -265,6 +265,20 @@ namespace BackendLibrary
             }
         }
 
+        /// <summary>
+        /// A link of an open-URL card, with the client's personal token where the card asks for one.
+        /// </summary>
+        public void OpenUrlOfCard(OpenUrlCard card, CardButton button)
+        {
+            if (string.IsNullOrEmpty(card.SecureTokenType))
+            {
+                OpenUrl(button.ActionText, card.OpenInFullBrowser);
+                return;
+            }
+            Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
+            Engine.ScheduleTaskImmediately(new OpenUrlWithTokenTask(card.SecureTokenType, button.ActionText, card.OpenInFullBrowser));
+        }
+
         #region Delivery cart
         public List<Question> DeliveryQuestions =>
             Menu.Type == Menu.DeliveryType.PickUp ? Menu.PickUpFormQuestions : Menu.DeliveryQuestions;

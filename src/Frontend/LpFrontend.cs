@@ -244,10 +244,17 @@ namespace Frontend
         public void ShowFollowGroupFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
         public void ShowLikeFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
         public void ShowFollowTripadvisorScreen(AddReviewTripadvisorCard addReviewTripadvisorCard) => NotAvailable();
-        public void ShowMakeCallCardScreen(MakeCallCard makeCallCard) => NotAvailable();
-        public void ShowOpenUrlCardScreen(OpenUrlCard openUrlCard) => NotAvailable();
-        public void ShowPosOnMapCardScreen(PosOnMapCard posOnMap) => NotAvailable();
-        public void ShowPosOnMapNavigationScreen(Outlet outlet) => NotAvailable();
+        public void ShowMakeCallCardScreen(MakeCallCard makeCallCard) => ShowCardScreen(makeCallCard);
+        public void ShowOpenUrlCardScreen(OpenUrlCard openUrlCard) => ShowCardScreen(openUrlCard);
+        public void ShowPosOnMapCardScreen(PosOnMapCard posOnMap) => ShowCardScreen(posOnMap);
+
+        public void ShowPosOnMapNavigationScreen(Outlet outlet)
+        {
+            Show(Screen<OutletActivity>().PutExtra("OUTLET_NAME", outlet.Name).PutExtra("OUTLET_ADDRESS", outlet.Address)
+                .PutExtra("OUTLET_METRO_STATIONS", string.Join(", ", outlet.MetroStations)).PutExtra("OUTLET_OPENING_HOURS", outlet.OpeningHours)
+                .PutExtra("OUTLET_LATITUDE", outlet.Latitude).PutExtra("OUTLET_LONGITUDE", outlet.Longitude));
+        }
+
         public void ShowDeliveryOrMenuScreen() => Show(Screen<MenuActivity>());
         public void ShowDeliveryCategoryScreen(MenuCategory category) => Show(Screen<CategoryActivity>().PutExtra("DELIVERY_CATEGORY_ID", category.Id));
         public void ShowDeliveryItemScreen(MenuCard menuItem) => Show(Screen<ItemActivity>().PutExtra("DELIVERY_MENU_ITEM_ID", menuItem.Id));
@@ -262,7 +269,7 @@ namespace Frontend
         }
 
         public void ShowSlideshowScreen() => Show(Screen<SlideshowActivity>());
-        public void ShowFormCardScreen(FormCard card) => NotAvailable();
+        public void ShowFormCardScreen(FormCard card) => ShowCardScreen(card);
         public void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false) => NotAvailable();
         public void ShowRestoreAccountTechsupportScreen(string text) => NotAvailable();
         public void ShowPopup(string messageText) => OnUiThread(() => Toast.MakeText(Context, messageText, ToastLength.Long).Show());
@@ -309,6 +316,8 @@ namespace Frontend
                     return ApplicationScreenType.MainScreen;
                 case CardActivity card:
                     return card.ScreenType;
+                case OutletActivity _:
+                    return ApplicationScreenType.OutletScreen;
                 case FullSectionActivity _:
                     return ApplicationScreenType.FullSectionScreen;
                 case SettingsActivity _:
@@ -348,12 +357,17 @@ namespace Frontend
             }
         }
 
-        public void ShowPayBySmsCardScreen(PayBySmsCard payBySmsCard) => NotAvailable();
+        public void ShowPayBySmsCardScreen(PayBySmsCard payBySmsCard) => ShowCardScreen(payBySmsCard);
         public void ShowDeliveryCartPanel() => OnActivity<BaseDelivery>(activity => activity.ShowCartBar());
         public void HideDeliveryCartPanel() => OnActivity<BaseDelivery>(activity => activity.HideCartBar());
         public void ShowDeliveryAddToCartControl() => OnActivity<BaseDelivery>(activity => activity.ShowDeliveryAddToCartControl());
         public void ShowDeliveryAddRemoveControl() => OnActivity<BaseDelivery>(activity => activity.ShowDeliveryAddRemoveControl());
-        public void ShowQRCodeCardValidationScreen(string textToShowOnValidationScreen, string qrString, ShowQRCodeCard showQrCodeCard) => NotAvailable();
+
+        public void ShowQRCodeCardValidationScreen(string textToShowOnValidationScreen, string qrString, ShowQRCodeCard showQrCodeCard)
+        {
+            Show(Screen<CardActivity>().PutExtra("CARD_ID", showQrCodeCard.Id).PutExtra("QR_CODE", QrCode(qrString)));
+        }
+
         public void ShowLoadingIndicator(string text) => OnActivity<BaseActivity>(activity => activity.ShowLoadingIndicator(text));
         public void HideLoadingIndicator() => OnActivity<BaseActivity>(activity => activity.HideLoadingIndicator());
 
@@ -433,7 +447,12 @@ namespace Frontend
 
         public void ShowPaymentLoadingIndicator() => ShowLoadingIndicator(I18N.PLEASE_WAIT);
         public void HidePaymentLoadingIndicator() => HideLoadingIndicator();
-        public void OpenPaymentProcessingWebPage(string html, bool needToRememberCard) => NotAvailable();
+
+        public void OpenPaymentProcessingWebPage(string html, bool needToRememberCard)
+        {
+            Show(Screen<PaymentWebPageActivity>().PutExtra("HTML", html).PutExtra("NEED_TO_REMEMBER_CARD", needToRememberCard));
+        }
+
         public void UpdateBankCardsListScreen() => OnActivity<BankCardListActivity>(activity => activity.UpdateContent(null));
         public void UpdateGeofenceZones() => LpApplication.UpdateGeofenceZonesAndInitGeofencing();
         public void ShowDigitalLoyaltyCardCode(string code) => OnActivity<SpecialCardValidationActivity>(activity => activity.ShowDigitalCodeContainer(code));
@@ -448,6 +467,6 @@ namespace Frontend
         public void SetTextFieldError(string error, TextFieldErrorType type) => OnActivity<BaseActivity>(activity => activity.ShowEditTextError(error, type));
         public void RestartSmsAuthorizationTimer() => OnActivity<SmsAuthorizationActivity>(activity => activity.RestartTimer());
         public ILpGoogleAnalyticsTracker GetLpGoogleAnalyticsTracker() => GoogleAnalyticsTracker;
-        public void ShowTriggerOpenUrlCardScreen(OpenUrlCard card) => NotAvailable();
+        public void ShowTriggerOpenUrlCardScreen(OpenUrlCard card) => ShowCardScreen(card);
     }
 }

@@ -246,7 +246,7 @@ namespace Android.Content.Res
                         }
                     }
                 }
-                var names = tag.Contains('.') ? new[] { tag } : new[] { "Android.Widget." + tag, "Android.Views." + tag };
+                var names = tag.Contains('.') ? new[] { tag } : new[] { "Android.Widget." + tag, "Android.Views." + tag, "Android.Webkit." + tag };
                 return names.Select(n => viewTypes.TryGetValue(n, out var t) ? t : null).FirstOrDefault(t => t != null);
             }
         }

@@ -11,6 +11,7 @@ using Android.Graphics.Drawables;
 using Android.Support.Design.Widget;
 using Android.Support.V7.Widget;
 using Android.Views;
+using Android.Webkit;
 using Android.Widget;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 using AppCompatActivity = Android.Support.V7.App.AppCompatActivity;
@@ -77,7 +78,7 @@ namespace Device
                 }
                 foreach (var intent in ActivityThread.ExternalIntents.Skip(intentsSeen))
                 {
-                    text.AppendLine("other app  " + intent.Action + "  " + intent.Data + (intent.Extras?.GetString(Intent.ExtraText) is string extra ? "  \"" + extra + "\"" : ""));
+                    text.AppendLine("other app  " + intent.Action + "  " + intent.Data + ((intent.Extras?.GetString(Intent.ExtraText) ?? intent.Extras?.GetString("sms_body")) is string extra ? "  \"" + extra + "\"" : ""));
                 }
                 foreach (var notification in ActivityThread.Notifications.Where(n => !notificationsSeen.Contains(n)))
                 {
@@ -110,10 +111,10 @@ namespace Device
             }
             else if (row != "")
             {
-                text.AppendLine(indent + row.TrimEnd());
+                text.AppendLine(indent + (view is ViewGroup ? row.TrimEnd() : row + view.GetType().Name + Describe(view)));
                 indent += "  ";
             }
-            var list = view is AdapterView || view is RecyclerView;
+            var list = view is AdapterView || view is RecyclerView || view is WebView;
             for (var i = 0; view is ViewGroup group && i < group.ChildCount; i++)
             {
                 Tree(group.GetChildAt(i), indent, list ? i + 1 + ". " : "", text);

@@ -101,6 +101,11 @@ namespace Servers
             {
                 return Status(type, "ERROR", _data.Text("payment-unknown"));
             }
+            if (payment.Declined)
+            {
+                payment.Finished = true;
+                return Status(type, "ERROR", _data.Text("three-ds-declined"));
+            }
             if (!payment.Paid)
             {
                 return Status(type, "IN_PROGRESS", null);
@@ -135,7 +140,8 @@ namespace Servers
             var payment = _state.Payments.FirstOrDefault(p => !p.Finished && p.OrderId.ToString() == orderId);
             if (url.AbsolutePath == "/webapi/Confirm3DS" && payment != null)
             {
-                payment.Paid = true;
+                payment.Paid = form.GetValueOrDefault("password") == Settings.Attribute("three-ds-password").Value;
+                payment.Declined = !payment.Paid;
                 return Answer.Text(302, "text/html", "", Settings.Attribute("three-ds-return-url").Value + "?id=" + payment.OrderId);
             }
             if (url.AbsolutePath != "/webapi/Purchase" || payment == null)
@@ -168,9 +174,10 @@ namespace Servers
                 payment.Paid = true;
                 return Answer.Text(302, "text/html", "", Settings.Attribute("success-url").Value + "?id=" + payment.OrderId);
             }
-            var confirm = url.GetLeftPart(UriPartial.Authority) + "/webapi/Confirm3DS?id=" + payment.OrderId;
             return Answer.Text(200, "text/html; charset=utf-8", "<html><body><h1>3-D Secure</h1><p>" + card.Mask + ", " + payment.Amount +
-                "</p><a href=\"" + confirm + "\">" + _data.Text("three-ds-confirm") + "</a></body></html>");
+                "</p><form action=\"" + url.GetLeftPart(UriPartial.Authority) + "/webapi/Confirm3DS\" method=\"post\">" +
+                "<input type=\"hidden\" name=\"id\" value=\"" + payment.OrderId + "\"/><input type=\"password\" name=\"password\" placeholder=\"" +
+                _data.Text("three-ds-password") + "\"/><input type=\"submit\" value=\"" + _data.Text("three-ds-confirm") + "\"/></form></body></html>");
         }
 
         private BankCard NewCard(Dictionary<string, string> form)

@@ -129,6 +129,8 @@ namespace Servers
         public BankCard Card;
         public BankCard NewCard;
         public bool Paid;
+        /// <summary>The bank refused it (a wrong 3-D Secure password).</summary>
+        public bool Declined;
         public bool Finished;
     }
 }

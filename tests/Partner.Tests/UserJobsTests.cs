@@ -58,6 +58,33 @@ namespace Partner.Tests
             Assert.DoesNotContain(Requests(seen), r => r.Contains("best2pay"));
         }
 
+        /// <summary>A failed payment is over: the certificate is bought anew from the main screen.</summary>
+        [Fact]
+        public void ACardWith3DSecurePassesTheBanksPageAndAWrongPasswordFailsThePayment()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            foreach (var password in new[] { "0000", "1234" })
+            {
+                BuyACertificate(phone);
+                phone.Wait("BankCardInputInformationActivity");
+                phone.Do("type cardNumberInput 4000 0000 0000 0002");
+                phone.Do("type actualityPeriodInput 12/30");
+                phone.Do("type cvvInput 123");
+                phone.Do("tap long_accent_button");
+                phone.Wait("PaymentWebPageActivity");
+                phone.Do("type \"Password from the SMS\" " + password);
+                phone.Do("tap \"Confirm the payment\"");
+                phone.Wait(password == "1234" ? "Payment completed" : "The bank declined the payment", 30);
+                phone.Do("answer positive");
+                for (var i = 0; i < 3 && !phone.Do("screen").StartsWith("MainScreenActivity"); i++)
+                {
+                    phone.Do("back");
+                }
+            }
+            Assert.Single(_servers.Clients.Single().BankCards);
+        }
+
         /// <summary>The certificates come with the background sync after the main screen: till then a tap on their card does nothing.</summary>
         private void BuyACertificate(Phone phone)
         {

@@ -184,6 +184,16 @@ namespace Frontend.Activities
         }
 
         /// <summary>
+        /// The text in its view, which shows only with a text.
+        /// </summary>
+        protected void ShowText(int viewId, string text)
+        {
+            var view = FindViewById<TextView>(viewId);
+            view.Text = text;
+            view.Visibility = string.IsNullOrEmpty(text) ? ViewStates.Gone : ViewStates.Visible;
+        }
+
+        /// <summary>
         /// The questions as fields in the container, with their answers so far (a text-only question is its text); the proxies
         /// read the answers back.
         /// </summary>

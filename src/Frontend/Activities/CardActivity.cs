@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
@@ -8,22 +10,31 @@ using BackendLibrary.Backend;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
+using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Utils.i18n;
 using Frontend.Helpers;
 
 namespace Frontend.Activities
 {
     /// <summary>
-    /// A card in full (extra CARD_ID): a present with its price and when it can be got, an offer with its buttons, or the
-    /// pay-with-points card with the client's points; the button gets the present, opens the offer or pays with points.
+    /// A card in full (extra CARD_ID): a present with its price and when it can be got, an offer, the pay-with-points card with
+    /// the client's points, a card's links, phones or outlets, the pay-by-SMS card, a QR code (extra QR_CODE) or a form.
     /// </summary>
     [Activity(Theme = "@style/SyveTorTheme", LaunchMode = LaunchMode.SingleTop, ScreenOrientation = ScreenOrientation.Portrait)]
     public class CardActivity : BaseActivity
     {
         private Card _card;
 
-        internal ApplicationScreenType ScreenType => _card is Present ? ApplicationScreenType.PresentScreen
-            : _card is Offer ? ApplicationScreenType.OfferScreen : ApplicationScreenType.PayWithPointsCardScreen;
+        internal ApplicationScreenType ScreenType => _card switch
+        {
+            Present _ => ApplicationScreenType.PresentScreen,
+            Offer _ => ApplicationScreenType.OfferScreen,
+            PayWithPointsCard _ => ApplicationScreenType.PayWithPointsCardScreen,
+            FormCard _ => ApplicationScreenType.FormCardScreen,
+            PosOnMapCard _ => ApplicationScreenType.PosOnMapScreen,
+            ShowQRCodeCard _ => ApplicationScreenType.CardValidationScreen,
+            _ => ApplicationScreenType.CardScreen
+        };
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -33,6 +44,7 @@ namespace Frontend.Activities
             _card = LpBackend.Instance.GetCard(Intent.GetIntExtra("CARD_ID", -1));
             SupportActionBar.Title = _card.PreviewText;
 
+            var backend = LpBackend.Instance;
             var coupon = _card as Coupon;
             ShowText(Resource.Id.tvCardScreenDescription, coupon?.ShortDescription);
             ShowText(Resource.Id.tvCardScreenDetails, coupon?.OfferDetails);
@@ -42,34 +54,65 @@ namespace Frontend.Activities
                     ShowText(Resource.Id.tvCardScreenPrice, present.GetPriceTextToShow(out _));
                     ShowText(Resource.Id.tvCardScreenPeriod, present.NeedToShowActualPeriodLabel(true, out var period) ? period : null);
                     ShowText(Resource.Id.tvCardScreenNote, LpBackendUtils.IsNeedToShowCantGetPresentNow(present.Id)
-                        ? LpBackend.Instance.Model.CantUseStartPresentReason
+                        ? backend.Model.CantUseStartPresentReason
                         : present.NeedToShowEnableIntervalForUsing() ? present.GetIntervalForUsingValue() : present.PresentUseConditionUnableCustomReason);
-                    NavigationButtons.SetOneLongAccentButton(I18N.REDEEM, (sender, args) => LpBackend.Instance.OnClickedGetPresentOnPresentScreen(present.Id));
+                    NavigationButtons.SetOneLongAccentButton(I18N.REDEEM, (sender, args) => backend.OnClickedGetPresentOnPresentScreen(present.Id));
                     break;
                 case Offer offer:
                     ShowText(Resource.Id.tvCardScreenPeriod, offer.ExpirationTimestamp == 0 ? null
                         : I18N.ACTUAL_PERIOD_TO(LpDateTime.DefaultDateTime.AddMilliseconds(offer.ExpirationTimestamp).ToString("dd.MM.yyyy")));
                     if (offer.CallButtonOffer != null)
                     {
-                        ShowText(Resource.Id.btnCardScreenCall, offer.CallButtonOffer.Text).Click +=
-                            (sender, args) => LpBackend.Instance.Frontend.MakeCall(offer.CallButtonOffer.ActionText);
+                        AddItem(offer.CallButtonOffer.Text, () => backend.Frontend.MakeCall(offer.CallButtonOffer.ActionText));
                     }
                     NavigationButtons.Visibility = offer.OpenUrlButtonOffer == null ? ViewStates.Gone : ViewStates.Visible;
-                    NavigationButtons.SetOneLongAccentButton(offer.OpenUrlButtonOffer?.Text, (sender, args) => LpBackend.Instance.OpenUrlFromOffer(offer));
+                    NavigationButtons.SetOneLongAccentButton(offer.OpenUrlButtonOffer?.Text, (sender, args) => backend.OpenUrlFromOffer(offer));
                     break;
-                default:
-                    ShowText(Resource.Id.tvCardScreenPrice, LpBackend.Instance.Model.GetPointsAmount().ToString());
-                    NavigationButtons.SetOneLongAccentButton(I18N.REDEEM, (sender, args) => LpBackend.Instance.OnClickedToPayWithPoints());
+                case PayWithPointsCard _:
+                    ShowText(Resource.Id.tvCardScreenPrice, backend.Model.GetPointsAmount().ToString());
+                    NavigationButtons.SetOneLongAccentButton(I18N.REDEEM, (sender, args) => backend.OnClickedToPayWithPoints());
+                    break;
+                case PayBySmsCard sms:
+                    ShowText(Resource.Id.tvCardScreenDescription, sms.SmsText);
+                    ShowText(Resource.Id.tvCardScreenDetails, sms.PhoneNumber);
+                    NavigationButtons.SetOneLongAccentButton(I18N.PAY, (sender, args) => backend.Frontend.OpenSendSmsMessageScreen(sms.SmsText, sms.PhoneNumber));
+                    break;
+                case ShowQRCodeCard qr:
+                    ShowText(Resource.Id.tvCardScreenDescription, qr.Text);
+                    NavigationButtons.SetOneLongAccentButton(I18N.DONE, (sender, args) => Finish());
+                    break;
+                case FormCard form:
+                    var answers = AddQuestionFields(FindViewById<ViewGroup>(Resource.Id.llCardScreenItems), form.FormQuestions);
+                    NavigationButtons.SetOneLongAccentButton(form.SubmitButtonText, (sender, args) => backend.OnClickedSubmitButtonOnFormCardScreen(form, answers));
+                    break;
+                case OpenUrlCard links:
+                    NavigationButtons.Visibility = ViewStates.Gone;
+                    links.Buttons.ForEach(button => AddItem(button.Text, () => backend.OpenUrlOfCard(links, button)));
+                    break;
+                case MakeCallCard calls:
+                    NavigationButtons.Visibility = ViewStates.Gone;
+                    calls.Buttons.ForEach(button => AddItem(button.Text, () => backend.Frontend.MakeCall(button.ActionText)));
+                    break;
+                case PosOnMapCard outlets:
+                    NavigationButtons.Visibility = ViewStates.Gone;
+                    outlets.Outlets.ForEach(outlet => AddItem(string.Join(", ", new[] { outlet.Name, outlet.Address }
+                        .Concat(outlet.Phones.Select(phone => phone.PhoneToShow)).Append(outlet.OpeningHours)),
+                        () => backend.Frontend.ShowPosOnMapNavigationScreen(outlet)));
                     break;
             }
             OnContentUpdated();
         }
 
         /// <summary>
-        /// The card's big image once it is loaded, its preview till then.
+        /// The QR code, or the card's big image once it is loaded, its preview till then.
         /// </summary>
         protected override void OnContentUpdated(Bundle bundle = null)
         {
+            if (Intent.HasExtra("QR_CODE"))
+            {
+                LoadImage(FindViewById<ImageView>(Resource.Id.ivCardScreenImage), Intent.GetByteArrayExtra("QR_CODE"), Consts.ImageTypesToLoad.QRcode);
+                return;
+            }
             var image = _card.BigImage != null && _card.BigImage.IsLoaded() ? _card.BigImage : _card.PreviewImage;
             if (image != null && image.IsLoaded())
             {
@@ -86,12 +129,13 @@ namespace Frontend.Activities
             }
         }
 
-        private TextView ShowText(int viewId, string text)
+        private void AddItem(string text, Action onClick)
         {
-            var view = FindViewById<TextView>(viewId);
-            view.Text = text;
-            view.Visibility = string.IsNullOrEmpty(text) ? ViewStates.Gone : ViewStates.Visible;
-            return view;
+            var items = FindViewById<ViewGroup>(Resource.Id.llCardScreenItems);
+            var item = (TextView)LayoutInflater.From(this).Inflate(Resource.Layout.card_screen_item, items, false);
+            item.Text = text;
+            item.Click += (sender, args) => onClick();
+            items.AddView(item);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)

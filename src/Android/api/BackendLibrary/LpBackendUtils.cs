@@ -131,18 +131,10 @@ namespace BackendLibrary
                     if(string.IsNullOrEmpty(openUrlCard.Buttons[0].ActionText.Replace("http://", ""))) {
                         LpLogger.LOG_E("OpenUrlCard has no urls. Id: " + openUrlCard.Id);
                     }else {
-                        if(string.IsNullOrEmpty(openUrlCard.SecureTokenType)) {
-                            if(openUrlCard.IsTriggerCard()) {
-                                LpBackend.Instance.Frontend.ShowTriggerOpenUrlCardScreen(openUrlCard);
-                            }else {
-                                LpBackend.Instance.OpenUrl(openUrlCard.Buttons[0].ActionText, openUrlCard.OpenInFullBrowser);
-                            }
+                        if(string.IsNullOrEmpty(openUrlCard.SecureTokenType) && openUrlCard.IsTriggerCard()) {
+                            LpBackend.Instance.Frontend.ShowTriggerOpenUrlCardScreen(openUrlCard);
                         }else {
-                            LpBackend.Instance.Frontend.ShowLoadingIndicator(I18N.PLEASE_WAIT);
-                            Engine.ScheduleTaskImmediately(
-                                new OpenUrlWithTokenTask(openUrlCard.SecureTokenType, 
-                                                                    openUrlCard.Buttons[0].ActionText, 
-                                                                    openUrlCard.OpenInFullBrowser));
+                            LpBackend.Instance.OpenUrlOfCard(openUrlCard, openUrlCard.Buttons[0]);
                         }
                     }
                 }else {
