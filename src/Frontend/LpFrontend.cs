@@ -182,7 +182,7 @@ namespace Frontend
 
         public void ShowLoadingScreen() => ShowStartActivity("FLAG_RESTART_APPLICATION");
         public void ShowInfoScreen() => Show(Screen<InfoActivity>());
-        public void ShowPersonalInfoScreen(bool canGoBack, WhenShow whenShow) => NotAvailable();
+        public void ShowPersonalInfoScreen(bool canGoBack, WhenShow whenShow) => Show(Screen<QuestionsActivity>().PutExtra("CAN_GO_BACK", canGoBack));
         /// <summary>
         /// The main screen, with only the loading screen beneath it: the screens of the loading flow (external registration) close.
         /// </summary>
@@ -265,13 +265,19 @@ namespace Frontend
         /// </summary>
         public void ShowDeliveryOrderFormScreen(List<Question> questions, string text)
         {
-            Show(Screen<OrderFormActivity>().PutExtra("DELIVERY_FORM_TEXT", text));
+            Show(Screen<QuestionsActivity>().PutExtra("DELIVERY_FORM_TEXT", text));
         }
 
         public void ShowSlideshowScreen() => Show(Screen<SlideshowActivity>());
         public void ShowFormCardScreen(FormCard card) => ShowCardScreen(card);
-        public void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false) => NotAvailable();
-        public void ShowRestoreAccountTechsupportScreen(string text) => NotAvailable();
+
+        public void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false)
+        {
+            Show(Screen<RestoreAccountActivity>().PutExtra("QUESTION_ID", question.Id).PutExtra("TEXT", text)
+                .PutExtra("NOT_REMEMBER_SHOWS_TECHSUPPORT", notRememeberButtonShowsTechsupportScreen));
+        }
+
+        public void ShowRestoreAccountTechsupportScreen(string text) => Show(Screen<RestoreAccountActivity>().PutExtra("TEXT", text));
         public void ShowPopup(string messageText) => OnUiThread(() => Toast.MakeText(Context, messageText, ToastLength.Long).Show());
         public IMessageWithTextField CreateMessageWithTextField(Message message) => new LpMessageWithTextField(message);
         public IMessageSelectAnswer CreateMessageWithSelection(Message message) => new LpMessageWithSelection(message);
@@ -346,8 +352,8 @@ namespace Frontend
                     return ApplicationScreenType.DeliveryMenuItemScreen;
                 case CartActivity _:
                     return ApplicationScreenType.DeliveryCartScreen;
-                case OrderFormActivity _:
-                    return ApplicationScreenType.DeliveryFormScreen;
+                case QuestionsActivity questions:
+                    return questions.ScreenType;
                 case BillsListActivity _:
                     return ApplicationScreenType.BillingsListScreen;
                 case BillActivity _:
@@ -385,12 +391,12 @@ namespace Frontend
             new SocialHelper(type).PostMessageWithNativeApp(new SocialMessage { Message = card.PreviewText, Link = card.QrCodeLink });
         }
 
-        public void ShowPhoneConfirmationEnterPhoneScreen(string textWhyConfirm) => NotAvailable();
-        public void ShowPhoneConfirmationEnterCodeScreen() => NotAvailable();
+        public void ShowPhoneConfirmationEnterPhoneScreen(string textWhyConfirm) => Show(Screen<PhoneConfirmationActivity>().PutExtra("TEXT", textWhyConfirm));
+        public void ShowPhoneConfirmationEnterCodeScreen() => Show(Screen<PhoneConfirmationActivity>().PutExtra("CODE", true));
         public void ShowMainScreenFullSectionAndroid(Section section) => Show(Screen<FullSectionActivity>().PutExtra("SECTION_ID", section.Id));
         public void ShowSettingsScreen() => Show(Screen<SettingsActivity>());
         public void ShowTechsupportScreen() => Show(Screen<TechSupportActivity>());
-        public void ShowInviteFriendFirstScreen(InviteFriendCard card) => NotAvailable();
+        public void ShowInviteFriendFirstScreen(InviteFriendCard card) => ShowCardScreen(card);
 
         public void ShowInviteFriendSecondScreen(InviteFriendCard card, string qrCodeString)
         {

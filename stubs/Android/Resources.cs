@@ -26,6 +26,11 @@ namespace Android
             public const int Content = 16908290;
             public const int Home = 16908332;
         }
+
+        public sealed class Layout
+        {
+            public const int SimpleSpinnerItem = 17367048;
+        }
     }
 }
 

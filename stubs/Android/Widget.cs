@@ -288,9 +288,49 @@ namespace Android.Widget
                 RemoveAllViews();
                 for (int i = 0; adapter != null && i < adapter.Count; i++)
                 {
-                    AddView(adapter.GetView(i, null, this));
+                    var item = adapter.GetView(i, null, this);
+                    var position = i;
+                    if (this is Spinner)
+                    {
+                        // The spinner's drop-down and its choice in one: a tap on an item selects it.
+                        item.Click += (sender, args) => SetSelection(position);
+                    }
+                    AddView(item);
                 }
             });
+        }
+    }
+
+    /// <summary>Each item as a text view with its ToString().</summary>
+    public class ArrayAdapter<T> : BaseAdapter
+    {
+        private readonly Context context;
+        private readonly IList<T> objects;
+
+        public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects)
+        {
+            this.context = context;
+            this.objects = objects;
+        }
+
+        public override int Count
+        {
+            get { return objects.Count; }
+        }
+
+        public override Java.Lang.Object GetItem(int position)
+        {
+            return Java.Lang.Object.Wrap(objects[position]);
+        }
+
+        public override long GetItemId(int position)
+        {
+            return position;
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            return new TextView(context) { Text = objects[position]?.ToString() };
         }
     }
 

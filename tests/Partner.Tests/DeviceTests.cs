@@ -62,6 +62,18 @@ namespace Partner.Tests
             return _servers.Requests.Count;
         }
 
+        /// <summary>Waits until no dialog (the loading indicator) covers the screen.</summary>
+        protected void WaitForNoDialog(Phone phone)
+        {
+            var screen = phone.Do("screen");
+            for (var i = 0; i < 200 && screen.Contains("\ndialog"); i++)
+            {
+                Thread.Sleep(100);
+                screen = phone.Do("screen");
+            }
+            Assert.DoesNotContain("\ndialog", screen);
+        }
+
         /// <summary>Taps the card on the main screen until it opens its screen (its data comes with the background sync).</summary>
         protected void Open(Phone phone, string card, string screen)
         {

@@ -39,7 +39,7 @@ namespace Partner.Tests
             phone.Do("tap cart_container");
             phone.Wait("CartActivity");
             phone.Do("tap cart_container");
-            phone.Wait("OrderFormActivity");
+            phone.Wait("QuestionsActivity  \"Checkout\"");
             phone.Do("type \"Phone\" +7 999 000-00-01");
             phone.Do("tap long_accent_button");
             phone.Wait("Please check your answers");
@@ -77,7 +77,7 @@ namespace Partner.Tests
             phone.Do("tap tvSettingsChangeLanguage");
             phone.Wait("Choose your language");
             phone.Do("answer Русский");
-            Eventually(() => !phone.Do("screen").Contains("dialog"), "the language changed");
+            WaitForNoDialog(phone);
             phone.Do("back");
             phone.Wait("tvNavigationTechsupport  TextView  \"Поддержка\"");
             Assert.Equal(2, _servers.Clients.Single().LanguageId);

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Graphics;
 using System.Collections.Generic;
+using System.Linq;
 using Android.OS;
 using Android.Support.V7.App;
 using Android.Views;
@@ -194,25 +195,36 @@ namespace Frontend.Activities
         }
 
         /// <summary>
-        /// The questions as fields in the container, with their answers so far (a text-only question is its text); the proxies
-        /// read the answers back.
+        /// The questions as fields in the container, with their answers so far: a text field, a check box (toggle) or a list of
+        /// answers (combobox, the first item for none); a text-only question is its text. The proxies read the answers back.
         /// </summary>
         protected List<IQuestionProxy> AddQuestionFields(ViewGroup container, List<Question> questions)
         {
             var proxies = new List<IQuestionProxy>();
             foreach (var question in questions)
             {
-                var textOnly = question.Type == QuestionType.TextOnly;
-                var layout = textOnly ? Resource.Layout.textelement : Resource.Layout.question_field;
-                var field = (TextView)LayoutInflater.From(this).Inflate(layout, container, false);
-                if (textOnly)
+                var answer = question.EnteredAnswer?.ToString();
+                var layout = question.Type == QuestionType.TextOnly ? Resource.Layout.textelement : question.Type == QuestionType.Toggle
+                    ? Resource.Layout.question_toggle : question.Type == QuestionType.Combobox ? Resource.Layout.question_spinner : Resource.Layout.question_field;
+                var field = LayoutInflater.From(this).Inflate(layout, container, false);
+                switch (field)
                 {
-                    field.Text = question.Text;
-                }
-                else
-                {
-                    field.Hint = question.Text;
-                    field.Text = question.EnteredAnswer?.ToString();
+                    case Spinner answers:
+                        answers.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleSpinnerItem,
+                            question.Answers.Select(a => a.Text).Prepend("").ToList());
+                        answers.SetSelection(question.Answers.FindIndex(a => a.Id.ToString() == answer) + 1);
+                        break;
+                    case CheckBox toggle:
+                        toggle.Text = question.Text;
+                        toggle.Checked = answer == "true";
+                        break;
+                    case EditText text:
+                        text.Hint = question.Text;
+                        text.Text = answer;
+                        break;
+                    default:
+                        ((TextView)field).Text = question.Text;
+                        break;
                 }
                 container.AddView(field);
                 proxies.Add(new QuestionProxy(field, question.Type, question.Id));

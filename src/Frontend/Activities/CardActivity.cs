@@ -8,6 +8,7 @@ using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Backend;
 using BackendLibrary.Backend.EngineFolder;
+using BackendLibrary.Backend.TasksFolder;
 using BackendLibrary.Backend.ModelFolder.Cards;
 using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
@@ -18,7 +19,8 @@ namespace Frontend.Activities
 {
     /// <summary>
     /// A card in full (extra CARD_ID): a present with its price and when it can be got, an offer, the pay-with-points card with
-    /// the client's points, a card's links, phones or outlets, the pay-by-SMS card, a QR code (extra QR_CODE) or a form.
+    /// the client's points, a card's links, phones or outlets, the pay-by-SMS card, a QR code (extra QR_CODE), a form, or the
+    /// invitation of a friend (with the client's invitation code fetched first).
     /// </summary>
     [Activity(Theme = "@style/SyveTorTheme", LaunchMode = LaunchMode.SingleTop, ScreenOrientation = ScreenOrientation.Portrait)]
     public class CardActivity : BaseActivity
@@ -33,6 +35,7 @@ namespace Frontend.Activities
             FormCard _ => ApplicationScreenType.FormCardScreen,
             PosOnMapCard _ => ApplicationScreenType.PosOnMapScreen,
             ShowQRCodeCard _ => ApplicationScreenType.CardValidationScreen,
+            InviteFriendCard _ => ApplicationScreenType.InviteFriendScreen,
             _ => ApplicationScreenType.CardScreen
         };
 
@@ -84,6 +87,14 @@ namespace Frontend.Activities
                 case FormCard form:
                     var answers = AddQuestionFields(FindViewById<ViewGroup>(Resource.Id.llCardScreenItems), form.FormQuestions);
                     NavigationButtons.SetOneLongAccentButton(form.SubmitButtonText, (sender, args) => backend.OnClickedSubmitButtonOnFormCardScreen(form, answers));
+                    break;
+                case InviteFriendCard invite:
+                    if (string.IsNullOrEmpty(backend.InviteFriendPromoCode))
+                    {
+                        ShowLoadingIndicator(I18N.PLEASE_WAIT);
+                        Engine.ScheduleTaskImmediately(new GeneratePromoCodeTask());
+                    }
+                    NavigationButtons.SetOneLongAccentButton(I18N.CONTINUE, (sender, args) => backend.OnClickedInviteButtonOnInviteFriendFirstcreen(invite));
                     break;
                 case OpenUrlCard links:
                     NavigationButtons.Visibility = ViewStates.Gone;

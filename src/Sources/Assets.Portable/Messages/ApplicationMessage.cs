@@ -109,11 +109,8 @@ namespace BackendLibrary.Backend.Utils.Messages
 
         public static void CreateAskRestorePointsAtFirstInstallMessage()
         {
-            ShowPlain(MessageLogicType.AskRestorePointsAtFirstInstall, I18N.ASK_RESTORE_POINTS_AT_FIRST_INSTALL, I18N.OK, () =>
-            {
-                Engine.ContinueLoadingCompletedMethod();
-                LpBackend.Instance.ShowRestoreAccountScreen();
-            }, I18N.NOT_NOW, Engine.ContinueLoadingCompletedMethod);
+            ShowPlain(MessageLogicType.AskRestorePointsAtFirstInstall, I18N.ASK_RESTORE_POINTS_AT_FIRST_INSTALL, I18N.OK,
+                LpBackend.Instance.ShowRestoreAccountScreen, I18N.NOT_NOW, Engine.ContinueLoadingCompletedMethod);
         }
 
         public static void CreateAskToRateApplicationOnMarketMessage()

@@ -49,6 +49,7 @@ namespace BackendLibrary.Backend.TasksFolder
 
         private void ApplyResponseToModel(ConfirmPhoneResponse response)
         {
+            LpBackend.Instance.Frontend.HideLoadingIndicator();
             switch (response.ConfirmationStatus)
             {
                 case "accepted":
