@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Locations;
 using Android.Support.V7.App;
+using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder.Internal;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.Utils.i18n;
@@ -23,17 +27,28 @@ namespace Frontend
             _text = message.Text;
         }
 
+        private static LocationManager Locations => (LocationManager)Application.Context.GetSystemService(Context.LocationService);
+
         /// <summary>
-        /// This device has no location services.
+        /// Whether the phone's location is on.
         /// </summary>
         public bool CanAutoDetectLocation()
         {
-            return false;
+            return Locations.IsProviderEnabled(LocationManager.NetworkProvider);
         }
 
+        /// <summary>
+        /// The district that the phone's location is in, or the list of all when it has none.
+        /// </summary>
         public void DetectLocation()
         {
-            ShowFullDistrictsList(I18N.CANNOT_AUTODETECT_CITY_SELECT_FROM_LIST);
+            var location = Locations.GetLastKnownLocation(LocationManager.NetworkProvider);
+            if (location == null)
+            {
+                ShowFullDistrictsList(I18N.CANNOT_AUTODETECT_CITY_SELECT_FROM_LIST);
+                return;
+            }
+            LpBackend.Instance.OnLocationDetectedInSmartSelectCityMessage(location.Latitude, location.Longitude, (ApplicationMessage)Message);
         }
 
         /// <summary>

@@ -257,10 +257,24 @@ namespace Android.App
     public sealed class PendingIntent : Java.Lang.Object
     {
         internal readonly Intent[] Intents;
+        private readonly Context broadcastContext;
 
-        internal PendingIntent(Intent[] intents)
+        internal PendingIntent(Intent[] intents, Context broadcastContext = null)
         {
             Intents = intents;
+            this.broadcastContext = broadcastContext;
+        }
+
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(new[] { intent }, context);
+        }
+
+        /// <summary>A broadcast to the receiver the intent names, on the UI thread, with the extras filled in.</summary>
+        internal void SendBroadcast(Intent fillIn)
+        {
+            var intent = fillIn.SetClass(broadcastContext, Intents[0].ComponentType);
+            ActivityThread.Post(() => ((BroadcastReceiver)Activator.CreateInstance(intent.ComponentType)).OnReceive(broadcastContext, intent));
         }
 
         public void Send()

@@ -14,6 +14,7 @@ namespace Android.Content
     {
         public const string LayoutInflaterService = "layout_inflater";
         public const string NotificationService = "notification";
+        public const string LocationService = "location";
 
         private Resources resources;
 
@@ -50,6 +51,8 @@ namespace Android.Content
                     return LayoutInflater.From(this);
                 case NotificationService:
                     return NotificationManager.Instance;
+                case LocationService:
+                    return Android.Locations.LocationManager.Instance;
                 default:
                     return null;
             }
@@ -80,6 +83,7 @@ namespace Android.Content
     public sealed class BroadcastReceiverAttribute : Attribute
     {
         public string Permission { get; set; }
+        public bool Exported { get; set; }
     }
 
     [Flags]

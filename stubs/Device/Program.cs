@@ -3,6 +3,7 @@
 // the prompt "> " (the app's logs go to stderr). `help` lists the commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.Locations;
 using PushSharp.Client;
 
 namespace Device
@@ -17,7 +19,7 @@ namespace Device
     public static class Program
     {
         private const string Help = "screen | tap <id or \"text\"> | type <id or \"hint\"> <text> | item <list id> <n> | back | " +
-            "answer <button text | positive | negative | neutral | n> | push <message> | minimize | resume | launch | wait <text> [seconds] | quit";
+            "answer <button text | positive | negative | neutral | n> | location <latitude> <longitude> | push <message> | minimize | resume | launch | wait <text> [seconds] | quit";
 
         private static readonly TextWriter Answers = new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
 
@@ -54,6 +56,9 @@ namespace Device
                         break;
                     case "answer":
                         Run(() => screen.Answer(Rest(1)));
+                        break;
+                    case "location":
+                        Run(() => DeviceLocation.MoveTo(double.Parse(words[1], CultureInfo.InvariantCulture), double.Parse(words[2], CultureInfo.InvariantCulture)));
                         break;
                     case "push":
                         Run(() => Gcm.Send(Application.Context, new Dictionary<string, string> { ["message"] = Rest(1) }));

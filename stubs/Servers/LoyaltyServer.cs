@@ -161,7 +161,8 @@ namespace Servers
                         return Error("bad-request");
                     }
                     client.GeofencesTriggered.Add(zone);
-                    return Xml.Reply(type);
+                    var pause = (int?)Data("sync-geofences").Attribute("disable-geofencing-minutes");
+                    return Xml.Reply(type, pause == null ? null : new XElement("disable-geofencing", new XAttribute("until-timestamp", Now + pause * 60000)));
                 case "sync-menu":
                     return SyncMenu(client, request);
                 case "sync":

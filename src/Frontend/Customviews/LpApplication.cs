@@ -1,8 +1,12 @@
+using System.Linq;
 using Android.App;
+using Android.Content;
+using Android.Gms.Location;
 using BackendLibrary;
 using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.CacheFolder;
 using BackendLibrary.LogFolder;
+using Frontend.Helpers;
 
 namespace Frontend.Customviews
 {
@@ -19,14 +23,21 @@ namespace Frontend.Customviews
         }
 
         /// <summary>
-        /// Geofences are monitored by the platform's location services, which this device does not have: the zones are reported only.
+        /// The geofence zones, while they are enabled, are monitored by the platform's location services: entering one is a
+        /// broadcast to GeofenceBroadcastReceiver.
         /// </summary>
         public static void UpdateGeofenceZonesAndInitGeofencing()
         {
             var geofencingModule = Engine.GeofencingModule ?? GeofencingCache.Load();
+            var geofencing = LocationServices.GetGeofencingClient(Context);
+            var receiver = PendingIntent.GetBroadcast(Context, 0, new Intent(Context, typeof(GeofenceBroadcastReceiver)), PendingIntentFlags.UpdateCurrent);
+            geofencing.RemoveGeofences(receiver);
             if (geofencingModule != null && geofencingModule.AreGeofencesEnabled() && geofencingModule.GeofenceZones.Count > 0)
             {
-                LpLogger.LOG_W("No location services on this device: " + geofencingModule.GeofenceZones.Count + " geofence zones are not monitored");
+                LpLogger.LOG_I("Monitoring " + geofencingModule.GeofenceZones.Count + " geofence zones");
+                geofencing.AddGeofences(new GeofencingRequest.Builder().AddGeofences(geofencingModule.GeofenceZones.Select(zone => new GeofenceBuilder()
+                    .SetRequestId(zone.Id).SetCircularRegion(zone.Latitude, zone.Longitude, (float)zone.Radius).SetExpirationDuration(Geofence.NeverExpire)
+                    .SetTransitionTypes(Geofence.GeofenceTransitionEnter).Build()).ToList()).Build(), receiver);
             }
         }
     }
