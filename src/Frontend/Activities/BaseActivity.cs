@@ -90,6 +90,19 @@ namespace Frontend.Activities
             return true;
         }
 
+        /// <summary>
+        /// The action bar's Home closes the screen.
+        /// </summary>
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            if (item.ItemId == Android.Resource.Id.Home)
+            {
+                Finish();
+                return true;
+            }
+            return base.OnOptionsItemSelected(item);
+        }
+
         protected override void OnStart()
         {
             base.OnStart();

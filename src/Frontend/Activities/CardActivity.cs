@@ -148,15 +148,5 @@ namespace Frontend.Activities
             item.Click += (sender, args) => onClick();
             items.AddView(item);
         }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
     }
 }

@@ -41,16 +41,6 @@ namespace Frontend.Activities
             UpdateCartBar();
         }
 
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
         private class CartItemsAdapter : BaseDeliveryAdapter<MenuCard>, View.IOnClickListener
         {
             public CartItemsAdapter(CartActivity cartActivity)

@@ -44,16 +44,6 @@ namespace Frontend.Activities
             UpdateCartBar();
         }
 
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
         private class CategoryCardsAdapter : ApplicationCardsAdapter
         {
             public CategoryCardsAdapter(int categoryId) : base(categoryId)

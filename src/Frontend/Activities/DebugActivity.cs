@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Views;
 using Android.Widget;
 using BackendLibrary;
 
@@ -30,16 +29,6 @@ namespace Frontend.Activities
             FindViewById(Resource.Id.btnDebugDoSync).Click += (sender, args) => backend.OnClickedDoSyncOnDebugScreen();
             FindViewById(Resource.Id.btnDebugChangeServer).Click +=
                 (sender, args) => backend.OnClickedChangePersistenceFieldsOnDebugScreen(server.Text, int.Parse(partnerId.Text));
-        }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
         }
     }
 }

@@ -3,7 +3,6 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Views;
 using BackendLibrary;
 using Frontend.Activities.Main;
 
@@ -37,16 +36,6 @@ namespace Frontend.Activities
         {
             InvalidateOptionsMenu();
             _cardsAdapter.Update();
-        }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
         }
 
         private class FullSectionCardsAdapter : ApplicationCardsAdapter

@@ -46,15 +46,5 @@ namespace Frontend.Activities
             FindViewById<TextView>(Resource.Id.version_title_text_view).Text = I18N.INFO_SCREEN_VERSION;
             FindViewById<TextView>(Resource.Id.version_text_text_view).Text = backend.PlatformConfiguration.BuildVersion.ToString();
         }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
     }
 }

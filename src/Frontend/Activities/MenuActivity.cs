@@ -46,16 +46,6 @@ namespace Frontend.Activities
             UpdateCartBar();
         }
 
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
         private class MenuCategoriesAdapter : ApplicationCardsAdapter
         {
             public override ApplicationScreenType GetScreenType()

@@ -2,7 +2,6 @@ using System;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Views;
 using Android.Widget;
 using BackendLibrary;
 using BackendLibrary.Utils.i18n;
@@ -29,16 +28,6 @@ namespace Frontend.Activities
             var at = FormattableString.Invariant($"{Intent.GetDoubleExtra("OUTLET_LATITUDE", 0)},{Intent.GetDoubleExtra("OUTLET_LONGITUDE", 0)}");
             NavigationButtons.SetOneLongAccentButton(I18N.GO,
                 (sender, args) => LpBackend.Instance.Frontend.OpenUrl("geo:" + at + "?q=" + at + "(" + Uri.EscapeDataString(name) + ")", true));
-        }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
         }
     }
 }

@@ -65,15 +65,5 @@ namespace Frontend.Activities
                 base.OnBackPressed();
             }
         }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
     }
 }

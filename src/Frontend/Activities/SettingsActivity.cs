@@ -53,15 +53,5 @@ namespace Frontend.Activities
             new AlertDialog.Builder(this).SetTitle(title).SetItems(items, (sender, args) => onSelected(args.Which))
                 .SetNegativeButton(I18N.CANCEL, (sender, args) => { }).Show();
         }
-
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
     }
 }
