@@ -16,6 +16,7 @@ using BackendLibrary.CacheFolder;
 using BackendLibrary.Frontend;
 using BackendLibrary.LogFolder;
 using BackendLibrary.PlatformConfiguration;
+using BackendLibrary.QuestionProxy;
 using BackendLibrary.SocialNetworks;
 using BackendLibrary.UserInterface;
 using BackendLibrary.Utils.i18n;
@@ -263,6 +264,30 @@ namespace BackendLibrary
             {
                 ApplicationMessage.CreateAskToRateApplicationOnMarketMessage();
             }
+        }
+
+        /// <summary>
+        /// Whether the answers are correct; else the first wrong one takes the focus and the client is asked to check them.
+        /// </summary>
+        public bool CheckAnswers(List<IQuestionProxy> answers, List<Question> questions)
+        {
+            if (LpBackendUtils.CheckAllAnswersCorrect(answers, questions))
+            {
+                return true;
+            }
+            LpBackendUtils.GetFirstIncorrectAnswer(answers, questions).SetFocusToAnswer();
+            ApplicationMessage.CreateOkMessage(MessageLogicType.EnterCorrectAnswersForQuestions, I18N.PERSONAL_INFO_SCREEN_ENTER_CORRECT_INFO);
+            return false;
+        }
+
+        /// <summary>
+        /// A menu category's items, their preview images loading.
+        /// </summary>
+        public void ShowDeliveryCategory(MenuCategory category)
+        {
+            Engine.ScheduleLoadMenuCardsPreviewImages(category);
+            LastObjectId = category.Id;
+            Frontend.ShowDeliveryCategoryScreen(category);
         }
 
         /// <summary>

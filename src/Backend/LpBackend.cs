@@ -158,7 +158,7 @@ namespace BackendLibrary
                 Engine.Instance.Analytics.BUTTON_PRESSED(ApplicationScreenType.FormCardScreen, card.SubmitButtonText,
                     new AnalyticsOption(AnalyticsOption.ButtonText, card.SubmitButtonText));
 
-                if (LpBackendUtils.CheckAllAnswersCorrect(answers, card.FormQuestions))
+                if (CheckAnswers(answers, card.FormQuestions))
                 {
                     Engine.Instance.Model.HasUnsentPersonalInfo = true;
                     var enteredAnswers = answers.Select(questionProxy => questionProxy.GetAnswer()).ToList();
@@ -166,12 +166,6 @@ namespace BackendLibrary
 
                     Frontend.ShowLoadingIndicator(card.FormProcessingText);
                     Engine.ScheduleTaskImmediately(new SendFormCardAnswersTask(card));
-                }
-                else
-                {
-                    LpBackendUtils.GetFirstIncorrectAnswer(answers, card.FormQuestions).SetFocusToAnswer();
-                    ApplicationMessage.CreateOkMessage(MessageLogicType.EnterCorrectAnswersForQuestions,
-                        I18N.PERSONAL_INFO_SCREEN_ENTER_CORRECT_INFO);
                 }
             }
             catch

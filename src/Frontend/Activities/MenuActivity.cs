@@ -6,7 +6,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
-using BackendLibrary.Backend.EngineFolder;
 using BackendLibrary.Backend.ModelFolder;
 using BackendLibrary.UserInterface;
 using Frontend.Activities.Delivery;
@@ -80,10 +79,7 @@ namespace Frontend.Activities
 
             public override void OnClick(View v)
             {
-                var category = MenuCategory.FindCategoryById((int)v.GetTag(Resource.Id.CahcedObjectsContainerTagId));
-                Engine.ScheduleLoadMenuCardsPreviewImages(category);
-                LpBackend.LastObjectId = category.Id;
-                LpBackend.Instance.Frontend.ShowDeliveryCategoryScreen(category);
+                LpBackend.Instance.ShowDeliveryCategory(MenuCategory.FindCategoryById((int)v.GetTag(Resource.Id.CahcedObjectsContainerTagId)));
             }
         }
     }

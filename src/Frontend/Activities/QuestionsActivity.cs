@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using BackendLibrary;
-using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.Utils.i18n;
 
 namespace Frontend.Activities
@@ -37,10 +36,8 @@ namespace Frontend.Activities
             var answers = AddQuestionFields(FindViewById<ViewGroup>(Resource.Id.llQuestions), questions);
             NavigationButtons.SetOneLongAccentButton(_personalInfo ? I18N.DONE : I18N.CHECKOUT, (sender, args) =>
             {
-                if (!LpBackendUtils.CheckAllAnswersCorrect(answers, questions))
+                if (!LpBackend.Instance.CheckAnswers(answers, questions))
                 {
-                    LpBackendUtils.GetFirstIncorrectAnswer(answers, questions).SetFocusToAnswer();
-                    ApplicationMessage.CreateOkMessage(MessageLogicType.EnterCorrectAnswersForQuestions, I18N.PERSONAL_INFO_SCREEN_ENTER_CORRECT_INFO);
                     return;
                 }
                 var entered = answers.Select(answer => answer.GetAnswer()).ToList();

@@ -213,9 +213,7 @@ namespace BackendLibrary
             if(menuCategories.Count == 0) {
                 ApplicationMessage.CreateOkMessage(MessageLogicType.SorryFunctionUnvailable, I18N.SORRY_FUNCTION_UNVAILABLE);
             }else if(menuCategories.Count == 1) {
-                Engine.ScheduleLoadMenuCardsPreviewImages(menuCategories[0]);
-                LpBackend.LastObjectId = menuCategories[0].Id;
-                LpBackend.Instance.Frontend.ShowDeliveryCategoryScreen(menuCategories[0]);
+                LpBackend.Instance.ShowDeliveryCategory(menuCategories[0]);
             }else {
                 Engine.ScheduleHighPriorityLoadMenuCategoriesImages();
                 LpBackend.Instance.Frontend.ShowDeliveryOrMenuScreen();
