@@ -98,11 +98,45 @@ namespace BackendLibrary
 
         public bool IsLoggedIn(SocialAccount.SocialNetworkType type)
         {
-            SocialAccount account = type == SocialAccount.SocialNetworkType.Facebook ? FacebookAccount
+            SocialAccount account = GetSocialAccount(type);
+            return account != null && !string.IsNullOrEmpty(account.Id);
+        }
+
+        private SocialAccount GetSocialAccount(SocialAccount.SocialNetworkType type)
+        {
+            return type == SocialAccount.SocialNetworkType.Facebook ? FacebookAccount
                 : type == SocialAccount.SocialNetworkType.Vkontakte ? VkontakteAccount
                 : type == SocialAccount.SocialNetworkType.Twitter ? Engine.Instance.Model.TwitterAccount
                 : Engine.Instance.Model.OdnoklassnikiAccount;
-            return account != null && !string.IsNullOrEmpty(account.Id);
+        }
+
+        /// <summary>
+        /// The invitation posted to a social network: with the network's app when the phone has it, else on the wall once the
+        /// client is logged in there.
+        /// </summary>
+        public void OnClickedSocialNetworkOnInviteFriendFirstScreen(SocialAccount.SocialNetworkType type, InviteFriendCard card)
+        {
+            if (Frontend.IsNativeAppExist(type))
+            {
+                Frontend.ShowNativePostMessage(type, card);
+            }
+            else if (IsLoggedIn(type))
+            {
+                Frontend.ShowInviteFriendPostMessage(type, card);
+            }
+            else
+            {
+                Frontend.SocialNetworkLogin(type, card);
+            }
+        }
+
+        /// <summary>
+        /// The client's account id in the social network, from its sign-in: it goes to the servers with the sync.
+        /// </summary>
+        public void OnLoggedInToSocialNetwork(SocialAccount.SocialNetworkType type, string id)
+        {
+            GetSocialAccount(type).Id = id;
+            Engine.ScheduleSaveModelImmediately();
         }
 
         public void ApplyTwitterId(string twitterId)
@@ -121,7 +155,32 @@ namespace BackendLibrary
                 Engine.Instance.Model.SortSections();
             }
             Engine.ScheduleUberSync();
+            if (liked)
+            {
+                ApplicationMessage.CreateOkMessage(MessageLogicType.JoinFacebookGroupSuccess, card.SuccessMessage, Frontend.ShowMainScreen);
+                return;
+            }
             Frontend.ShowMainScreen();
+        }
+
+        /// <summary>
+        /// The VK group or the Tripadvisor review page opens; the follow (unconfirmed: the app cannot see it) goes with the next sync.
+        /// </summary>
+        public void OnClickedLinkOnFollowGroupScreen(SocialFollowingCard card)
+        {
+            var like = new Like(card.Id, null, true, false);
+            if (card is AddReviewTripadvisorCard)
+            {
+                Engine.Instance.Model.UserLikeTripadvisor = like;
+            }
+            else
+            {
+                VkontakteAccount.AddLike(like);
+            }
+            Frontend.OpenUrl(card.Link, true);
+            ApplicationMessage.CreateOkMessage(card is AddReviewTripadvisorCard ? MessageLogicType.JoinTripadvisorSuccess
+                : MessageLogicType.JoinVkontakteGroupSuccess, card.SuccessMessage);
+            Engine.ScheduleUberSync();
         }
 
         public void SetDeviceToken(string deviceToken)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -21,6 +20,7 @@ using BackendLibrary.Backend.PaymentProcessing.Internal;
 using BackendLibrary.Backend.Utils.Messages;
 using BackendLibrary.Frontend;
 using BackendLibrary.LogFolder;
+using BackendLibrary.SocialNetworks;
 using BackendLibrary.UserInterface;
 using BackendLibrary.Utils.i18n;
 using Frontend.Activities;
@@ -144,11 +144,6 @@ namespace Frontend
             return new PngByteQRCode(QRCodeGenerator.GenerateQrCode(text, QRCodeGenerator.ECCLevel.M)).GetGraphic(QrCodePixelsPerModule);
         }
 
-        private static void NotAvailable([CallerMemberName] string screen = null)
-        {
-            LpLogger.LOG_W(screen + ": this screen is not available in the application");
-        }
-
         private static void ShowHint<T>(Hint hint, Action onClose) where T : BaseActivity
         {
             var texts = new HintText[] { hint.Text1, hint.Text2, hint.Text3 }.Where(text => !string.IsNullOrEmpty(text?.Value)).Select(text => text.Value);
@@ -240,10 +235,10 @@ namespace Frontend
         }
 
         public void ShowOfferScreen(Offer offer) => ShowCardScreen(offer);
-        public void ShowFollowGroupVkontakteScreen(FollowGroupVkontakteCard followGroupVkontakteCard) => NotAvailable();
-        public void ShowFollowGroupFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
-        public void ShowLikeFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => NotAvailable();
-        public void ShowFollowTripadvisorScreen(AddReviewTripadvisorCard addReviewTripadvisorCard) => NotAvailable();
+        public void ShowFollowGroupVkontakteScreen(FollowGroupVkontakteCard followGroupVkontakteCard) => ShowCardScreen(followGroupVkontakteCard);
+        public void ShowFollowGroupFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => ShowCardScreen(followGroupFacebook);
+        public void ShowLikeFacebookScreen(FollowGroupFacebookCard followGroupFacebook) => ShowCardScreen(followGroupFacebook);
+        public void ShowFollowTripadvisorScreen(AddReviewTripadvisorCard addReviewTripadvisorCard) => ShowCardScreen(addReviewTripadvisorCard);
         public void ShowMakeCallCardScreen(MakeCallCard makeCallCard) => ShowCardScreen(makeCallCard);
         public void ShowOpenUrlCardScreen(OpenUrlCard openUrlCard) => ShowCardScreen(openUrlCard);
         public void ShowPosOnMapCardScreen(PosOnMapCard posOnMap) => ShowCardScreen(posOnMap);
@@ -383,12 +378,53 @@ namespace Frontend
         }
 
         public bool IsNativeAppExist(SocialNetworkType type) => new SocialHelper(type).IsNativeApplicationExist();
-        public void SocialNetworkLogin(SocialNetworkType type, InviteFriendCard card) => NotAvailable();
-        public void ShowInviteFriendPostMessage(SocialNetworkType type, InviteFriendCard card) => NotAvailable();
+
+        /// <summary>
+        /// Signs in through the network's SDK (Facebook's or VK's), then posts the invitation.
+        /// </summary>
+        public void SocialNetworkLogin(SocialNetworkType type, InviteFriendCard card)
+        {
+            Action<string> onLoggedIn = id =>
+            {
+                LpBackend.Instance.OnLoggedInToSocialNetwork(type, id);
+                ShowInviteFriendPostMessage(type, card);
+            };
+            OnActivity<BaseActivity>(activity =>
+            {
+                if (type == SocialNetworkType.Facebook)
+                {
+                    Xamarin.Facebook.Login.LoginManager.Instance.LogIn(activity, onLoggedIn);
+                }
+                else
+                {
+                    VKontakte.VKSdk.Login(activity, onLoggedIn);
+                }
+            });
+        }
+
+        /// <summary>
+        /// The invitation with the client's code on the wall: Facebook's share dialog (which needs no app), VK's wall post.
+        /// </summary>
+        public void ShowInviteFriendPostMessage(SocialNetworkType type, InviteFriendCard card)
+        {
+            var message = InviteFriendMessage(card);
+            if (type == SocialNetworkType.Facebook)
+            {
+                new SocialHelper(type).PostMessageWithNativeApp(message);
+                return;
+            }
+            VKontakte.VKSdk.WallPost(message.Message + " " + message.Link);
+            LpBackend.Instance.AddSocialPost(new SocialPost("vk", message.Message));
+        }
 
         public void ShowNativePostMessage(SocialNetworkType type, InviteFriendCard card)
         {
-            new SocialHelper(type).PostMessageWithNativeApp(new SocialMessage { Message = card.PreviewText, Link = card.QrCodeLink });
+            new SocialHelper(type).PostMessageWithNativeApp(InviteFriendMessage(card));
+        }
+
+        private static SocialMessage InviteFriendMessage(InviteFriendCard card)
+        {
+            return new SocialMessage { Message = card.PreviewText + ": " + LpBackend.Instance.InviteFriendPromoCode, Link = card.QrCodeLink };
         }
 
         public void ShowPhoneConfirmationEnterPhoneScreen(string textWhyConfirm) => Show(Screen<PhoneConfirmationActivity>().PutExtra("TEXT", textWhyConfirm));

@@ -401,11 +401,17 @@ namespace Servers
             {
                 PromoCode(client, (string)request.Attribute("entered-promo-code"));
             }
+            var liked = request.Descendants("like").Append(request.Element("tripadvisor-like")).Where(like => (bool?)like?.Attribute("is-liked") == true);
+            foreach (var card in sync.Element("shown-cards").Elements().Where(card => liked.Any(like => (string)like.Attribute("card-id") == (string)card.Attribute("id"))))
+            {
+                client.Points += client.Followed.Add((int)card.Attribute("id")) ? (int?)card.Attribute("follow-points") ?? 0 : 0;
+            }
             var shown = new List<XElement>();
             var hidden = sync.Element("hidden-cards").Elements().ToList();
             foreach (var card in sync.Element("shown-cards").Elements())
             {
-                var used = client.UsedPresents.Contains((int)card.Attribute("id")) && (bool?)card.Attribute("move-to-hidden-after-use") == true;
+                var used = client.UsedPresents.Contains((int)card.Attribute("id")) && (bool?)card.Attribute("move-to-hidden-after-use") == true
+                           || client.Followed.Contains((int)card.Attribute("id"));
                 (used ? hidden : shown).Add(ClientCard(client, card, !used));
             }
             var messages = sync.Element("messages").Elements().Where(m => client.MessagesSeen.Add((string)m.Attribute("id"))).ToList();

@@ -86,6 +86,8 @@ namespace Servers
         /// <summary>"card-id:use-timestamp" of every pending applied → its rejected reason (null: accepted).</summary>
         public readonly Dictionary<string, string> PendingResults = new Dictionary<string, string>();
         public readonly HashSet<int> UsedPresents = new HashSet<int>();
+        /// <summary>The social cards (Facebook like, VK group, Tripadvisor review) whose points the client got.</summary>
+        public readonly HashSet<int> Followed = new HashSet<int>();
         public readonly HashSet<string> MessagesSeen = new HashSet<string>();
         public readonly HashSet<string> PromoCodesUsed = new HashSet<string>();
         /// <summary>Question id → answer (personal info).</summary>

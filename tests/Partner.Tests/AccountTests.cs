@@ -6,7 +6,7 @@ using Xunit;
 namespace Partner.Tests
 {
     /// <summary>
-    /// The client's account (issue 14): personal info, phone confirmation, restoring the points, inviting a friend.
+    /// The client's account (issue 14): personal info, phone confirmation, restoring the points, inviting a friend, the social cards.
     /// </summary>
     public sealed class AccountTests : DeviceTests
     {
@@ -112,6 +112,56 @@ namespace Partner.Tests
             friend.Do("answer positive");
             friend.FirstLaunchFromThePromoCode();
             Eventually(() => _servers.Clients.All(client => client.Points == 50), "the invitation's points");
+        }
+
+        [Fact]
+        public void AnInvitationPostedToFacebookSignsInAndCarriesTheCode()
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap \"Invite a friend: 50 points each\"");
+            phone.Wait("CardActivity  \"Invite a friend: 50 points each\"");
+            WaitForNoDialog(phone);
+            phone.Do("tap \"Facebook\"");
+            phone.Do("minimize");
+            phone.Do("resume");
+            var code = _servers.Clients.Single().InviteCode;
+            Eventually(() => _servers.Requests.Select(request => request.Value).Any(request => request != null && request.Descendants("social-post").Any(post => post.Value.Contains(code))
+                                                       && request.Descendants("social-account").Any(account => (string)account.Attribute("network") == "Facebook"
+                                                           && account.Attribute("id") != null)), "the post and the account");
+        }
+
+        private Phone FirstLaunchInContacts(string card)
+        {
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap \"Contacts\"");
+            phone.Wait("FullSectionActivity  \"Contacts\"");
+            phone.Do("tap \"" + card + "\"");
+            phone.Wait("CardActivity  \"" + card + "\"");
+            return phone;
+        }
+
+        [Fact]
+        public void AFacebookLikeGivesItsPoints()
+        {
+            var phone = FirstLaunchInContacts("Like us on Facebook");
+            phone.Do("tap \"Like\"");
+            phone.Wait("Thank you!");
+            phone.Do("answer positive");
+            phone.Wait("MainScreenActivity");
+            Eventually(() => _servers.Clients.Single().Points == 20, "the like's points");
+        }
+
+        [Theory]
+        [InlineData("Join us on VK", "https://vk.com/coffeehouse.example")]
+        [InlineData("Review us on TripAdvisor", "https://tripadvisor.example/coffeehouse")]
+        public void AVkGroupOrATripadvisorReviewOpensItsPageAndGivesItsPoints(string card, string link)
+        {
+            var phone = FirstLaunchInContacts(card);
+            phone.Do("tap \"" + link + "\"");
+            phone.Wait("other app  android.intent.action.VIEW  " + link);
+            Eventually(() => _servers.Clients.Single().Points == 20, "the follow's points");
         }
     }
 }

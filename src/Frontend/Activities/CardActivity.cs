@@ -14,13 +14,16 @@ using BackendLibrary.Backend.ModelFolder.Cards.Coupons;
 using BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards;
 using BackendLibrary.Utils.i18n;
 using Frontend.Helpers;
+using Xamarin.Facebook.Share.Widget;
+using SocialNetworkType = BackendLibrary.SocialNetworks.SocialAccount.SocialNetworkType;
 
 namespace Frontend.Activities
 {
     /// <summary>
     /// A card in full (extra CARD_ID): a present with its price and when it can be got, an offer, the pay-with-points card with
-    /// the client's points, a card's links, phones or outlets, the pay-by-SMS card, a QR code (extra QR_CODE), a form, or the
-    /// invitation of a friend (with the client's invitation code fetched first).
+    /// the client's points, a card's links, phones or outlets, the pay-by-SMS card, a QR code (extra QR_CODE), a form, the
+    /// invitation of a friend (with the client's invitation code fetched first; or posted to a social network), or a Facebook
+    /// page to like, a VK group or a Tripadvisor review page to open.
     /// </summary>
     [Activity(Theme = "@style/SyveTorTheme", LaunchMode = LaunchMode.SingleTop, ScreenOrientation = ScreenOrientation.Portrait)]
     public class CardActivity : BaseActivity
@@ -36,6 +39,8 @@ namespace Frontend.Activities
             PosOnMapCard _ => ApplicationScreenType.PosOnMapScreen,
             ShowQRCodeCard _ => ApplicationScreenType.CardValidationScreen,
             InviteFriendCard _ => ApplicationScreenType.InviteFriendScreen,
+            AddReviewTripadvisorCard _ => ApplicationScreenType.TripadvisorScreen,
+            SocialFollowingCard _ => ApplicationScreenType.FollowGroup,
             _ => ApplicationScreenType.CardScreen
         };
 
@@ -95,6 +100,21 @@ namespace Frontend.Activities
                         Engine.ScheduleTaskImmediately(new GeneratePromoCodeTask());
                     }
                     NavigationButtons.SetOneLongAccentButton(I18N.CONTINUE, (sender, args) => backend.OnClickedInviteButtonOnInviteFriendFirstcreen(invite));
+                    foreach (var network in new[] { SocialNetworkType.Facebook, SocialNetworkType.Vkontakte })
+                    {
+                        AddItem(network.ToString(), () => backend.OnClickedSocialNetworkOnInviteFriendFirstScreen(network, invite));
+                    }
+                    break;
+                case FollowGroupFacebookCard facebook:
+                    NavigationButtons.Visibility = ViewStates.Gone;
+                    var like = new LikeView(this);
+                    like.SetObjectIdAndType(facebook.GroupId, LikeView.ObjectType.Page);
+                    like.Liked += (sender, args) => backend.OnLikeFacebookDetected();
+                    FindViewById<ViewGroup>(Resource.Id.llCardScreenItems).AddView(like);
+                    break;
+                case SocialFollowingCard social:
+                    NavigationButtons.Visibility = ViewStates.Gone;
+                    AddItem(social.Link, () => backend.OnClickedLinkOnFollowGroupScreen(social));
                     break;
                 case OpenUrlCard links:
                     NavigationButtons.Visibility = ViewStates.Gone;

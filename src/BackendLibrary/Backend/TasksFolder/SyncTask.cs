@@ -87,6 +87,10 @@ namespace BackendLibrary.Backend.TasksFolder
             {
                 account.Likes.RemoveAll(request.Likes.Contains);
             }
+            if (model.UserLikeTripadvisor == request.TripadvisorLike)
+            {
+                model.UserLikeTripadvisor = null;
+            }
             foreach (var pushId in request.PushIds)
             {
                 PushCache.DeleteId(pushId);

@@ -18,6 +18,7 @@ namespace BackendLibrary.Backend.Network.Requests
         public List<SocialPost> SocialPosts { get; private set; }
         public List<SocialAccount> SocialAccounts { get; private set; }
         public List<Like> Likes { get; private set; }
+        public Like TripadvisorLike { get; private set; }
         public List<string> PushIds { get; private set; }
         public int EnteredPromoCode { get; private set; }
 
@@ -36,6 +37,7 @@ namespace BackendLibrary.Backend.Network.Requests
                 SocialAccounts = new[] { model.FacebookAccount, model.VkontakteAccount, model.TwitterAccount, model.OdnoklassnikiAccount }
                     .Where(account => account != null).ToList();
                 Likes = SocialAccounts.SelectMany(account => account.Likes).ToList();
+                TripadvisorLike = model.UserLikeTripadvisor;
                 PushIds = PushCache.Load() ?? new List<string>();
                 EnteredPromoCode = model.EnteredPromoCode;
 
@@ -74,6 +76,11 @@ namespace BackendLibrary.Backend.Network.Requests
                     Writer.WriteEndElement();
                 });
                 Writer.WriteItems("social-accounts", SocialAccounts, WriteSocialAccount);
+                if (TripadvisorLike != null)
+                {
+                    Writer.WriteStartElement("tripadvisor-like");
+                    WriteLike(TripadvisorLike);
+                }
                 Writer.WriteItems("push-ids", PushIds, pushId => Writer.WriteText("push-id", pushId));
                 EndRequest();
             }
@@ -104,7 +111,8 @@ namespace BackendLibrary.Backend.Network.Requests
 
         /// <summary>
         /// &lt;social-account network="Facebook" id&gt;&lt;first-name/&gt;&lt;last-name/&gt;
-        /// &lt;likes&gt;&lt;like card-id group-id is-liked is-confirmed/&gt;&lt;/likes&gt;&lt;/social-account&gt;
+        /// &lt;likes&gt;&lt;like card-id group-id is-liked is-confirmed/&gt;&lt;/likes&gt;&lt;/social-account&gt;, and the review on
+        /// Tripadvisor as &lt;tripadvisor-like card-id .../&gt;
         /// </summary>
         private void WriteSocialAccount(SocialAccount account)
         {
@@ -116,12 +124,18 @@ namespace BackendLibrary.Backend.Network.Requests
             Writer.WriteItems("likes", account.Likes, like =>
             {
                 Writer.WriteStartElement("like");
-                Writer.WriteAttribute("card-id", like.CardId);
-                Writer.WriteAttribute("group-id", like.GroupId);
-                Writer.WriteAttribute("is-liked", like.IsLiked);
-                Writer.WriteAttribute("is-confirmed", like.IsConfirmed);
-                Writer.WriteEndElement();
+                WriteLike(like);
             });
+            Writer.WriteEndElement();
+        }
+
+        /// <summary>card-id group-id is-liked is-confirmed, and the end of the like's element.</summary>
+        private void WriteLike(Like like)
+        {
+            Writer.WriteAttribute("card-id", like.CardId);
+            Writer.WriteAttribute("group-id", like.GroupId);
+            Writer.WriteAttribute("is-liked", like.IsLiked);
+            Writer.WriteAttribute("is-confirmed", like.IsConfirmed);
             Writer.WriteEndElement();
         }
     }
