@@ -109,7 +109,7 @@ namespace Partner.Tests
             var port = _servers.Port;
             _servers.Stop();
             var phone = Launch(port);
-            phone.Wait("INET_REQUIRED_TO_CONTINUE");
+            Assert.Contains("[positive] \"OK\"", phone.Wait("An internet connection is required to continue"));
             _servers = StandIn.Start(port, Data);
             phone.Do("answer positive");
             Assert.Contains("\"Bonus card: 5% back in points\"", phone.FirstLaunch(_servers));

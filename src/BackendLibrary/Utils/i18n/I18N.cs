@@ -5,12 +5,21 @@ using BackendLibrary.TextsFolder;
 namespace BackendLibrary.Utils.i18n
 {
     /// <summary>
-    /// Тексты, которые видит пользователь, из текстов, присланных сервером (GetI18NTask, LoadI18NTask).
-    /// Текст, которого сервер не прислал, читается как его ключ.
+    /// Тексты, которые видит пользователь, из текстов, присланных сервером (GetI18NTask, LoadI18NTask); до них - свои тексты
+    /// для сообщений, которые первый запуск может показать раньше. Текст, которого сервер не прислал, читается как его ключ.
     /// </summary>
     public static class I18N
     {
-        private static Dictionary<string, string> _texts = new Dictionary<string, string>();
+        private static Dictionary<string, string> _texts = new Dictionary<string, string>
+        {
+            { nameof(INET_REQUIRED_TO_CONTINUE), "An internet connection is required to continue" },
+            { nameof(CHECK_CONNECTION_SETTINGS), "Check your connection settings" },
+            { nameof(CAFE_INTERNET_DETECTED), "Log in to the Wi-Fi network first" },
+            { nameof(SERVICE_UNAVAILABLE), "The service is temporarily unavailable" },
+            { nameof(FIRST_LAUNCH_FAILED_UP), "Something went wrong. Please try again." },
+            { nameof(OK), "OK" },
+            { nameof(TRY_AGAIN), "Try again" }
+        };
 
         public static void SetTextSource(ServerTexts serverTexts)
         {
