@@ -401,10 +401,14 @@ namespace Servers
             {
                 PromoCode(client, (string)request.Attribute("entered-promo-code"));
             }
-            var liked = request.Descendants("like").Append(request.Element("tripadvisor-like")).Where(like => (bool?)like?.Attribute("is-liked") == true);
-            foreach (var card in sync.Element("shown-cards").Elements().Where(card => liked.Any(like => (string)like.Attribute("card-id") == (string)card.Attribute("id"))))
+            var liked = request.Descendants("like").Append(request.Element("tripadvisor-like")).Where(like => (bool?)like?.Attribute("is-liked") == true)
+                .Select(like => (int)like.Attribute("card-id")).ToList();
+            foreach (var card in sync.Element("shown-cards").Elements().Where(card => liked.Contains((int)card.Attribute("id"))))
             {
-                client.Points += client.Followed.Add((int)card.Attribute("id")) ? (int?)card.Attribute("follow-points") ?? 0 : 0;
+                if (client.Followed.Add((int)card.Attribute("id")))
+                {
+                    client.Points += (int?)card.Attribute("follow-points") ?? 0;
+                }
             }
             var shown = new List<XElement>();
             var hidden = sync.Element("hidden-cards").Elements().ToList();

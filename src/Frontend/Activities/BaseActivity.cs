@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
 using Android.Support.V7.App;
+using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
@@ -12,6 +13,7 @@ using BackendLibrary.Backend.ModelFolder.Questions;
 using BackendLibrary.QuestionProxy;
 using BackendLibrary.UserInterface;
 using BackendLibrary.UtilsFolder;
+using Frontend.Activities.Main;
 using Frontend.Customviews;
 using Frontend.Helpers;
 
@@ -195,6 +197,17 @@ namespace Frontend.Activities
         public void LoadLPImage(ImageView imageView, LPImage image, Consts.ImageTypesToLoad imageType)
         {
             LoadImage(imageView, image.Image, imageType);
+        }
+
+        /// <summary>
+        /// The screen's list of cards (listId), one under another with the cards' spacing, filled by the adapter.
+        /// </summary>
+        protected void ShowCardsList(int listId, ApplicationCardsAdapter adapter)
+        {
+            var list = FindViewById<RecyclerView>(listId);
+            list.SetLayoutManager(new LinearLayoutManager(this));
+            list.AddItemDecoration(new ApplicationCardsItemDecorator(this));
+            list.SetAdapter(adapter);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V7.Widget;
 using Android.Views;
 using BackendLibrary;
 using BackendLibrary.Backend.ModelFolder;
@@ -30,10 +29,7 @@ namespace Frontend.Activities
             SupportActionBar.Title = MenuCategory.FindCategoryById(categoryId).HeaderText;
 
             _cardsAdapter = new CategoryCardsAdapter(categoryId);
-            var cardsList = FindViewById<RecyclerView>(Resource.Id.rvCategoryCards);
-            cardsList.SetLayoutManager(new LinearLayoutManager(this));
-            cardsList.AddItemDecoration(new ApplicationCardsItemDecorator(this));
-            cardsList.SetAdapter(_cardsAdapter);
+            ShowCardsList(Resource.Id.rvCategoryCards, _cardsAdapter);
 
             InitCartBar();
         }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V7.Widget;
 using BackendLibrary;
 using Frontend.Activities.Main;
 
@@ -26,10 +25,7 @@ namespace Frontend.Activities
             SupportActionBar.Title = LpBackend.Instance.GetSection(sectionId).HeaderText;
 
             _cardsAdapter = new FullSectionCardsAdapter(sectionId);
-            var cardsList = FindViewById<RecyclerView>(Resource.Id.rvFullSectionCards);
-            cardsList.SetLayoutManager(new LinearLayoutManager(this));
-            cardsList.AddItemDecoration(new ApplicationCardsItemDecorator(this));
-            cardsList.SetAdapter(_cardsAdapter);
+            ShowCardsList(Resource.Id.rvFullSectionCards, _cardsAdapter);
         }
 
         protected override void OnContentUpdated(Bundle bundle = null)

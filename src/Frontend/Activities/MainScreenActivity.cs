@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
@@ -29,10 +28,7 @@ namespace Frontend.Activities
             PushClient.Register(this, PushHandlerBroadcastReceiver.SENDER_IDS);
 
             _cardsAdapter = new ApplicationCardsAdapter();
-            var cardsList = FindViewById<RecyclerView>(Resource.Id.rvMainScreenCards);
-            cardsList.SetLayoutManager(new LinearLayoutManager(this));
-            cardsList.AddItemDecoration(new ApplicationCardsItemDecorator(this));
-            cardsList.SetAdapter(_cardsAdapter);
+            ShowCardsList(Resource.Id.rvMainScreenCards, _cardsAdapter);
 
             FindViewById(Resource.Id.tvNavigationTechsupport).Click += (sender, args) => LpBackend.Instance.OnClickedTechsupportOnNavigationDrawer();
             FindViewById(Resource.Id.tvNavigationSettings).Click += (sender, args) => LpBackend.Instance.OnClickedSettingOnNavigationDrawer();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using BackendLibrary;
@@ -30,10 +29,7 @@ namespace Frontend.Activities
             _showPointsAction = false;
 
             _categoriesAdapter = new MenuCategoriesAdapter();
-            var categoriesList = FindViewById<RecyclerView>(Resource.Id.rvCategoryCards);
-            categoriesList.SetLayoutManager(new LinearLayoutManager(this));
-            categoriesList.AddItemDecoration(new ApplicationCardsItemDecorator(this));
-            categoriesList.SetAdapter(_categoriesAdapter);
+            ShowCardsList(Resource.Id.rvCategoryCards, _categoriesAdapter);
 
             InitCartBar();
             LpBackend.Instance.OnNavigatedToDeliveryMenuScreen();

@@ -78,8 +78,7 @@ namespace BackendLibrary.Backend.Network.Requests
                 Writer.WriteItems("social-accounts", SocialAccounts, WriteSocialAccount);
                 if (TripadvisorLike != null)
                 {
-                    Writer.WriteStartElement("tripadvisor-like");
-                    WriteLike(TripadvisorLike);
+                    WriteLike("tripadvisor-like", TripadvisorLike);
                 }
                 Writer.WriteItems("push-ids", PushIds, pushId => Writer.WriteText("push-id", pushId));
                 EndRequest();
@@ -111,8 +110,7 @@ namespace BackendLibrary.Backend.Network.Requests
 
         /// <summary>
         /// &lt;social-account network="Facebook" id&gt;&lt;first-name/&gt;&lt;last-name/&gt;
-        /// &lt;likes&gt;&lt;like card-id group-id is-liked is-confirmed/&gt;&lt;/likes&gt;&lt;/social-account&gt;, and the review on
-        /// Tripadvisor as &lt;tripadvisor-like card-id .../&gt;
+        /// &lt;likes&gt;&lt;like card-id group-id is-liked is-confirmed/&gt;&lt;/likes&gt;&lt;/social-account&gt;
         /// </summary>
         private void WriteSocialAccount(SocialAccount account)
         {
@@ -121,17 +119,14 @@ namespace BackendLibrary.Backend.Network.Requests
             Writer.WriteAttribute("id", account.Id);
             Writer.WriteText("first-name", account.FirstName);
             Writer.WriteText("last-name", account.LastName);
-            Writer.WriteItems("likes", account.Likes, like =>
-            {
-                Writer.WriteStartElement("like");
-                WriteLike(like);
-            });
+            Writer.WriteItems("likes", account.Likes, like => WriteLike("like", like));
             Writer.WriteEndElement();
         }
 
-        /// <summary>card-id group-id is-liked is-confirmed, and the end of the like's element.</summary>
-        private void WriteLike(Like like)
+        /// <summary>&lt;name card-id group-id is-liked is-confirmed/&gt;: a like in a social network, or the review on Tripadvisor.</summary>
+        private void WriteLike(string name, Like like)
         {
+            Writer.WriteStartElement(name);
             Writer.WriteAttribute("card-id", like.CardId);
             Writer.WriteAttribute("group-id", like.GroupId);
             Writer.WriteAttribute("is-liked", like.IsLiked);
