@@ -79,7 +79,7 @@ namespace Partner.Tests
             return screens + ClubCard(servers, wrongCode);
         }
 
-        /// <summary>The club card's phone, then the SMS code the servers sent (after a wrong one, if given).</summary>
+        /// <summary>The club card's phone, then the SMS code the servers sent (after a wrong one and a call to support, if given).</summary>
         public string ClubCard(StandIn servers, string wrongCode = null)
         {
             var screens = Wait("phone_input");
@@ -92,6 +92,8 @@ namespace Partner.Tests
                 Do("tap long_accent_button");
                 screens += Wait("Wrong code");
                 Do("answer positive");
+                Do("tap ts_call_link");
+                screens += Wait("android.intent.action.DIAL");
             }
             Do("type sms_code_input " + servers.SmsCodes[servers.SmsCodes.Count - 1].Value);
             Do("tap long_accent_button");

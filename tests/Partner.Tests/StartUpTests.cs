@@ -28,9 +28,11 @@ namespace Partner.Tests
         }
 
         [Fact]
-        public void AWrongSmsCodeIsRefusedAndTheRightOneRegistersTheClubCard()
+        public void AWrongSmsCodeIsRefusedCallSupportDialsSupportAndTheRightCodeRegistersTheClubCard()
         {
-            Assert.Contains("dialog\n  \"Wrong code\"", Launch().FirstLaunch(_servers, wrongCode: "0000"));
+            var screens = Launch().FirstLaunch(_servers, wrongCode: "0000");
+            Assert.Contains("dialog\n  \"Wrong code\"", screens);
+            Assert.Contains("other app  android.intent.action.DIAL  tel:+74950000001", screens);
             Assert.True(_servers.Clients.Single().ExternalAuthorized);
         }
 
@@ -77,14 +79,23 @@ namespace Partner.Tests
         }
 
         [Fact]
-        public void NextLaunchShowsTheMainScreenFromTheCacheThenSyncs()
+        public void NextLaunchShowsTheMainScreenFromTheCacheThenSyncsAndItsRestoreScreenCallsSupport()
         {
             Launch().FirstLaunch(_servers);
             _phones[0].Dispose();
             var seen = _servers.Requests.Count;
-            Assert.Contains("\"Bonus card: 5% back in points\"", Launch().Wait("MainScreenActivity"));
+            var phone = Launch();
+            Assert.Contains("\"Bonus card: 5% back in points\"", phone.Wait("MainScreenActivity"));
             Eventually(() => Requests(seen).Any(r => r.EndsWith("/sync")), "a sync");
             Assert.DoesNotContain(Requests(seen), r => r.EndsWith("/register") || r.EndsWith("/get-partner-info") || r.EndsWith("/get-i18n"));
+            phone.Do("tap tvNavigationSettings");
+            phone.Do("tap tvSettingsRestorePoints");
+            phone.Do("tap btnQuestionsForget");
+            phone.Wait("Restore by e-mail");
+            phone.Do("tap btnQuestionsForget");
+            phone.Wait("Restore with support");
+            phone.Do("tap long_accent_button");
+            phone.Wait("other app  android.intent.action.DIAL  tel:+74950000001");
         }
 
         [Fact]

@@ -113,8 +113,7 @@ namespace BackendLibrary.Backend.ModelFolder
         public LogLevel LogLevel { get; set; }
         [System.Runtime.Serialization.DataMember]
         public string SecurePointsAmount { get; set; }
-        [System.NonSerialized]
-        public readonly BackendLibrary.Backend.ModelFolder.Cards.Phone DefaultTechSupportPhone = new BackendLibrary.Backend.ModelFolder.Cards.Phone(I18N.DEFAULT_TECH_SUPPORT_PHONE_TO_CALL, I18N.DEFAULT_TECH_SUPPORT_PHONE_TO_SHOW);
+        public BackendLibrary.Backend.ModelFolder.Cards.Phone DefaultTechSupportPhone => new BackendLibrary.Backend.ModelFolder.Cards.Phone(I18N.DEFAULT_TECH_SUPPORT_PHONE_TO_CALL, I18N.DEFAULT_TECH_SUPPORT_PHONE_TO_SHOW);
 
         public int GetPointsAmount()
         {
