@@ -431,11 +431,15 @@ namespace Servers
                 new XElement("messages", messages));
         }
 
-        /// <summary>The card as this client gets it: loyalty cards with its unused validation codes, presents with one code
+        /// <summary>The card as this client gets it: its links with its id, loyalty cards with its unused validation codes, presents with one code
         /// (the version follows the code, so that the app takes the new one).</summary>
         private XElement ClientCard(Client client, XElement card, bool issueCodes)
         {
             var copy = new XElement(card);
+            foreach (var link in copy.Descendants().Attributes().Where(a => a.Value.Contains("{client-id}")))
+            {
+                link.Value = link.Value.Replace("{client-id}", client.ClientId);
+            }
             var id = (int)card.Attribute("id");
             var type = (string)card.Attribute("type");
             if (type == "bonuscard" || type == "discountcard" || type == "pay-with-points-card")

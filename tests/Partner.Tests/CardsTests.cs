@@ -31,6 +31,15 @@ namespace Partner.Tests
         }
 
         [Fact]
+        public void ABest2PayLinkOpensWithTheClientsIdAndItsToken()
+        {
+            var phone = FirstLaunchInSection("Services");
+            phone.Do("tap \"Your bank card\"");
+            phone.Wait("other app  android.intent.action.VIEW  http://pps.example/payment/register?login=" + _servers.Clients.Single().ClientId + "&token=");
+            Assert.Contains(Requests(), r => r.EndsWith("/get-best2pay-token"));
+        }
+
+        [Fact]
         public void ACallCardDialsThePhoneChosen()
         {
             var phone = FirstLaunchInSection("Contacts");
