@@ -153,9 +153,12 @@ namespace Partner.Tests
             var phone = Launch();
             phone.FirstLaunchThroughTheSmsCode(_servers);
             phone.Wait("A new version of the app is available");
+            Quiet();
             phone.Do("answer Go");
             phone.Wait("other app  android.intent.action.VIEW  market://details?id=com.syvetor.partner.telviza");
             phone.Wait("message_text_field");
+            phone.Do("answer negative");
+            phone.FirstLaunchFromThePromoCode();
         }
 
         [Fact]

@@ -110,7 +110,7 @@ namespace BackendLibrary.Backend.Utils.Messages
                 {
                     return;
                 }
-                var message = Messages.FirstOrDefault(message1 => { return !message1.IsShowing; });
+                var message = Messages.FirstOrDefault(message1 => { return !message1.IsShowing && CanShowMessage(message1); });
                 if (message != null)
                 {
                     ShowMessageIfCan(message);
