@@ -309,6 +309,11 @@ namespace BackendLibrary
             if (Engine.Instance.Model == null || Engine.Instance.Model.Menu == null)
                 return new List<IMainScreenElement>();
             var neededCategory = Engine.Instance.Model.Menu.SortedCategories.FirstOrDefault(cat => cat.Id == categoryId);
+            if (neededCategory == null)
+            {
+                Frontend.ShowMainScreen();
+                return new List<IMainScreenElement>();
+            }
             var result = new List<IMainScreenElement>();
             if (!IsFeatureActive("show-section-names-on-navigation-bar"))
                 result.Add(neededCategory);

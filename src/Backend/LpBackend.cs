@@ -168,8 +168,10 @@ namespace BackendLibrary
                     Engine.ScheduleTaskImmediately(new SendFormCardAnswersTask(card));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LpLogger.LOG_E("Cant submit answers of form card", ex);
+                Frontend.HideLoadingIndicator();
             }
         }
 

@@ -41,6 +41,28 @@ namespace Partner.Tests
             Eventually(() => _servers.Clients.Single().Points == 70, "the points paid");
         }
 
+        /// <summary>A points card in whole roubles (multiplier 1) drops the kopecks of the sum entered, whatever the phone's culture.</summary>
+        [Fact]
+        public void APointsCardInWholeRoublesDropsTheKopecks()
+        {
+            StartServersWith(data =>
+            {
+                data.SetAttributeValue("start-points", 100);
+                var card = data.Descendants("card").Single(c => (string)c.Attribute("type") == "pay-with-points-card");
+                card.SetAttributeValue("multiplier", 1);
+                card.SetAttributeValue("purchase-min", 1);
+            });
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            phone.Do("tap \"Pay with points\"");
+            phone.Wait("CardActivity  \"Pay with points\"");
+            phone.Do("tap long_accent_button");
+            phone.Wait("SumInputActivity");
+            phone.Do("type sum_input 30.5");
+            phone.Do("tap long_accent_button");
+            phone.Wait("Spend 30 points?");
+        }
+
         [Fact]
         public void APresentIsGotForItsPointsAndATooDearOneIsRefused()
         {

@@ -51,6 +51,15 @@ namespace Partner.Tests
             Assert.Equal(100, _servers.Clients.Single().Points);
         }
 
+        /// <summary>A server message that expires while it waits for the main screen is dropped, and the next one shows.</summary>
+        [Fact]
+        public void AServerMessageThatExpiredInTheQueueGivesWayToTheNextOne()
+        {
+            StartServersWith(data => data.Element("sync").Element("messages").AddFirst(new XElement("message", new XAttribute("type", "text-only"),
+                new XAttribute("id", 3), new XAttribute("expiration-timestamp", 1), new XElement("text", "Happy new year"))));
+            Assert.DoesNotContain("Happy new year", Launch().FirstLaunch(_servers));
+        }
+
         [Fact]
         public void WithTheSlideshowFeatureAFirstLaunchPassesTheWelcomeSlidesToTheMainScreen()
         {

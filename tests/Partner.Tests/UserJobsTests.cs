@@ -46,6 +46,11 @@ namespace Partner.Tests
             phone.Wait("Wrong expiry date");
             phone.Do("answer positive");
             phone.Do("type cardNumberInput 4111 1111 1111 1111");
+            phone.Do("type actualityPeriodInput 1a");
+            phone.Do("tap long_accent_button");
+            phone.Wait("Wrong expiry date");
+            phone.Do("answer positive");
+            phone.Do("type actualityPeriodInput 12/30");
             phone.Do("tap long_accent_button");
             phone.Wait("Payment completed");
             phone.Do("answer positive");
@@ -85,12 +90,28 @@ namespace Partner.Tests
             Assert.Single(_servers.Clients.Single().BankCards);
         }
 
+        /// <summary>The payment server refuses a certificate for nothing: its reason shows, and the indicator is gone.</summary>
+        [Fact]
+        public void APaymentTheServerRefusesShowsItsReason()
+        {
+            StartServersWith(data => data.Descendants("gift-certificate-items").Single().Elements().Single(i => (string)i.Attribute("id") == "2").SetAttributeValue("price", 0));
+            var phone = Launch();
+            phone.FirstLaunch(_servers);
+            BuyACertificate(phone, "0 ₽");
+            phone.Wait("BankCardInputInformationActivity");
+            phone.Do("type cardNumberInput 4111 1111 1111 1111");
+            phone.Do("type actualityPeriodInput 12/30");
+            phone.Do("type cvvInput 123");
+            phone.Do("tap long_accent_button");
+            Assert.DoesNotContain("Please wait", phone.Wait("Wrong amount."));
+        }
+
         /// <summary>The certificates come with the background sync after the main screen: till then a tap on their card does nothing.</summary>
-        private void BuyACertificate(Phone phone)
+        private void BuyACertificate(Phone phone, string price = "1000 ₽")
         {
             Open(phone, "Gift certificates", "GiftCertificateActivity");
             phone.Do("tap \"Happy birthday\"");
-            phone.Do("tap \"1000 ₽\"");
+            phone.Do("tap \"" + price + "\"");
             phone.Do("type etGiftCertificateEmail friend@mail.example");
             phone.Do("tap btnGiftCertificateBuy");
         }

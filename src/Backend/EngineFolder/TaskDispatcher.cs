@@ -41,7 +41,7 @@ namespace BackendLibrary.Backend.EngineFolder
 
         public void Start()
         {
-            if ( CurrentState == State.Started )
+            if ( CurrentState != State.Stopped )
             {
                 LpLogger.LOG_W( "TaskDispatcher is already working. Current state: " + CurrentState );
                 return;
@@ -139,6 +139,11 @@ namespace BackendLibrary.Backend.EngineFolder
 
         public void Resume()
         {
+            if ( CurrentState == State.Stopped )
+            {
+                LpLogger.LOG_W( "TaskDispatcher is not working. Current state: " + CurrentState );
+                return;
+            }
             LpLogger.LOG_D( "Resuming workers" );
             _mainBackgroundWorker.Resume();
             _cacheBackgroundWorker.Resume();

@@ -57,6 +57,10 @@ namespace BackendLibrary.Backend.EngineFolder
             ClearTaskQueue();
             AddTask( new WorkerDestroyTask() );
             _isStopping = true;
+            lock ( PauseMutex )
+            {
+                Monitor.PulseAll( PauseMutex );
+            }
         }
 
         public void Pause()

@@ -398,7 +398,9 @@ namespace BackendLibrary
                 String.IsNullOrWhiteSpace(date) || 
                 String.IsNullOrWhiteSpace(cvv) || 
                 String.IsNullOrWhiteSpace(pan) || 
-                !date.Contains("/"))
+                !date.Contains("/") ||
+                !int.TryParse(date.Split('/')[0], out _) ||
+                !int.TryParse("20" + date.Split('/')[1], out _))
             {
                 ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentIntentStatusError, I18N.CREDIT_CARD_INCORRECT_DATE);
                 return;

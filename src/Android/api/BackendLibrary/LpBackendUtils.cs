@@ -388,8 +388,8 @@ namespace BackendLibrary
                 var purchaseMin = PurchaseAmount.IncreaseCurrencyRanc(bonusCard.PurchaseMin, bonusCard.Multiplier);
                 var purchaseMax = PurchaseAmount.IncreaseCurrencyRanc(bonusCard.PurchaseMax, bonusCard.Multiplier);
                 ApplicationMessage.CreateOkMessage(MessageLogicType.ValidationWrongPriceEntered, I18N.WRONG_PRICE(purchaseMin, purchaseMax));
-            }catch(Exception) {
-                LpLogger.LOG_W("Invalid BonusCard sum: " + enteredSum);
+            }catch(Exception e) {
+                LpLogger.LOG_E("Cant validate BonusCard with sum: " + enteredSum, e);
 				var purchaseMin = PurchaseAmount.IncreaseCurrencyRanc(bonusCard.PurchaseMin, bonusCard.Multiplier);
 				var purchaseMax = PurchaseAmount.IncreaseCurrencyRanc(bonusCard.PurchaseMax, bonusCard.Multiplier);
                 ApplicationMessage.CreateOkMessage(MessageLogicType.ValidationWrongPriceEntered, I18N.WRONG_PRICE(purchaseMin, purchaseMax));

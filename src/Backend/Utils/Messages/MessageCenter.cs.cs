@@ -227,6 +227,8 @@ namespace BackendLibrary.Backend.Utils.Messages
             {
                 if (message.IsExpired())
                 {
+                    Messages.Remove(message);
+                    TryToShowNextMessage();
                     return;
                 }
                 switch(message.LogicType)

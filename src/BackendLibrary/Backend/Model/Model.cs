@@ -503,7 +503,7 @@ namespace BackendLibrary.Backend.ModelFolder
                                 card.MainScreenRank += 1 * PartnerInfo.ExpirationTimestampIsComingWeight;
                             }
 
-                            if (offer.CallButtonOffer != null || offer.CallButtonOffer != null )
+                            if (offer.CallButtonOffer != null || offer.OpenUrlButtonOffer != null )
                             {
                                 card.MainScreenRank += 1 * PartnerInfo.HavingCtaButtonWeight;   
                             }

@@ -50,10 +50,12 @@ namespace BackendLibrary.Backend.ModelFolder
             if (url.StartsWith(IXVAREX_URL))
             {
                 CustomServer = new Server(url, url.Replace(IXVAREX_URL, IXVAREX_IP));
+                return CustomServer;
             }
             if (url.StartsWith(IXVAREX_IP))
             {
                 CustomServer = new Server(url.Replace(IXVAREX_IP, IXVAREX_URL), url);
+                return CustomServer;
             }
             return null;
         }

@@ -117,7 +117,11 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.LoyaltyCards
 			Engine.TeaspoonSimpleCardsCountToValidateWithBonusCard = Engine.Instance.Model.PendingsToValidateWithBonuscard.Count - 1;
 			var qrCode = BackendLibrary.Backend.Utils.QRCodeGeneratorV5.GenerateQrCode(Engine.Instance.Model.PendingsToValidateWithBonuscard, Multiplier, LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow));
 			if(string.IsNullOrWhiteSpace(qrCode))
+			{
+			    AddValidationInfo(vinfo);
+			    Engine.IsOnValidationScreen = false;
 			    return;
+			}
 			var pending =
 				Pending.CreateBonusCardPending(Id, 0, Multiplier, vinfo,
 					LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow), qrCode);

@@ -84,8 +84,8 @@ namespace BackendLibrary.Backend.ModelFolder.Cards
                 if (multiplier == 1)
                 {
                     //если мы считаем копейки, то и дробную часть парсим в целый int, игнорируя множитель
-                    sum = sum.Replace('.', ',');
-                    return (int) double.Parse(sum);
+                    sum = sum.Replace(',', '.');
+                    return (int) double.Parse(sum, CultureInfo.InvariantCulture);
                 }
 
                 sum = sum.Replace(',', '.');

@@ -101,6 +101,10 @@ namespace BackendLibrary.Backend.EngineFolder
                     Engine.NetworkState = Network.NetworkState.NormalConnection;
                     return stringResponce;
                 }
+                if (i < repeatCount - 1)
+                {
+                    continue;
+                }
                 if (response is Exception)
                 {
                     return response as Exception;

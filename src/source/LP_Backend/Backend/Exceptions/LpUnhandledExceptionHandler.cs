@@ -23,7 +23,8 @@ namespace BackendLibrary.Backend.Exceptions
             }
             finally
             {
-                ApplicationMessage.CreatePleaseRestartAppMessage();
+                if (!unhandledExceptionEventArgs.Contains("QuitException"))
+                    ApplicationMessage.CreatePleaseRestartAppMessage();
             }
         }
     }

@@ -169,6 +169,8 @@ namespace BackendLibrary.Backend.PaymentProcessing.PaymentIntent
             else
             {
                 Engine.Instance.Analytics.GoogleAnalytics.PAYMENT_PROCESSING_ON_ERROR($"PaymentIntentResponse: {response.Status}");
+                LpBackend.Instance.Frontend.HideLoadingIndicator();
+                ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentIntentStatusError, response.Message);
             }
         }
 

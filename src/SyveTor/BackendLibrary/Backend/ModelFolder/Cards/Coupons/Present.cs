@@ -245,7 +245,10 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
                 if (MoveToHiddenAfterUse)
                 {
                     DropValidationInfo();
-                    Engine.Instance.Model.MoveCardFromShownToHidden(this);
+                    if (IsCardFromMenu())
+                        Engine.Instance.Model.Menu.HideMenuItem(Id);
+                    else
+                        Engine.Instance.Model.MoveCardFromShownToHidden(this);
                 }
                 
     			Engine.Instance.Model.PendingsToValidateWithBonuscard.Add(pending);
