@@ -279,6 +279,11 @@ namespace Frontend
             public const int textelement = 2130903093;
         }
 
+        public partial class Menu
+        {
+            public const int action_bar_menu = 2131230720;
+        }
+
         public partial class String
         {
             public const int Key_Card_Id = 2131099649;

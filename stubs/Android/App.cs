@@ -73,6 +73,11 @@ namespace Android.App
             }
         }
 
+        public MenuInflater MenuInflater
+        {
+            get { return new MenuInflater(this); }
+        }
+
         public virtual bool OnCreateOptionsMenu(IMenu menu)
         {
             return true;

@@ -1,6 +1,6 @@
 // Stand-in for the Android platform (Mono.Android): Android.Resource, Android.Content.Res, Android.Util and the
-// LayoutInflater. Ids and names come from the app's generated-style `Resource` class; layouts and values from the
-// app's embedded resources `layout/<name>.xml` and `values/<file>.xml`. Draws nothing.
+// LayoutInflater and MenuInflater. Ids and names come from the app's generated-style `Resource` class; layouts, menus and
+// values from the app's embedded resources `layout/<name>.xml`, `menu/<name>.xml` and `values/<file>.xml`. Draws nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -223,7 +223,13 @@ namespace Android.Content.Res
 
         internal XElement Layout(int id)
         {
-            var file = Name("layout", id) + ".xml";
+            return Xml("layout", id);
+        }
+
+        /// <summary>The embedded kind/name.xml of a layout or menu id.</summary>
+        internal XElement Xml(string kind, int id)
+        {
+            var file = Name(kind, id) + ".xml";
             var resource = Assembly.GetManifestResourceNames().FirstOrDefault(n => string.Equals(n, file, StringComparison.OrdinalIgnoreCase));
             if (resource == null)
             {
@@ -297,6 +303,26 @@ namespace Android.Util
 namespace Android.Views
 {
     /// <summary>Builds views from the app's layout XML (see ResourceTable.ViewType for the element → class mapping).</summary>
+    /// <summary>Adds the items of the app's menu/name.xml (id, visible) to the menu.</summary>
+    public class MenuInflater : Java.Lang.Object
+    {
+        private readonly ResourceTable table;
+
+        internal MenuInflater(Context context)
+        {
+            table = ResourceTable.For(context.GetType());
+        }
+
+        public void Inflate(int menuRes, IMenu menu)
+        {
+            foreach (var item in table.Xml("menu", menuRes).Elements("item"))
+            {
+                ((Menu)menu).Add(table.Id((string)item.Attribute(XName.Get("id", ResourceTable.AndroidNs))),
+                    (bool?)item.Attribute(XName.Get("visible", ResourceTable.AndroidNs)) ?? true);
+            }
+        }
+    }
+
     public class LayoutInflater : Java.Lang.Object
     {
         private readonly Context context;

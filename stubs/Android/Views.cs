@@ -305,7 +305,7 @@ namespace Android.Views
         IMenuItem SetVisible(bool visible);
     }
 
-    /// <summary>An options menu. No menu XML is read: FindItem adds the item it is asked for.</summary>
+    /// <summary>An options menu: the items a MenuInflater added; FindItem of any other id is null.</summary>
     internal sealed class Menu : Java.Lang.Object, IMenu
     {
         private readonly Dictionary<int, MenuItem> items = new Dictionary<int, MenuItem>();
@@ -317,11 +317,12 @@ namespace Android.Views
 
         public IMenuItem FindItem(int id)
         {
-            if (!items.TryGetValue(id, out var item))
-            {
-                items[id] = item = new MenuItem(id);
-            }
-            return item;
+            return items.TryGetValue(id, out var item) ? item : null;
+        }
+
+        internal void Add(int id, bool visible)
+        {
+            items[id] = new MenuItem(id) { Visible = visible };
         }
 
         private sealed class MenuItem : Java.Lang.Object, IMenuItem
@@ -335,7 +336,7 @@ namespace Android.Views
 
             internal View ActionView { get; private set; }
 
-            internal bool Visible { get; private set; } = true;
+            internal bool Visible { get; set; }
 
             public IMenuItem SetActionView(View view)
             {

@@ -1,7 +1,7 @@
 // Stand-in for the Android platform (Mono.Android): Android.Webkit. A web view draws nothing: it turns a page's HTML into
 // plain views (its texts, its links as buttons, its forms' fields and submit buttons). A tap on a link or a submit is a
 // navigation: the app's WebViewClient is asked first (ShouldOverrideUrlLoading), else the page is fetched, through the
-// proxy that the environment names, and each redirect is a navigation again.
+// proxy that the environment names, and each redirect is a navigation again. It runs no scripts, whatever its settings say.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +23,11 @@ namespace Android.Webkit
         }
     }
 
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool JavaScriptEnabled { get; set; }
+    }
+
     public class WebView : ViewGroup
     {
         private static readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
@@ -34,6 +39,8 @@ namespace Android.Webkit
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public string Url { get; private set; }
+
+        public WebSettings Settings { get; } = new WebSettings();
 
         public void SetWebViewClient(WebViewClient client)
         {

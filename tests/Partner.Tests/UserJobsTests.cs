@@ -46,10 +46,15 @@ namespace Partner.Tests
             phone.Wait("Wrong expiry date");
             phone.Do("answer positive");
             phone.Do("type cardNumberInput 4111 1111 1111 1111");
-            phone.Do("type actualityPeriodInput 1a");
+            phone.Do("type actualityPeriodInput 1a/30");
             phone.Do("tap long_accent_button");
             phone.Wait("Wrong expiry date");
             phone.Do("answer positive");
+            phone.Do("type actualityPeriodInput 1");
+            phone.Do("type actualityPeriodInput 12");
+            // a backspace over the slash
+            phone.Do("type actualityPeriodInput 12");
+            Assert.Contains("actualityPeriodInput  EditText  \"12\"", phone.Do("screen"));
             phone.Do("type actualityPeriodInput 12/30");
             phone.Do("tap long_accent_button");
             phone.Wait("Payment completed");

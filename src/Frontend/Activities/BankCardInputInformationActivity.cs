@@ -54,7 +54,7 @@ namespace Frontend.Activities
 
             aboutCvvText.Click += (sender, args) => LpBackend.Instance.OnClickedShowCVVHint();
             NavigationButtons.SetOneLongAccentButton(I18N.PAY.ToUpper(), (sender, args) =>
-                LpBackend.Instance.OnClickedPayFromNewCardButton(_cardNumberInput.Text, _actualityPeriodInput.Text, _cvvInput.Text, useAgain.Checked, 0d));
+                LpBackend.Instance.OnClickedPayFromNewCardButton(_cardNumberInput.Text, _actualityPeriodInput.Text, _cvvInput.Text, useAgain.Checked, sumInputAmount));
 
             _cardNumberInput.BeforeTextChanged += (sender, args) => _prevCardNumberText = _cardNumberInput.Text;
             _cardNumberInput.TextChanged += CardNumberInputOnTextChanged;
@@ -134,7 +134,7 @@ namespace Frontend.Activities
             _actualityPeriodInput.TextChanged -= ActualityPeriodInputOnTextChanged;
 
             string s = _actualityPeriodInput.Text.Replace("/", "");
-            if (s.Length == 2)
+            if (s.Length == 2 && textChangedEventArgs.AfterCount > textChangedEventArgs.BeforeCount)
                 s += "/";
             else if (s.Length > 2)
                 s = s.Insert(2, "/");

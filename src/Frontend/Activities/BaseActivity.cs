@@ -83,6 +83,7 @@ namespace Frontend.Activities
         /// </summary>
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
+            MenuInflater.Inflate(Resource.Menu.action_bar_menu, menu);
             if (_showPointsAction && !LpBackend.Instance.IsFeatureActive("hide_points_everywhere"))
             {
                 var points = (TextView)LayoutInflater.From(this).Inflate(Resource.Layout.points_action, null, false);

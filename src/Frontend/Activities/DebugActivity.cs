@@ -28,7 +28,7 @@ namespace Frontend.Activities
             FindViewById(Resource.Id.btnDebugSendLogs).Click += (sender, args) => backend.OnClickedSendLogsOnDebugScreen();
             FindViewById(Resource.Id.btnDebugDoSync).Click += (sender, args) => backend.OnClickedDoSyncOnDebugScreen();
             FindViewById(Resource.Id.btnDebugChangeServer).Click +=
-                (sender, args) => backend.OnClickedChangePersistenceFieldsOnDebugScreen(server.Text, int.Parse(partnerId.Text));
+                (sender, args) => backend.OnClickedChangePersistenceFieldsOnDebugScreen(server.Text, int.TryParse(partnerId.Text, out var id) ? id : backend.PartnerId);
         }
     }
 }

@@ -20,6 +20,7 @@ namespace Frontend.Activities
             _showPointsAction = false;
 
             var page = FindViewById<WebView>(Resource.Id.wvPaymentPage);
+            page.Settings.JavaScriptEnabled = true;
             page.SetWebViewClient(new PaymentWebViewClient(Intent.GetBooleanExtra("NEED_TO_REMEMBER_CARD", false)));
             page.LoadDataWithBaseURL(null, Intent.GetStringExtra("HTML"), "text/html", "utf-8", null);
         }

@@ -98,7 +98,7 @@ namespace Frontend.Helpers
             }
             if (!isItalic && !isBold && !hasStandAlone)
             {
-                fontFilename += "Italic";
+                fontFilename += "Regular";
             }
 
             fontFilename += ".ttf";

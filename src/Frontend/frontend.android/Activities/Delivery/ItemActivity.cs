@@ -38,7 +38,10 @@ namespace Frontend.Activities.Delivery
             _menuItem =  BackendLibrary.LpBackend.Instance.GetMenuItem (menuItemId);
 
             if(_menuItem == null)
+            {
+                Finish ();
                 return;
+            }
 
             _itemPrice = FindViewById<TextView> (Resource.Id.tvItemPrice);
             _itemsControlContainer = FindViewById<LinearLayout> (Resource.Id.ItemControlLayout);
@@ -92,7 +95,6 @@ namespace Frontend.Activities.Delivery
         {
             base.OnStart ();
             _amount.Text = _menuItem.OrderCount.ToString ();
-            UpdatePriceContainer ();
             
             if (_menuItem.PriceVisible)
             {
@@ -103,6 +105,7 @@ namespace Frontend.Activities.Delivery
             else
                 FindViewById (Resource.Id.tvItemPrice)
                     .Visibility = Android.Views.ViewStates.Gone;
+            UpdatePriceContainer ();
             
             if(BackendLibrary.LpBackend.Instance.IsFeatureActive("delivery"))
             {
