@@ -95,20 +95,23 @@ namespace Partner.Tests
             Assert.Single(_servers.Clients.Single().BankCards);
         }
 
-        /// <summary>The payment server refuses a certificate for nothing: its reason shows, and the indicator is gone.</summary>
-        [Fact]
-        public void APaymentTheServerRefusesShowsItsReason()
+        /// <summary>The payment server refuses a certificate for nothing, the bank a card that has expired: the message shows, and
+        /// the indicator is gone.</summary>
+        [Theory]
+        [InlineData("0 ₽", "12/30", "Wrong amount.")]
+        [InlineData("500 ₽", "01/20", "The payment failed. Please try later.")]
+        public void ARefusedPaymentSaysSoAndClearsTheIndicator(string price, string expiryDate, string message)
         {
             StartServersWith(data => data.Descendants("gift-certificate-items").Single().Elements().Single(i => (string)i.Attribute("id") == "2").SetAttributeValue("price", 0));
             var phone = Launch();
             phone.FirstLaunch(_servers);
-            BuyACertificate(phone, "0 ₽");
+            BuyACertificate(phone, price);
             phone.Wait("BankCardInputInformationActivity");
             phone.Do("type cardNumberInput 4111 1111 1111 1111");
-            phone.Do("type actualityPeriodInput 12/30");
+            phone.Do("type actualityPeriodInput " + expiryDate);
             phone.Do("type cvvInput 123");
             phone.Do("tap long_accent_button");
-            Assert.DoesNotContain("Please wait", phone.Wait("Wrong amount."));
+            Assert.DoesNotContain("Please wait", phone.Wait(message));
         }
 
         /// <summary>The certificates come with the background sync after the main screen: till then a tap on their card does nothing.</summary>

@@ -137,7 +137,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.PaymentIntent
                 if (resultFromB2P == null)
                 {
                     LpLogger.LOG_W("Got null result from B2P server:");
-                    
+                    LpBackend.Instance.Frontend.HideLoadingIndicator();
                     ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentProcessNetworkError, I18N.PAYMENT_PROCESS_FAILED_SERVER_ERROR);
                     Engine.Instance.PaymentProcessingModel = null;
                     
@@ -154,6 +154,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.PaymentIntent
                         break;
                     case B2PServerRequester.ErrorStatusCode:
                         LpLogger.LOG_W("Got result from B2P server: ErrorStatusCode");
+                        LpBackend.Instance.Frontend.HideLoadingIndicator();
                         ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentProcessStatusCodeError, I18N.PAYMENT_PROCESS_FAILED_SERVER_ERROR);
                         Engine.Instance.PaymentProcessingModel = null;
 
