@@ -96,11 +96,11 @@ namespace Partner.Tests
         }
 
         /// <summary>The payment server refuses a certificate for nothing, the bank a card that has expired: the message shows, and
-        /// the indicator is gone.</summary>
+        /// the indicator is gone; after the bank's refusal the payment is over and the card's screen closes.</summary>
         [Theory]
-        [InlineData("0 ₽", "12/30", "Wrong amount.")]
-        [InlineData("500 ₽", "01/20", "The payment failed. Please try later.")]
-        public void ARefusedPaymentSaysSoAndClearsTheIndicator(string price, string expiryDate, string message)
+        [InlineData("0 ₽", "12/30", "Wrong amount.", "BankCardInputInformationActivity")]
+        [InlineData("500 ₽", "01/20", "The payment failed. Please try later.", "GiftCertificateActivity")]
+        public void ARefusedPaymentSaysSoAndClearsTheIndicator(string price, string expiryDate, string message, string screenAfter)
         {
             StartServersWith(data => data.Descendants("gift-certificate-items").Single().Elements().Single(i => (string)i.Attribute("id") == "2").SetAttributeValue("price", 0));
             var phone = Launch();
@@ -112,6 +112,8 @@ namespace Partner.Tests
             phone.Do("type cvvInput 123");
             phone.Do("tap long_accent_button");
             Assert.DoesNotContain("Please wait", phone.Wait(message));
+            phone.Do("answer positive");
+            phone.Wait(screenAfter);
         }
 
         /// <summary>The certificates come with the background sync after the main screen: till then a tap on their card does nothing.</summary>

@@ -138,7 +138,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.PaymentIntent
                 {
                     LpLogger.LOG_W("Got null result from B2P server:");
                     LpBackend.Instance.Frontend.HideLoadingIndicator();
-                    ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentProcessNetworkError, I18N.PAYMENT_PROCESS_FAILED_SERVER_ERROR);
+                    ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentProcessNetworkError, I18N.PAYMENT_PROCESS_FAILED_SERVER_ERROR, delegate { LpBackend.Instance.Frontend.NavigateBack(); });
                     Engine.Instance.PaymentProcessingModel = null;
                     
                     Engine.Instance.Analytics.GoogleAnalytics.PAYMENT_PROCESSING_ON_ERROR("Got null result from B2P server");
@@ -155,7 +155,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.PaymentIntent
                     case B2PServerRequester.ErrorStatusCode:
                         LpLogger.LOG_W("Got result from B2P server: ErrorStatusCode");
                         LpBackend.Instance.Frontend.HideLoadingIndicator();
-                        ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentProcessStatusCodeError, I18N.PAYMENT_PROCESS_FAILED_SERVER_ERROR);
+                        ApplicationMessage.CreateOkMessage(MessageLogicType.PaymentProcessStatusCodeError, I18N.PAYMENT_PROCESS_FAILED_SERVER_ERROR, delegate { LpBackend.Instance.Frontend.NavigateBack(); });
                         Engine.Instance.PaymentProcessingModel = null;
 
                         Engine.Instance.Analytics.GoogleAnalytics.PAYMENT_PROCESSING_ON_ERROR("Got ErrorStatusCode result from B2P server");
