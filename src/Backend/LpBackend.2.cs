@@ -286,41 +286,47 @@ namespace BackendLibrary
 
         public List<IMainScreenElement> GetFullSectionScreenCards(int sectionId)
         {
-            if (Engine.Instance.Model == null || Engine.Instance.Model.SortedSections == null)
-                return new List<IMainScreenElement>();
-            var neededSection =
-                Engine.Instance.Model.SortedSections.FirstOrDefault(s => s.Id == sectionId);
-            if (neededSection == null)
+            lock (Model.Lock)
             {
-                Frontend.ShowMainScreen();
-                return new List<IMainScreenElement>();
+                if (Engine.Instance.Model == null || Engine.Instance.Model.SortedSections == null)
+                    return new List<IMainScreenElement>();
+                var neededSection =
+                    Engine.Instance.Model.SortedSections.FirstOrDefault(s => s.Id == sectionId);
+                if (neededSection == null)
+                {
+                    Frontend.ShowMainScreen();
+                    return new List<IMainScreenElement>();
+                }
+                var result = new List<IMainScreenElement>();
+                if (!IsFeatureActive("show-section-names-on-navigation-bar"))
+                    result.Add(neededSection);
+                if (!string.IsNullOrWhiteSpace(neededSection.Description))
+                    result.Add(new SimpleTextElement(neededSection.Description));
+                result.AddRange(neededSection.Cards.Cast<IMainScreenElement>());
+                return result;
             }
-            var result = new List<IMainScreenElement>();
-            if (!IsFeatureActive("show-section-names-on-navigation-bar"))
-                result.Add(neededSection);
-            if (!string.IsNullOrWhiteSpace(neededSection.Description))
-                result.Add(new SimpleTextElement(neededSection.Description));
-            result.AddRange(neededSection.Cards.Cast<IMainScreenElement>());
-            return result;
         }
 
         public List<IMainScreenElement> GetMenuItemsCards(int categoryId)
         {
-            if (Engine.Instance.Model == null || Engine.Instance.Model.Menu == null)
-                return new List<IMainScreenElement>();
-            var neededCategory = Engine.Instance.Model.Menu.SortedCategories.FirstOrDefault(cat => cat.Id == categoryId);
-            if (neededCategory == null)
+            lock (Model.Lock)
             {
-                Frontend.ShowMainScreen();
-                return new List<IMainScreenElement>();
+                if (Engine.Instance.Model == null || Engine.Instance.Model.Menu == null)
+                    return new List<IMainScreenElement>();
+                var neededCategory = Engine.Instance.Model.Menu.SortedCategories.FirstOrDefault(cat => cat.Id == categoryId);
+                if (neededCategory == null)
+                {
+                    Frontend.ShowMainScreen();
+                    return new List<IMainScreenElement>();
+                }
+                var result = new List<IMainScreenElement>();
+                if (!IsFeatureActive("show-section-names-on-navigation-bar"))
+                    result.Add(neededCategory);
+                if (!string.IsNullOrWhiteSpace(neededCategory.Description))
+                    result.Add(new SimpleTextElement(neededCategory.Description));
+                result.AddRange(neededCategory.Cards.Cast<IMainScreenElement>());
+                return result;
             }
-            var result = new List<IMainScreenElement>();
-            if (!IsFeatureActive("show-section-names-on-navigation-bar"))
-                result.Add(neededCategory);
-            if (!string.IsNullOrWhiteSpace(neededCategory.Description))
-                result.Add(new SimpleTextElement(neededCategory.Description));
-            result.AddRange(neededCategory.Cards.Cast<IMainScreenElement>());
-            return result;
         }
 
         public List<IMainScreenElement> GetMenuCategoriesCards()
@@ -340,20 +346,23 @@ namespace BackendLibrary
 
         public List<IMainScreenElement> GetMainScreenCards()
         {
-            if (Engine.Instance.Model == null || Engine.Instance.Model.SortedSections == null)
-                return new List<IMainScreenElement>();
-            List<Section> allShownSections = new List<Section>(Engine.Instance.Model.SortedSections);
-            var result = new List<IMainScreenElement>();
-            result.Add(new MainScreenImageElement());
-            if (Engine.Instance.Model.CurrentFeedbackMessage != null && Engine.Instance.Model.CurrentFeedbackMessage.NeedToShow())
-                result.Add(new FeedbackMessageCard(Engine.Instance.Model.CurrentFeedbackMessage.CurrentRating));
-            foreach (var section in allShownSections)
+            lock (Model.Lock)
             {
-                result.Add(section);
-                if (section is ParentSection)
-                    result.AddRange(section.Cards.Take((section as ParentSection).CardsCountToShow).Cast<IMainScreenElement>());
+                if (Engine.Instance.Model == null || Engine.Instance.Model.SortedSections == null)
+                    return new List<IMainScreenElement>();
+                List<Section> allShownSections = new List<Section>(Engine.Instance.Model.SortedSections);
+                var result = new List<IMainScreenElement>();
+                result.Add(new MainScreenImageElement());
+                if (Engine.Instance.Model.CurrentFeedbackMessage != null && Engine.Instance.Model.CurrentFeedbackMessage.NeedToShow())
+                    result.Add(new FeedbackMessageCard(Engine.Instance.Model.CurrentFeedbackMessage.CurrentRating));
+                foreach (var section in allShownSections)
+                {
+                    result.Add(section);
+                    if (section is ParentSection)
+                        result.AddRange(section.Cards.Take((section as ParentSection).CardsCountToShow).Cast<IMainScreenElement>());
+                }
+                return result;
             }
-            return result;
         }
 
         public void ShowFullFeedbackMessage(int currentRating)

@@ -91,7 +91,7 @@ namespace Partner.Tests
         }
 
         /// <summary>The app asks for a rating only an hour after its first install: the client's first install on this phone
-        /// was two hours ago, and the developers' screen clears the app's cache, so that it registers again.</summary>
+        /// was two hours ago, and the developers' screen, once the app is quiet, clears the app's cache, so that it registers again.</summary>
         [Fact]
         public void AfterAPresentTheAppAsksForARatingInTheStore()
         {
@@ -99,6 +99,7 @@ namespace Partner.Tests
             _servers.Clients.Single().FirstInstallTimestamp -= 2 * 3600000;
             phone.Do("tap tvNavigationSettings");
             phone.Do("tap tvSettingsDebug");
+            Quiet();
             phone.Do("tap btnDebugClearCache");
             phone.ClubCard(_servers);
             phone.FirstLaunchFromThePromoCode();

@@ -39,11 +39,17 @@ namespace Partner.Tests
             get { lock (_log) return _log.ToString(); }
         }
 
+        /// <summary>The log's last 4000 characters.</summary>
+        private string Tail
+        {
+            get { var log = Log; return log.Substring(Math.Max(0, log.Length - 4000)); }
+        }
+
         public string Do(string command)
         {
             _device.StandardInput.WriteLine(command);
             var answer = Read();
-            Assert.False(answer.StartsWith("! "), command + ": " + answer + "\n..." + Log.Substring(Math.Max(0, Log.Length - 4000)));
+            Assert.False(answer.StartsWith("! "), command + ": " + answer + "\n..." + Tail);
             return answer;
         }
 
@@ -117,7 +123,7 @@ namespace Partner.Tests
                    answer.Length > 2 && answer[answer.Length - 3] != '\n')
             {
                 var c = _device.StandardOutput.Read();
-                Assert.True(c >= 0, "The device has ended: " + answer + "\n..." + Log.Substring(Math.Max(0, Log.Length - 4000)));
+                Assert.True(c >= 0, "The device has ended: " + answer + "\n..." + Tail);
                 answer.Append((char)c);
             }
             return answer.ToString(0, answer.Length - 2);

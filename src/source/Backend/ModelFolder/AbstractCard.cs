@@ -91,7 +91,11 @@ namespace BackendLibrary.Backend.ModelFolder
             {
                 return MainScreenElementType.TextCardElement;
             }
-            Section section = Engine.Instance.Model.SortedSections.FirstOrDefault(section1 => section1.Id == SectionId);
+            Section section;
+            lock (Model.Lock)
+            {
+                section = Engine.Instance.Model.SortedSections.FirstOrDefault(section1 => section1.Id == SectionId);
+            }
             if (section == null)
             {
                 return MainScreenElementType.Default;
