@@ -126,7 +126,7 @@ namespace BackendLibrary
             }
             if (card is ShowQRCodeCard)
             {
-                LpBackendUtils.OnClickedShowQRCodeCardCardOnMainScreen(card as ShowQRCodeCard);
+                LpBackendUtils.OnClickedShowQRCodeCardOnMainScreen(card as ShowQRCodeCard);
                 return;
             }
             if (card is ShowFeedbackFormCard)

@@ -130,12 +130,12 @@ namespace BackendLibrary
             Engine.Instance.MessageCenter.OnMessageEndShowing(messageId);
         }
 
-        public void OnClickedForgetButtonOnRestorePointsScreen(Question question, bool notRememeberButtonShowsTechsupportScreen)
+        public void OnClickedForgetButtonOnRestorePointsScreen(Question question, bool notRememberButtonShowsTechsupportScreen)
         {
             switch (question.Type)
             {
                 case QuestionType.EditPhone:
-                    if (notRememeberButtonShowsTechsupportScreen)
+                    if (notRememberButtonShowsTechsupportScreen)
                     {
                         Frontend.ShowRestoreAccountTechsupportScreen(I18N.MOVE_POINTS_BY_TECHSUPPORT);
                         return;
@@ -159,7 +159,7 @@ namespace BackendLibrary
         {
             if (!question.IsAnswerCorrect(answer) && questionProxy != null)
             {
-                questionProxy.HightlightWrongAnswer();
+                questionProxy.HighlightWrongAnswer();
                 questionProxy.SetFocusToAnswer();
                 ApplicationMessage.CreateOkMessage(MessageLogicType.EnterCorrectAnswersForQuestions, I18N.PERSONAL_INFO_SCREEN_ENTER_CORRECT_INFO);
                 return;
@@ -171,7 +171,7 @@ namespace BackendLibrary
                 Engine.ScheduleTaskImmediately(new RestorePointsTask(phone: null, email: answer));
         }
 
-        public void OnClickedInviteButtonOnInviteFriendFirstcreen(InviteFriendCard card)
+        public void OnClickedInviteButtonOnInviteFriendFirstScreen(InviteFriendCard card)
         {
             if (string.IsNullOrWhiteSpace(InviteFriendPromoCode))
             {

@@ -372,7 +372,7 @@ namespace BackendLibrary
         public void OnClickedUseOtherBankCardForPayment()
         {
             Analytics.GoogleAnalytics.PAYMENT_PROCESSING_PAY_WITH_NEW_CARD();
-            Frontend.ShowBankCardInputInfomationScreen(-1, false);
+            Frontend.ShowBankCardInputInformationScreen(-1, false);
         }
         public void OnEnterBadBankCardCVV(string cvv, BankCard card)
         {

@@ -235,7 +235,7 @@ namespace BackendLibrary
             LpBackend.Instance.Frontend.ShowPayBySmsCardScreen(payBySmsCard);
         }
 
-        public static void OnClickedShowQRCodeCardCardOnMainScreen(ShowQRCodeCard showQrCodeCard) {
+        public static void OnClickedShowQRCodeCardOnMainScreen(ShowQRCodeCard showQrCodeCard) {
             LpLogger.LOG_I("ShowQRCodeCard clicked on main screen: " + showQrCodeCard);
             LpBackend.Instance.Frontend.ShowQRCodeCardValidationScreen(showQrCodeCard.Text, showQrCodeCard.QRCodeString, showQrCodeCard);
         }
@@ -323,7 +323,7 @@ namespace BackendLibrary
                     if(enteredAnswer != null) {
                         LpLogger.LOG_W("Detected incorret answer: (" + enteredAnswer + ") for question: " + enteredAnswer.QuestionId);
                     }
-                    questionProxy.HightlightWrongAnswer();
+                    questionProxy.HighlightWrongAnswer();
                     allAnswersCorrect = false;
                 }
             }

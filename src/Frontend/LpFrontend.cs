@@ -266,10 +266,10 @@ namespace Frontend
         public void ShowSlideshowScreen() => Show(Screen<SlideshowActivity>());
         public void ShowFormCardScreen(FormCard card) => ShowCardScreen(card);
 
-        public void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false)
+        public void ShowRestoreAccountScreen(Question question, string text, bool notRememberButtonShowsTechsupportScreen = false)
         {
             Show(Screen<RestoreAccountActivity>().PutExtra("QUESTION_ID", question.Id).PutExtra("TEXT", text)
-                .PutExtra("NOT_REMEMBER_SHOWS_TECHSUPPORT", notRememeberButtonShowsTechsupportScreen));
+                .PutExtra("NOT_REMEMBER_SHOWS_TECHSUPPORT", notRememberButtonShowsTechsupportScreen));
         }
 
         public void ShowRestoreAccountTechsupportScreen(string text) => Show(Screen<RestoreAccountActivity>().PutExtra("TEXT", text));
@@ -482,7 +482,7 @@ namespace Frontend
 
         public void ShowBankCardsListScreen() => Show(Screen<BankCardListActivity>());
 
-        public void ShowBankCardInputInfomationScreen(double sum = -1, bool needToShowSumInput = false)
+        public void ShowBankCardInputInformationScreen(double sum = -1, bool needToShowSumInput = false)
         {
             Show(Screen<BankCardInputInformationActivity>().PutExtra("SUM_INPUT_AMOUNT", sum).PutExtra("NEED_TO_SHOW_SUM_INPUT", needToShowSumInput));
         }
@@ -502,7 +502,7 @@ namespace Frontend
         public void ShowBillingsListScreen() => Show(Screen<BillsListActivity>());
         public void ShowBillScreen(Bill bill) => Show(Screen<BillActivity>().PutExtra("ITEM_ID", bill.Id));
         public void ShowOneCardPaymentScreen(BankCard bankCard, double amount) => Show(Screen<CardsPaymentActivity>().PutExtra("SUM_INPUT_AMOUNT", amount));
-        public void ShowMultiplyCardsPaymentScreen(List<BankCard> bankCards, double amount) => Show(Screen<CardsPaymentActivity>().PutExtra("SUM_INPUT_AMOUNT", amount));
+        public void ShowMultipleCardsPaymentScreen(List<BankCard> bankCards, double amount) => Show(Screen<CardsPaymentActivity>().PutExtra("SUM_INPUT_AMOUNT", amount));
         public void ShowExternalRegistrationStartScreen() => Show(Screen<ExternalRegistrationGreetingActivity>());
         public void ShowExternalRegistrationFormScreen(string phoneNumber) => Show(Screen<ExternalRegistrationRegisterActivity>().PutExtra("MESSAGE_PHONE", phoneNumber));
         public void ShowSmsAuthorizationScreen(string phone) => Show(Screen<SmsAuthorizationActivity>().PutExtra("MESSAGE_PHONE", phone));

@@ -122,7 +122,7 @@ namespace Frontend
         public ImageSize GetParentSectionHeaderImageSize() => Size(1, 1.0 / 3);
         public ImageSize GetChildSectionHeaderImageSize() => Size(1, 0.25);
         public ImageSize GetMenuCategoryImageSize() => Size(1, 1.0 / 3);
-        public ImageSize GetMenuItemPreviewImage() => Size(0.25, 0.25);
+        public ImageSize GetMenuItemPreviewImageSize() => Size(0.25, 0.25);
         /// <summary>As the item screen shows it: the screen's width, two thirds of it high.</summary>
         public ImageSize GetMenuItemBigImageSize() => Size(1, 2.0 / 3);
 

@@ -44,7 +44,7 @@ namespace BackendLibrary.Frontend
         void ShowDeliveryOrderFormScreen(List<Question> questions, string text);
         void ShowSlideshowScreen();
         void ShowFormCardScreen(FormCard card);
-        void ShowRestoreAccountScreen(Question question, string text, bool notRememeberButtonShowsTechsupportScreen = false);
+        void ShowRestoreAccountScreen(Question question, string text, bool notRememberButtonShowsTechsupportScreen = false);
         void ShowRestoreAccountTechsupportScreen(string text);
         void ShowPopup(string messageText);
         IMessageWithTextField CreateMessageWithTextField(Message message);
@@ -110,7 +110,7 @@ namespace BackendLibrary.Frontend
         void UpdateGiftCertificateImage(GiftCertificateImage giftCertificate);
         void OnIncorrectEmailOnGiftCertificateFormScreen();
         void ShowBankCardsListScreen();
-        void ShowBankCardInputInfomationScreen(double sum = -1, bool needToShowSumInput = false);
+        void ShowBankCardInputInformationScreen(double sum = -1, bool needToShowSumInput = false);
         void ShowPaymentLoadingIndicator();
         void HidePaymentLoadingIndicator();
         void OpenPaymentProcessingWebPage(string html, bool needToRememberCard);
@@ -121,7 +121,7 @@ namespace BackendLibrary.Frontend
         void ShowBillingsListScreen();
         void ShowBillScreen(Backend.ModelFolder.Billing.Bill bill);
         void ShowOneCardPaymentScreen(BankCard bankCard, double amount);
-        void ShowMultiplyCardsPaymentScreen(List<BankCard> bankCards, double amount);
+        void ShowMultipleCardsPaymentScreen(List<BankCard> bankCards, double amount);
         void ShowExternalRegistrationStartScreen();
         void ShowExternalRegistrationFormScreen(string phoneNumber);
         void ShowSmsAuthorizationScreen(string phone);

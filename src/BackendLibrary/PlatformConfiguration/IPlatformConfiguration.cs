@@ -202,7 +202,7 @@ namespace BackendLibrary.PlatformConfiguration
         /// <summary>
         /// Получает размер цифе мелкого карточки меню
         /// </summary>
-        ImageSize GetMenuItemPreviewImage();
+        ImageSize GetMenuItemPreviewImageSize();
 
         /// <summary>
         /// Получает размер крупного изображения карточки меню

@@ -4,7 +4,7 @@ namespace BackendLibrary.QuestionProxy
 {
     public interface IQuestionProxy
     {
-        void HightlightWrongAnswer();
+        void HighlightWrongAnswer();
         EnteredAnswer GetAnswer();
         void SetFocusToAnswer();
     }

@@ -52,7 +52,7 @@ namespace BackendLibrary.UtilsFolder
         {
             if (card is MenuCard)
             {
-                return new LPImage(card.Id, LPImageType.MenuCardPreview, imageUrl, Platform.GetMenuItemPreviewImage());
+                return new LPImage(card.Id, LPImageType.MenuCardPreview, imageUrl, Platform.GetMenuItemPreviewImageSize());
             }
             var imageType = card is GiftCertificateImage ? LPImageType.GiftCertificateImage : LPImageType.CardPreview;
             return new LPImage(card.Id, imageType, imageUrl, Platform.GetPreviewIconSize());

@@ -99,7 +99,7 @@ namespace Frontend.Activities
                         ShowLoadingIndicator(I18N.PLEASE_WAIT);
                         Engine.ScheduleTaskImmediately(new GeneratePromoCodeTask());
                     }
-                    NavigationButtons.SetOneLongAccentButton(I18N.CONTINUE, (sender, args) => backend.OnClickedInviteButtonOnInviteFriendFirstcreen(invite));
+                    NavigationButtons.SetOneLongAccentButton(I18N.CONTINUE, (sender, args) => backend.OnClickedInviteButtonOnInviteFriendFirstScreen(invite));
                     foreach (var network in new[] { SocialNetworkType.Facebook, SocialNetworkType.Vkontakte })
                     {
                         AddItem(network.ToString(), () => backend.OnClickedSocialNetworkOnInviteFriendFirstScreen(network, invite));

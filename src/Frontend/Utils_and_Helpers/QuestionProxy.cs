@@ -81,7 +81,7 @@ namespace Frontend.Helpers
             return EnteredAnswer.ValueOf(val, _questionType, _questionId);
         }
 
-        public void HightlightWrongAnswer()
+        public void HighlightWrongAnswer()
         {
             if (_answerView is StyledEditText)
             {

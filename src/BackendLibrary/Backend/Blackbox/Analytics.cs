@@ -7,13 +7,13 @@ namespace BackendLibrary.Backend.Blackbox
 {
     public class Analytics : IAnalytics
     {
-        public readonly GoogleAnalyticas GoogleAnalytics;
+        public readonly GoogleAnalytics GoogleAnalytics;
 
         public AnalyticsFolder.AnalyticsSession CurrentAnalyticsSession;
 
         public Analytics()
         {
-            GoogleAnalytics = new GoogleAnalyticas();
+            GoogleAnalytics = new GoogleAnalytics();
             CurrentAnalyticsSession = new AnalyticsFolder.AnalyticsSession();
 			CurrentAnalyticsSession.StartSession ();
         }

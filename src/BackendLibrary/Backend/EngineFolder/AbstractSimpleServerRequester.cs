@@ -10,7 +10,7 @@ namespace BackendLibrary.Backend.EngineFolder
 {
     public abstract class AbstractSimpleServerRequester
     {
-        internal static async Task<object> DoRequestAndGetResponce(string uri, Method httpMethod, string request,
+        internal static async Task<object> DoRequestAndGetResponse(string uri, Method httpMethod, string request,
             int timeoutMs, string serverName, bool needToEncryptRequest = true)
         {
             try
@@ -94,12 +94,12 @@ namespace BackendLibrary.Backend.EngineFolder
             for (int i = 0; i < repeatCount; i++)
             {
                 var response =
-                    await DoRequestAndGetResponce(serverUrl, Method.POST, request, timeout, serverName, useEncryption);
-                var stringResponce = response as string;
-                if (stringResponce != null)
+                    await DoRequestAndGetResponse(serverUrl, Method.POST, request, timeout, serverName, useEncryption);
+                var stringResponse = response as string;
+                if (stringResponse != null)
                 {
                     Engine.NetworkState = Network.NetworkState.NormalConnection;
-                    return stringResponce;
+                    return stringResponse;
                 }
                 if (i < repeatCount - 1)
                 {
@@ -131,7 +131,7 @@ namespace BackendLibrary.Backend.EngineFolder
             string serverName, int timeoutMs = 30000)
         {
             var response =
-                    await DoRequestAndGetResponce(serverUrl + request, Method.GET, null, timeoutMs, serverName);
+                    await DoRequestAndGetResponse(serverUrl + request, Method.GET, null, timeoutMs, serverName);
             var bytesResponse = response as byte[];
             if (bytesResponse != null)
             {

@@ -32,10 +32,10 @@ namespace BackendLibrary.Backend.EngineFolder
 
         private TaskDispatcher()
         {
-            _mainBackgroundWorker = new Worker( Worker.LpTaskType.Main );
-            _cacheBackgroundWorker = new Worker( Worker.LpTaskType.Cache );
-            _imagesBackgroundWorker = new Worker( Worker.LpTaskType.Images );
-            _instantBackgroundWorker = new Worker( Worker.LpTaskType.Instant );
+            _mainBackgroundWorker = new Worker( Worker.WorkerType.Main );
+            _cacheBackgroundWorker = new Worker( Worker.WorkerType.Cache );
+            _imagesBackgroundWorker = new Worker( Worker.WorkerType.Images );
+            _instantBackgroundWorker = new Worker( Worker.WorkerType.Instant );
             CurrentState = State.Stopped;
         }
 

@@ -14,7 +14,7 @@ namespace BackendLibrary.Backend.EngineFolder
         private const int TIMEOUT = 60000;
  
 
-        public enum LpTaskType
+        public enum WorkerType
         {
             Main,
             Cache,
@@ -24,12 +24,12 @@ namespace BackendLibrary.Backend.EngineFolder
         
         public Thread Thread;
         private readonly string _name;
-        private readonly LpTaskType _type;
+        private readonly WorkerType _type;
         private Thread _currentTask;
         private readonly List<Task> _tasks = new List<Task>();
         private volatile bool _isStopping = true;
 
-        public Worker( LpTaskType type )
+        public Worker( WorkerType type )
         {
             _type = type;
             _name = type.ToString();

@@ -42,7 +42,7 @@ namespace BackendLibrary.Backend.ModelFolder
             HeaderImage = headerImage;
         }
 
-        public bool IsVisibile()
+        public bool IsVisible()
         {
             return Cards.Count > 0;
         }

@@ -44,7 +44,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetBoundBankCards
                     case PaymentIntentTask.PaymentProcessType.PublicUtilities:
                         if (LpBackend.Instance.PaymentProcessingModel.BankCards.Count <= 0)
                         {
-                            LpBackend.Instance.Frontend.ShowBankCardInputInfomationScreen(LpBackend.Instance.PaymentProcessingModel.Bill.TotalPaymentPrice, true);
+                            LpBackend.Instance.Frontend.ShowBankCardInputInformationScreen(LpBackend.Instance.PaymentProcessingModel.Bill.TotalPaymentPrice, true);
                         }
                         else if (LpBackend.Instance.PaymentProcessingModel.BankCards.Count == 1)
                         {
@@ -52,7 +52,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetBoundBankCards
                         }
                         else
                         {
-                            LpBackend.Instance.Frontend.ShowMultiplyCardsPaymentScreen(LpBackend.Instance.PaymentProcessingModel.BankCards, LpBackend.Instance.PaymentProcessingModel.Bill.TotalPaymentPrice);
+                            LpBackend.Instance.Frontend.ShowMultipleCardsPaymentScreen(LpBackend.Instance.PaymentProcessingModel.BankCards, LpBackend.Instance.PaymentProcessingModel.Bill.TotalPaymentPrice);
                         }
                         break;
                     case PaymentIntentTask.PaymentProcessType.BuyCertificate:

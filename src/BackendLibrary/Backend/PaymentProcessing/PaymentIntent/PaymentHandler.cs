@@ -8,7 +8,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.PaymentIntent
     }
 
     [XmlRoot(ElementName = "vera-donation")]
-    public class FundVieraHandler : PaymentHandler
+    public class FundVeraHandler : PaymentHandler
     {
         public decimal PurchaseAmount { get; set; }
     }

@@ -1,7 +1,7 @@
 namespace BackendLibrary.Backend.Utils.Messages
 {
     /// <summary>
-    /// Трекер Google Analytics платформы: отправляет хиты, которые строит GoogleAnalyticas.
+    /// Трекер Google Analytics платформы: отправляет хиты, которые строит GoogleAnalytics.
     /// </summary>
     public interface ILpGoogleAnalyticsTracker
     {

@@ -9,7 +9,7 @@ namespace BackendLibrary.Backend.Utils.Messages
     /// Google Analytics: событие - категория, действие (имя метода) и метка из аргументов - передается трекеру фронтенда.
     /// Если фронтенд трекера не дает, событие не отправляется.
     /// </summary>
-    public class GoogleAnalyticas : IAnalytics
+    public class GoogleAnalytics : IAnalytics
     {
         private static ILpGoogleAnalyticsTracker Tracker
         {
