@@ -140,9 +140,9 @@ namespace BackendLibrary
                         Frontend.ShowRestoreAccountTechsupportScreen(I18N.MOVE_POINTS_BY_TECHSUPPORT);
                         return;
                     }
-                    var emailQuestion =
+                    var emailQuestions =
                                         PersonalInfoQuestions.Where(q => q.Type == QuestionType.EditEmail);
-                    foreach (Question firstEmailFromModel in emailQuestion)
+                    foreach (Question firstEmailFromModel in emailQuestions)
                     {
                         Frontend.ShowRestoreAccountScreen(firstEmailFromModel, I18N.MOVE_POINTS_BY_EMAIL, false);
                         return;
@@ -371,7 +371,7 @@ namespace BackendLibrary
             {
                 Engine.Instance.Model.CurrentFeedbackMessage.UpdateRating(currentRating);
                 var feedback = Engine.Instance.Model.CurrentFeedbackMessage;
-                var message = ServerMessage.CreateFeedbackForm(feedback.Type, feedback.Message, 0, feedback.Ccid);
+                var message = ServerMessage.CreateFeedbackForm(feedback.Type, feedback.Message, Message.InfinityExpirationTime, feedback.Ccid);
                 Engine.Instance.MessageCenter.AddMessage(message);
             }
         }

@@ -60,8 +60,8 @@ namespace BackendLibrary
                     return;
                 }
                 #endregion
-                bool showSiplePriceInputScreen = bonusCard.Multiplier != 1;
-                LpBackend.Instance.Frontend.ShowSumInputScreen(showSiplePriceInputScreen, I18N.BONUSCARD_SELECT_PRICE, bonusCard);
+                bool showDot = bonusCard.Multiplier != 1;
+                LpBackend.Instance.Frontend.ShowSumInputScreen(showDot, I18N.BONUSCARD_SELECT_PRICE, bonusCard);
             }else {
                 LpLogger.LOG_W("No validation codes for bonus card");
                 ApplicationMessage.CreateOkMessage(MessageLogicType.AllValidationCodesFailedUp, I18N.FAILED_UP_ALL_TEN_VALIDATION_CODES);
@@ -305,14 +305,14 @@ namespace BackendLibrary
             if(String.IsNullOrEmpty(text)) {
                 return false;
             }
-            Int32 digitsCount = 0;
+            Int32 specialCharsCount = 0;
             for(int i = 0; i < text.Length; i++) {
                 char c = text.ToCharArray()[i];
                 if("1234567890.,№;%:?*-=[]{}()!@#$%$^&*/\\‘`\"” ".Contains(c)) {//Спец. символы и пробелы
-                    digitsCount++;
+                    specialCharsCount++;
                 }
             }
-            return (Double)digitsCount / (Double)text.Length < 0.7;
+            return (Double)specialCharsCount / (Double)text.Length < 0.7;
         }
 
         public static bool CheckAllAnswersCorrect(List<IQuestionProxy> questionProxies, List<Question> questions) {
@@ -421,11 +421,11 @@ namespace BackendLibrary
         }
 
         public static bool NeedToShowRateOnMarketMessage(int presentId) {
-            bool bRet = LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) - Engine.Instance.Model.FirstInstallTimestamp > 3600000L;
+            bool canAsk = LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) - Engine.Instance.Model.FirstInstallTimestamp > 3600000L;
             if(LpBackend.Instance.PartnerId == 1579) {
-                bRet = true;
+                canAsk = true;
             }
-            return bRet && presentId != Engine.Instance.Model.StartPresentId && Engine.Instance.Model.AskToLeaveMarketFeedback && IsFeatureActive("leave-comment-in-market");
+            return canAsk && presentId != Engine.Instance.Model.StartPresentId && Engine.Instance.Model.AskToLeaveMarketFeedback && IsFeatureActive("leave-comment-in-market");
         }
 
         public static bool IsNeedToShowCantGetPresentNow(int cardId) {

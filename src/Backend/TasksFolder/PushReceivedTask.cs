@@ -32,10 +32,8 @@ namespace Backend.TasksFolder
 		        var serverUrl = persistenceFields.UseIpAddress ? Server.GetServerByUrl(persistenceFields.ServerUrl).IpUrlPost : Server.GetServerByUrl(persistenceFields.ServerUrl).UrlPost;
 
                 string messageType = "push-received";
-                string clientId = _clientId;
-                string pushId = _id;
 
-		        var answerString = await ServerRequester.SendPostRequest($"<request protocol-version=\"9\" type=\"{messageType}\" client-id=\"{clientId}\" push-id=\"{pushId}\"/>", messageType, 1, serverUrl);
+		        var answerString = await ServerRequester.SendPostRequest($"<request protocol-version=\"9\" type=\"{messageType}\" client-id=\"{_clientId}\" push-id=\"{_id}\"/>", messageType, 1, serverUrl);
 		        if (!string.IsNullOrWhiteSpace(answerString) && !answerString.Contains(messageType))
 		        {
 		            HandleError();

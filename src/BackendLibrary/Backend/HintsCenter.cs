@@ -455,24 +455,24 @@ namespace BackendLibrary.Backend {
                 return true;
             }
 
-            const int maxTimeAfterLaftBCValidationToSkipHint = 3 * 60 * 60 * 1000;
+            const int maxTimeAfterLastBCValidationToSkipHint = 3 * 60 * 60 * 1000;
             var result =
                 !IsShowingHintNow &&
                 Engine.Instance.Model.BonusCard != null &&
                 !Engine.Instance.MessageCenter.IsMessageShowingOrPreparingToShow &&
                 (LpDateTime.DateTimeTotalMillis(LpDateTime.Now) -
                  Engine.Instance.Model.BonusCardValidationScreenShownTimestamp >
-                 maxTimeAfterLaftBCValidationToSkipHint) && //новое условия
+                 maxTimeAfterLastBCValidationToSkipHint) && //новое условия
                 !Engine.Instance.MessageCenter.IsMessageShowing &&
                 !Engine.Instance.Model.IsFeatureActive("remote-validation");
 
             if (!result) {
                 LpLogger.LOG_I("Cant show ExitPresentValidation hint: Engine.Instance.Model.BonusCard != null" +
                                (Engine.Instance.Model.BonusCard != null) +
-                               " (CurrentTimestampMilis - ValidationScreenShownTimestamp) > maxTimeAfterLaftBCValidationToSkipHint=" +
+                               " (CurrentTimestampMilis - ValidationScreenShownTimestamp) > maxTimeAfterLastBCValidationToSkipHint=" +
                                (LpDateTime.DateTimeTotalMillis(LpDateTime.Now) -
                                 Engine.Instance.Model.BonusCardValidationScreenShownTimestamp >
-                                maxTimeAfterLaftBCValidationToSkipHint) +
+                                maxTimeAfterLastBCValidationToSkipHint) +
                                " Engine.Instance.MessageCenter.IsMessageShowing=" +
                                Engine.Instance.MessageCenter.IsMessageShowing + " IsShowingHintNow=" + IsShowingHintNow +
                                " Engine.Instance.Model.IsFeatureActive(Feature.REMOTE_VALIDATION)=" +
@@ -502,7 +502,7 @@ namespace BackendLibrary.Backend {
         /// <summary>
         /// Выйстпит когда в последний раз пользователь был на экране валидации бонусной карты
         /// если это было раньше, чем
-        /// (CurrentTimestampMilis - ValidationScreenShownTimestamp) > maxTimeAfterLaftBCValidationToSkipHint
+        /// (CurrentTimestampMilis - ValidationScreenShownTimestamp) > maxTimeAfterLastBCValidationToSkipHint
         /// Действующее лицо: Пользователь
         /// Ментальная модель
         /// "так, а не забыл ли я отсканировать бонусную карту?", если сам вспомнить не получается, то ему
@@ -525,8 +525,8 @@ namespace BackendLibrary.Backend {
                 }
 
                 //найти и удалить хинт, а то он не покажется, так как такой же Id
-                var oldHint = Engine.Instance.Model.PartnerInfo.Hints.FirstOrDefault(hint1
-                    => hint1.Type == HintType.DigitalQrCodeButtonHint);
+                var oldHint = Engine.Instance.Model.PartnerInfo.Hints.FirstOrDefault(h
+                    => h.Type == HintType.DigitalQrCodeButtonHint);
                 if (oldHint != null) {
                     Engine.Instance.Model.PartnerInfo.Hints.Remove(oldHint);
                 }
@@ -558,12 +558,10 @@ namespace BackendLibrary.Backend {
                     return true;
                 }
 
-                var result = !IsShowingHintNow &&
+                return !IsShowingHintNow &&
                     !Engine.Instance.Model.UserValidatedBonusCard &&
                     !_wasDigitalCodeHintShown &&
                     !Engine.Instance.Model.WasDigitalCodeHintShown;
-
-                return result;
             }
         #endregion
     }

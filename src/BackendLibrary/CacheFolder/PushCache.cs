@@ -8,10 +8,10 @@ namespace BackendLibrary.CacheFolder
 
         public static void Save(string id)
             {
-            List<string> l = Load() ?? new List<string>();
-            l.Add(id);
+            List<string> ids = Load() ?? new List<string>();
+            ids.Add(id);
 
-            CryptoSaveObject ( PushCacheFileName, l, System.IO.FileMode.Create );
+            CryptoSaveObject ( PushCacheFileName, ids, System.IO.FileMode.Create );
             }
 
         public static List<string> Load()
@@ -33,10 +33,10 @@ namespace BackendLibrary.CacheFolder
 
         public static void DeleteId(string id)
             {
-            List<string> l = Load() ?? new List<string>();
-            l.Remove(id);
+            List<string> ids = Load() ?? new List<string>();
+            ids.Remove(id);
 
-            CryptoSaveObject(PushCacheFileName, l, System.IO.FileMode.Create);
+            CryptoSaveObject(PushCacheFileName, ids, System.IO.FileMode.Create);
             }
         }
     }

@@ -37,17 +37,17 @@ namespace EngineFolder.CacheFolder
 
             var fileNames = IsolatedStorage.GetFileNames();
 
-            var numbers = fileNames
+            var sessionIds = fileNames
                 .Where(s => s.StartsWith(Prefix))
                 .Select(name => Convert.ToInt64(name.Replace(Prefix, "")))
                 .ToList();
 
-            if (numbers.Count > 0)
+            if (sessionIds.Count > 0)
             {
-                numbers.Sort();
-                var name = LoadStringFromFile(Prefix + numbers[numbers.Count - 1]);
+                sessionIds.Sort();
+                var json = LoadStringFromFile(Prefix + sessionIds[sessionIds.Count - 1]);
 
-                analyticsSession = JsonSerializer.Create(new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto }).Deserialize(new JsonTextReader(new StringReader(name)), typeof(AnalyticsSession)) as AnalyticsSession;
+                analyticsSession = JsonSerializer.Create(new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto }).Deserialize(new JsonTextReader(new StringReader(json)), typeof(AnalyticsSession)) as AnalyticsSession;
             }
 
             return analyticsSession;

@@ -15,8 +15,8 @@ namespace BackendLibrary.Backend.EngineFolder
         {
             try
             {
-                var enabledWiFi = LpBackend.Instance.PlatformConfiguration.IsCellularDataEnabled();
-                var enabledCellular = LpBackend.Instance.PlatformConfiguration.IsWiFiEnabled();
+                var enabledCellular = LpBackend.Instance.PlatformConfiguration.IsCellularDataEnabled();
+                var enabledWiFi = LpBackend.Instance.PlatformConfiguration.IsWiFiEnabled();
                 if (!enabledWiFi && !enabledCellular)
                 {
                     return new LpNetworkTurnedOffException("Cant do request because of no connection, server: " + serverName);
@@ -48,8 +48,7 @@ namespace BackendLibrary.Backend.EngineFolder
                 }
                 try
                 {
-                    var restResponse = await LpExecuteTaskAsyncMethod(restClient, restRequest);
-                    var response = restResponse;
+                    var response = await LpExecuteTaskAsyncMethod(restClient, restRequest);
                     if (response.ErrorException != null)
                     {
                         return response.ErrorException;
@@ -89,12 +88,12 @@ namespace BackendLibrary.Backend.EngineFolder
         }
 
         internal static async Task<object> SendPostRequest(string serverUrl, string requestType, string request,
-            string serverName, int timeout = 50000, int repeatCount = 1, bool useEncryption = true)
+            string serverName, int timeoutMs = 50000, int repeatCount = 1, bool useEncryption = true)
         {
             for (int i = 0; i < repeatCount; i++)
             {
                 var response =
-                    await DoRequestAndGetResponse(serverUrl, Method.POST, request, timeout, serverName, useEncryption);
+                    await DoRequestAndGetResponse(serverUrl, Method.POST, request, timeoutMs, serverName, useEncryption);
                 var stringResponse = response as string;
                 if (stringResponse != null)
                 {
@@ -182,9 +181,8 @@ namespace BackendLibrary.Backend.EngineFolder
 
         public static bool IsHtmlDocumentForPOST(string response)
         {
-            const string condition1 = "<response";
-            var isHtmlDocumentForPost = !response.StartsWith(condition1) && response.Contains("html");
-            return isHtmlDocumentForPost;
+            const string responseStart = "<response";
+            return !response.StartsWith(responseStart) && response.Contains("html");
         }
 
         public static bool IsHtmlDocumentForSmartPing(string response)

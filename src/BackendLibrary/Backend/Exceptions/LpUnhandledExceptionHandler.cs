@@ -8,22 +8,22 @@ namespace BackendLibrary.Backend.Exceptions
 {
     public class LpUnhandledExceptionHandler
     {
-        public static async void StartLpUnhandledExceptionHandler(object sender, string exceptionObject,
-            string unhandledExceptionEventArgs)
+        public static async void StartLpUnhandledExceptionHandler(object sender, string source,
+            string exceptionText)
         {
             try
             {
-                if (unhandledExceptionEventArgs.Contains("QuitException"))
+                if (exceptionText.Contains("QuitException"))
                 {
                     return;
                 }
-                var ex = new LpUnhandledException(exceptionObject + "\n" + unhandledExceptionEventArgs);
+                var ex = new LpUnhandledException(source + "\n" + exceptionText);
                 LpLogger.LOG_E("== UNHANDLED EXCEPTION WAS CAUGHT ==", ex);
                 await System.Threading.Tasks.Task.Run(() => new SendLogsTask(true, false).DoTaskAndCatchExceptions());
             }
             finally
             {
-                if (!unhandledExceptionEventArgs.Contains("QuitException"))
+                if (!exceptionText.Contains("QuitException"))
                     ApplicationMessage.CreatePleaseRestartAppMessage();
             }
         }

@@ -94,7 +94,7 @@ namespace BackendLibrary.Backend.ModelFolder
             Section section;
             lock (Model.Lock)
             {
-                section = Engine.Instance.Model.SortedSections.FirstOrDefault(section1 => section1.Id == SectionId);
+                section = Engine.Instance.Model.SortedSections.FirstOrDefault(sortedSection => sortedSection.Id == SectionId);
             }
             if (section == null)
             {

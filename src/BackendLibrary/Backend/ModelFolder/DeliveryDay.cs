@@ -54,12 +54,12 @@ namespace BackendLibrary.Backend.ModelFolder
 
         public static bool IsDeliveryAvaliable(DayOfWeek day, TimeSpan time)
         {
-            var deliveryDay = Engine.Instance.Model.Menu.DeliveryWorkingHours;
-            if (deliveryDay == null)
+            var workingHours = Engine.Instance.Model.Menu.DeliveryWorkingHours;
+            if (workingHours == null)
             {
                 return true;
             }
-            return deliveryDay.Where(deliveryDay1 => deliveryDay1.Day == day).Select(deliveryDay1 => time >= deliveryDay1.TimeFrom && time <= deliveryDay1.TimeTo).FirstOrDefault();
+            return workingHours.Where(workingDay => workingDay.Day == day).Select(workingDay => time >= workingDay.TimeFrom && time <= workingDay.TimeTo).FirstOrDefault();
         }
     }
 }

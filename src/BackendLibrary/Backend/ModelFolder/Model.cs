@@ -356,13 +356,10 @@ namespace BackendLibrary.Backend.ModelFolder
                     return true;
                 }
 
-                bool personalInfoFilled =
-                    !PartnerInfo.Questions.Any(
+                return !PartnerInfo.Questions.Any(
                         question =>
                         question != null && question.Required && question.EnteredAnswer == null &&
                         !(question.Type == QuestionType.TextOnly));
-
-                return personalInfoFilled;
             }
         }
 
@@ -496,9 +493,9 @@ namespace BackendLibrary.Backend.ModelFolder
                         if (card is Offer)
                         {
                             Offer offer = card as Offer;
-                            const int microsecondsIn72Hours = 3 * 24 * 3600 * 1000;
+                            const int millisecondsIn72Hours = 3 * 24 * 3600 * 1000;
 
-                            if (offer.ExpirationTimestamp != 0 && offer.ExpirationTimestamp < (LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) + microsecondsIn72Hours))
+                            if (offer.ExpirationTimestamp != 0 && offer.ExpirationTimestamp < (LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) + millisecondsIn72Hours))
                             {
                                 card.MainScreenRank += 1 * PartnerInfo.ExpirationTimestampIsComingWeight;
                             }
@@ -516,9 +513,9 @@ namespace BackendLibrary.Backend.ModelFolder
                                 card.MainScreenRank += 1 * PartnerInfo.CardWasUsedInMessageWeight;
                             }
 
-                            const int microsecondsIn30Minutes = 30 * 60 * 1000;
+                            const int millisecondsIn30Minutes = 30 * 60 * 1000;
 
-                            var shownOnMainScreenCounter = LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) > coupon.ShownOnMainScreenCounterLastIncrementTimestamp + microsecondsIn30Minutes ? coupon.ShownOnMainScreenCounter : coupon.ShownOnMainScreenCounter - 1;
+                            var shownOnMainScreenCounter = LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) > coupon.ShownOnMainScreenCounterLastIncrementTimestamp + millisecondsIn30Minutes ? coupon.ShownOnMainScreenCounter : coupon.ShownOnMainScreenCounter - 1;
 
                             card.MainScreenRank += shownOnMainScreenCounter * PartnerInfo.ShownOnMainScreenCounterWeight;
                             
@@ -531,12 +528,12 @@ namespace BackendLibrary.Backend.ModelFolder
                             {
                                 PeriodInterval actualPeriod = coupon.ActualPeriod as PeriodInterval;
                                 var correctedCurrentTimestamp = LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow);
-                                const int microsecondsIn48Hours = 2 * 24 * 3600 * 1000;
-                                var timeBeforeActivityBegins = actualPeriod.BeginTimestamp - microsecondsIn48Hours;
+                                const int millisecondsIn48Hours = 2 * 24 * 3600 * 1000;
+                                var timeBeforeActivityBegins = actualPeriod.BeginTimestamp - millisecondsIn48Hours;
 
                                 if (timeBeforeActivityBegins < correctedCurrentTimestamp && correctedCurrentTimestamp < actualPeriod.BeginTimestamp)
                                 {
-                                    double comingWeight = (double)(correctedCurrentTimestamp - timeBeforeActivityBegins) / (double)microsecondsIn48Hours;
+                                    double comingWeight = (double)(correctedCurrentTimestamp - timeBeforeActivityBegins) / millisecondsIn48Hours;
                                     card.MainScreenRank += (int)(0.3 * PartnerInfo.ActivityTimeIsComingWeight);
                                     card.MainScreenRank += (int)(comingWeight * 0.7 * PartnerInfo.ActivityTimeIsComingWeight);
                                 }
@@ -565,9 +562,9 @@ namespace BackendLibrary.Backend.ModelFolder
                     if (card is Coupon)
                     {
                         var coupon = card as Coupon;
-                        const int microsecondsIn30Minutes = 30 * 60 * 1000;
+                        const int millisecondsIn30Minutes = 30 * 60 * 1000;
 
-                        if (LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) > coupon.ShownOnMainScreenCounterLastIncrementTimestamp + microsecondsIn30Minutes)
+                        if (LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) > coupon.ShownOnMainScreenCounterLastIncrementTimestamp + millisecondsIn30Minutes)
                         {
                             coupon.ShownOnMainScreenCounter++;
                             coupon.ShownOnMainScreenCounterLastIncrementTimestamp = LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow);
@@ -672,23 +669,23 @@ namespace BackendLibrary.Backend.ModelFolder
             {
                 lock(Lock)
                 {
-                    List<Card> allshownCards = Engine.Instance.Model.ShownCards.ToList();
+                    List<Card> allShownCards = Engine.Instance.Model.ShownCards.ToList();
                     if (Engine.Instance.Model.BonusCard != null)
                     {
-                        allshownCards.Add(Engine.Instance.Model.BonusCard);
+                        allShownCards.Add(Engine.Instance.Model.BonusCard);
                     }
 
                     if (Engine.Instance.Model.DiscountCard != null)
                     {
-                        allshownCards.Add(Engine.Instance.Model.DiscountCard);
+                        allShownCards.Add(Engine.Instance.Model.DiscountCard);
                     }
 
                     if (Engine.Instance.Model.PayWithPointsCard != null)
                     {
-                        allshownCards.Add(Engine.Instance.Model.PayWithPointsCard);
+                        allShownCards.Add(Engine.Instance.Model.PayWithPointsCard);
                     }
-                    allshownCards.RemoveAll(card => card == null);
-                    return allshownCards;
+                    allShownCards.RemoveAll(card => card == null);
+                    return allShownCards;
                 }
             }
         }

@@ -36,24 +36,24 @@ namespace BackendLibrary.Backend.ModelFolder
         [DataMember]
         public readonly string QRCode;
 
-        public static Pending CreateDiscountCardPending(int cardId, int discount, ValidationInformation validationInformation, long timestamp, String QRCode)
+        public static Pending CreateDiscountCardPending(int cardId, int discount, ValidationInformation validationInformation, long timestamp, String qrCode)
         {
-            return new Pending(Backend.ModelFolder.PendingType.DiscountCard, cardId, 0, 0, discount, validationInformation, timestamp, QRCode, 0);
+            return new Pending(Backend.ModelFolder.PendingType.DiscountCard, cardId, 0, 0, discount, validationInformation, timestamp, qrCode, 0);
         }
 
-        public static Pending CreateBonusCardPending(int cardId, int amount, int multiplier, ValidationInformation validationInformation, long timestamp, String QRCode)
+        public static Pending CreateBonusCardPending(int cardId, int amount, int multiplier, ValidationInformation validationInformation, long timestamp, String qrCode)
         {
-            return new Pending(Backend.ModelFolder.PendingType.BonusCard, cardId, amount, multiplier, 0, validationInformation, timestamp, QRCode, 0);
+            return new Pending(Backend.ModelFolder.PendingType.BonusCard, cardId, amount, multiplier, 0, validationInformation, timestamp, qrCode, 0);
         }
 
-        public static Pending CreatePayWithPointsCardPending(int cardId, int amount, int multiplier, ValidationInformation validationInformation, long timestamp, String QRCode, int pointsSpent)
+        public static Pending CreatePayWithPointsCardPending(int cardId, int amount, int multiplier, ValidationInformation validationInformation, long timestamp, String qrCode, int pointsSpent)
         {
-            return new Pending(Backend.ModelFolder.PendingType.PayWithPointsCard, cardId, amount, multiplier, 0, validationInformation, timestamp, QRCode, pointsSpent);
+            return new Pending(Backend.ModelFolder.PendingType.PayWithPointsCard, cardId, amount, multiplier, 0, validationInformation, timestamp, qrCode, pointsSpent);
         }
 
-        public static Pending CreatePresentPending(int cardId, ValidationInformation validationInformation, long timestamp, String QRCode)
+        public static Pending CreatePresentPending(int cardId, ValidationInformation validationInformation, long timestamp, String qrCode)
         {
-            return new Pending(Backend.ModelFolder.PendingType.Present, cardId, 0, 0, 0, validationInformation, timestamp, QRCode, 0);
+            return new Pending(Backend.ModelFolder.PendingType.Present, cardId, 0, 0, 0, validationInformation, timestamp, qrCode, 0);
         }
 
         private Pending(PendingType pendingType, int cardId, int amount, int multiplier, int discount, ValidationInformation validationInfo, long useTimestamp, String qrCode, int pointsSpent)

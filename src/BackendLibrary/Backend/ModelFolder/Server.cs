@@ -60,16 +60,16 @@ namespace BackendLibrary.Backend.ModelFolder
             return null;
         }
 
-        Server(string name, string ipUrl)
+        Server(string url, string ipUrl)
         {
             const string vars = "";
             const string parsedPart = "/PhoneServer";
-            name = name.Replace(parsedPart, "");
+            url = url.Replace(parsedPart, "");
             ipUrl = ipUrl.Replace(parsedPart, "");
 
-            UrlGet = name + "/PhoneServer" + vars;
+            UrlGet = url + "/PhoneServer" + vars;
             IpUrlGet = ipUrl + "/PhoneServer" + vars;
-            UrlPost = name + "/PhoneServerSec/v2" + vars;
+            UrlPost = url + "/PhoneServerSec/v2" + vars;
             IpUrlPost = ipUrl + "/PhoneServerSec/v2" + vars;
         }
 

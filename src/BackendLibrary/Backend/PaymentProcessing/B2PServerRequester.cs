@@ -55,40 +55,39 @@ namespace BackendLibrary.Backend.PaymentProcessing
             var hostToUse = Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl) == Server.RELEASE_SERVER ? HostRelease : HostDebug;
 
             var baseUrl = hostToUse + "webapi/Purchase";
-            var serverRequester = new RestClient
+            var restClient = new RestClient
             {
                 BaseUrl = new Uri(baseUrl),
                 Timeout = timeoutMs
             };
-            serverRequester.ClearHandlers();
-            serverRequester.FollowRedirects = false;
-            var method = Method.POST;
-            var requester = new RestRequest
+            restClient.ClearHandlers();
+            restClient.FollowRedirects = false;
+            var restRequest = new RestRequest
             {
-                Method = method
+                Method = Method.POST
             };
 
             try
             {
-                requester.Parameters.Clear();
-                requester.Timeout = timeoutMs;
-                requester.AddHeader("Content-Type", "application/x-www-form-urlencoded");
-                requester.AddHeader("Accept", "application/xml,application/xhtml+xml,text/html;q=0.9,text/plain;q=0.8,image/png,*/*;q=0.5");
+                restRequest.Parameters.Clear();
+                restRequest.Timeout = timeoutMs;
+                restRequest.AddHeader("Content-Type", "application/x-www-form-urlencoded");
+                restRequest.AddHeader("Accept", "application/xml,application/xhtml+xml,text/html;q=0.9,text/plain;q=0.8,image/png,*/*;q=0.5");
 
-                string senderMessage;
+                string body;
 
                 if (knownCard)
                 {
-                    senderMessage = $"sector={sector}&id={orderId}&action=pay&amount={amount}&currency={currency}&cvc={cvc}&token={token}&signature={signature}";
+                    body = $"sector={sector}&id={orderId}&action=pay&amount={amount}&currency={currency}&cvc={cvc}&token={token}&signature={signature}";
                 }
                 else
                 {
-                    senderMessage = $"sector={sector}&id={orderId}&get_token=1&action=pay&amount={amount}&currency={currency}&pan={pan}&name={name}&cvc={cvc}&month={month}&year={year}&signature={signature}";
+                    body = $"sector={sector}&id={orderId}&get_token=1&action=pay&amount={amount}&currency={currency}&pan={pan}&name={name}&cvc={cvc}&month={month}&year={year}&signature={signature}";
                 }
 
-                requester.AddParameter("application/x-www-form-urlencoded", senderMessage, ParameterType.RequestBody);
+                restRequest.AddParameter("application/x-www-form-urlencoded", body, ParameterType.RequestBody);
 
-                var result = await AbstractSimpleServerRequester.LpExecuteTaskAsyncMethod(serverRequester, requester);
+                var result = await AbstractSimpleServerRequester.LpExecuteTaskAsyncMethod(restClient, restRequest);
 
                 if (result.StatusCode == System.Net.HttpStatusCode.OK)
                 {

@@ -61,8 +61,7 @@ namespace BackendLibrary.Backend.TasksFolder
             }
 
             DownloadImageRequest imageServerRequest = new DownloadImageRequest(image);
-            string responseString = null;
-            responseString = imageServerRequest.GenerateRequestAndCatchExceptions();
+            string requestString = imageServerRequest.GenerateRequestAndCatchExceptions();
 
             byte[] responseDownloadImage = null;
 
@@ -72,7 +71,7 @@ namespace BackendLibrary.Backend.TasksFolder
                 try
                 {
                     string url = Engine.CurrentImageServer.Url;
-                    responseDownloadImage = ServerRequester.SendGetRequest(responseString, ToString(), url, 30000).Result;
+                    responseDownloadImage = ServerRequester.SendGetRequest(requestString, ToString(), url, 30000).Result;
                     if (responseDownloadImage == null)
                     {
                         int responseErrorStatusCode = ServerRequester.CurrentStatusCode;
@@ -92,7 +91,7 @@ namespace BackendLibrary.Backend.TasksFolder
                     {
                         if (!AbstractSimpleServerRequester.ImageBytesCorrect(responseDownloadImage))
                         {
-                            throw new LpWrongBytesForImageException(responseString);
+                            throw new LpWrongBytesForImageException(requestString);
                         }
 
                         ImagesCache.SaveImage(image, responseDownloadImage);
@@ -123,8 +122,8 @@ namespace BackendLibrary.Backend.TasksFolder
                     break;
 
                 case LPImageType.CardImage:
-                    Backend.ModelFolder.Cards.Card card2 = Engine.Instance.Model.GetCard(image.ObjectId);
-                    LpBackend.Instance.Frontend.OnCouponImageLoaded(card2);
+                    Backend.ModelFolder.Cards.Card coupon = Engine.Instance.Model.GetCard(image.ObjectId);
+                    LpBackend.Instance.Frontend.OnCouponImageLoaded(coupon);
                     break;
 
                 case LPImageType.ParentSection:
@@ -132,8 +131,8 @@ namespace BackendLibrary.Backend.TasksFolder
                     break;
 
                 case LPImageType.ChildSection:
-                    ChildSection scannerAppChildSection = Section.GetSectionById(image.ObjectId) as ChildSection;
-                    LpBackend.Instance.Frontend.UpdateChildSectionImage(scannerAppChildSection);                    
+                    ChildSection childSection = Section.GetSectionById(image.ObjectId) as ChildSection;
+                    LpBackend.Instance.Frontend.UpdateChildSectionImage(childSection);                    
                     break;
 
                 case LPImageType.MenuCategoryImage:                    

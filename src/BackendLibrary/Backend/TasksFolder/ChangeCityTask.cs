@@ -26,11 +26,11 @@ namespace BackendLibrary.Backend.TasksFolder
 				throw new LpEmptyRequestException();
 			}
 			
-			int timeoutSeconds = IsNecessaryTask ? 3 : 1;
+			int retriesCount = IsNecessaryTask ? 3 : 1;
 			string responseString = ServerRequester.SendPostRequest(
 				requestString,
 				"change-city",
-				timeoutSeconds, null).Result;
+				retriesCount, null).Result;
 
 
 			if (string.IsNullOrWhiteSpace(responseString))

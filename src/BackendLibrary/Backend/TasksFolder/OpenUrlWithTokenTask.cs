@@ -27,13 +27,13 @@ namespace BackendLibrary.Backend.TasksFolder
             try
             {
                 var request = new GetPersonalUrlTokenRequest(_tokenType);
-                var r = request.GenerateRequestAndCatchExceptions();
-                if (string.IsNullOrWhiteSpace(r))
+                var requestString = request.GenerateRequestAndCatchExceptions();
+                if (string.IsNullOrWhiteSpace(requestString))
                 {
                     throw new LpEmptyRequestException();
                 }
 
-                var response = ServerRequester.SendPostRequest(r, "get-personal-url-token").Result;
+                var response = ServerRequester.SendPostRequest(requestString, "get-personal-url-token").Result;
 
                 if (string.IsNullOrWhiteSpace(response))
                 {

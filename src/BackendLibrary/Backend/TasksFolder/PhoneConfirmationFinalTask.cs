@@ -23,27 +23,27 @@ namespace BackendLibrary.Backend.TasksFolder
         public override void ExecuteTask()
         {
             var request = new ConfirmPhoneRequest(_code);
-            var r = request.GenerateRequestAndCatchExceptions();
-            if (string.IsNullOrWhiteSpace(r))
+            var requestString = request.GenerateRequestAndCatchExceptions();
+            if (string.IsNullOrWhiteSpace(requestString))
             {
                 throw new LpEmptyRequestException();
             }
 
-            var response = ServerRequester.SendPostRequest(r, "confirm-phone").Result;
+            var response = ServerRequester.SendPostRequest(requestString, "confirm-phone").Result;
 
             if (string.IsNullOrWhiteSpace(response))
             {
                 throw new LpNoResponseException();
             }
 
-            var getCodeResponse = new ConfirmPhoneResponse(response);
+            var confirmPhoneResponse = new ConfirmPhoneResponse(response);
 
             ///////////////////////////////
             //Here comes critical section//
             ///////////////////////////////
             lock (Model.Lock)
             {
-                ApplyResponseToModel(getCodeResponse);
+                ApplyResponseToModel(confirmPhoneResponse);
             }
         }
 

@@ -23,13 +23,13 @@ namespace BackendLibrary.Backend.TasksFolder
         public override void ExecuteTask()
         {
             var request = new PhoneConfirmationSmsCodeRequest(_phone);
-            var r = request.GenerateRequestAndCatchExceptions();
-            if (string.IsNullOrWhiteSpace(r))
+            var requestString = request.GenerateRequestAndCatchExceptions();
+            if (string.IsNullOrWhiteSpace(requestString))
             {
                 throw new LpEmptyRequestException();
             }
 
-            var response = ServerRequester.SendPostRequest(r, "request-phone-confirmation-sms-code").Result;
+            var response = ServerRequester.SendPostRequest(requestString, "request-phone-confirmation-sms-code").Result;
 
             if (string.IsNullOrWhiteSpace(response))
             {

@@ -21,14 +21,14 @@ namespace BackendLibrary.Backend.TasksFolder
         public override void ExecuteTask()
         {
             var request = new RegisterRequest();
-            var r = request.GenerateRequestAndCatchExceptions();
-            if (string.IsNullOrWhiteSpace(r))
+            var requestString = request.GenerateRequestAndCatchExceptions();
+            if (string.IsNullOrWhiteSpace(requestString))
             {
                 throw new LpEmptyRequestException();
             }
 
-            int timeout = IsNecessaryTask ? 3 : 1;
-            var response = ServerRequester.SendPostRequest(r, "register", timeout).Result;
+            int retriesCount = IsNecessaryTask ? 3 : 1;
+            var response = ServerRequester.SendPostRequest(requestString, "register", retriesCount).Result;
 
             if (string.IsNullOrWhiteSpace(response))
             {

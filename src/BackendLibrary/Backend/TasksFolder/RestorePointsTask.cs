@@ -37,13 +37,13 @@ namespace BackendLibrary.Backend.TasksFolder
             }
 
             var request = new RestoreAccountRequest(_email, _phone);
-            var r = request.GenerateRequestAndCatchExceptions();
-            if (string.IsNullOrWhiteSpace(r))
+            var requestString = request.GenerateRequestAndCatchExceptions();
+            if (string.IsNullOrWhiteSpace(requestString))
             {
                 throw new LpEmptyRequestException();
             }
 
-            var response = ServerRequester.SendPostRequest(r, "restore-account").Result;
+            var response = ServerRequester.SendPostRequest(requestString, "restore-account").Result;
 
             if (string.IsNullOrWhiteSpace(response))
             {

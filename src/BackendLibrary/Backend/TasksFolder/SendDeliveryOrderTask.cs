@@ -19,13 +19,13 @@ namespace BackendLibrary.Backend.TasksFolder
         public override void ExecuteTask()
         {
             var request = new AddDeliveryOrderRequest();
-            var r = request.GenerateRequestAndCatchExceptions();
-            if (string.IsNullOrWhiteSpace(r))
+            var requestString = request.GenerateRequestAndCatchExceptions();
+            if (string.IsNullOrWhiteSpace(requestString))
             {
                 throw new LpEmptyRequestException();
             }
 
-            var response = ServerRequester.SendPostRequest(r, "add-delivery-order").Result;
+            var response = ServerRequester.SendPostRequest(requestString, "add-delivery-order").Result;
 
             if (string.IsNullOrWhiteSpace(response))
             {

@@ -24,13 +24,13 @@ namespace BackendLibrary.Backend.TasksFolder
         public override void ExecuteTask()
         {
             var request = new SubmitFormRequest(_formCard);
-            var r = request.GenerateRequestAndCatchExceptions();
-            if (string.IsNullOrWhiteSpace(r))
+            var requestString = request.GenerateRequestAndCatchExceptions();
+            if (string.IsNullOrWhiteSpace(requestString))
             {
                 throw new LpEmptyRequestException();
             }
 
-            var response = ServerRequester.SendPostRequest(r, "submit-form").Result;
+            var response = ServerRequester.SendPostRequest(requestString, "submit-form").Result;
 
             if (string.IsNullOrWhiteSpace(response))
             {

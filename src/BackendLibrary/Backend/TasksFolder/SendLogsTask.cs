@@ -40,9 +40,9 @@ namespace BackendLibrary.Backend.TasksFolder
                 var logsToSend = logs.Take(maxLogsToSend).ToArray();
                 var logsRequest = new LogRequest(logsToSend, null, project);
 
-                var r = logsRequest.GenerateRequestAndCatchExceptions();
-                if (!string.IsNullOrWhiteSpace(r) &&
-                    !string.IsNullOrWhiteSpace(ServerRequester.SendPostRequest(r, "log").Result))
+                var requestString = logsRequest.GenerateRequestAndCatchExceptions();
+                if (!string.IsNullOrWhiteSpace(requestString) &&
+                    !string.IsNullOrWhiteSpace(ServerRequester.SendPostRequest(requestString, "log").Result))
                 {
                     LpLogger.DeleteLogs(logsToSend);
                 }

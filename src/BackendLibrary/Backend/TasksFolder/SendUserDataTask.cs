@@ -27,13 +27,13 @@ namespace BackendLibrary.Backend.TasksFolder
 			}
 
 			SendUserDataRequest request = new SendUserDataRequest();
-			string jsonRequest = request.GenerateRequestAndCatchExceptions();
-			if (String.IsNullOrWhiteSpace(jsonRequest))
+			string requestString = request.GenerateRequestAndCatchExceptions();
+			if (String.IsNullOrWhiteSpace(requestString))
 				throw new LpEmptyRequestException();
 
 			try
 			{
-				string response = ServerRequester.SendPostRequest(jsonRequest, "send-user-data", 1, Engine.Instance.Model.UserDataServerAddress).Result;
+				string response = ServerRequester.SendPostRequest(requestString, "send-user-data", 1, Engine.Instance.Model.UserDataServerAddress).Result;
 				if (String.IsNullOrWhiteSpace(response))
 					throw new LpNoResponseException();
 

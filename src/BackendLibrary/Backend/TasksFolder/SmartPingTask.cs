@@ -22,8 +22,8 @@ namespace BackendLibrary.Backend.TasksFolder
 		{
 			for (int attemptNo = 0; attemptNo < RetryMaxTimes; attemptNo++)
 			{
-				var pingedServer = PingOurServer();
-				if (pingedServer == "true" || pingedServer == "false")
+				var pingResponse = PingOurServer();
+				if (pingResponse == "true" || pingResponse == "false")
 				{
 					Engine.NetworkState = NetworkState.NormalConnection;
 					return; //Lp server pinged successfully, so we have an internet connection
@@ -68,14 +68,14 @@ namespace BackendLibrary.Backend.TasksFolder
 			try
 			{
 				SmartPingRequest request = new SmartPingRequest();
-				string jsonRequest = request.GenerateRequestAndCatchExceptions();
-				if (String.IsNullOrWhiteSpace(jsonRequest))
+				string requestString = request.GenerateRequestAndCatchExceptions();
+				if (String.IsNullOrWhiteSpace(requestString))
 					throw new LpEmptyRequestException();
 
 				string serverIp = Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl).IpUrlGet;
 				string serverUrl = Server.GetServerByUrl(Engine.Instance.PersistenceFields.ServerUrl).UrlGet;
 
-				var response = ServerRequester.SendGetRequest(jsonRequest, ToString(), serverIp, 10000).Result;
+				var response = ServerRequester.SendGetRequest(requestString, ToString(), serverIp, 10000).Result;
 				if (response != null)
 				{
 					Engine.Instance.PersistenceFields.UseIpAddress = true;
@@ -83,7 +83,7 @@ namespace BackendLibrary.Backend.TasksFolder
 					return Encoding.UTF8.GetString(response, 0, response.Length);
 				}
 
-				response = ServerRequester.SendGetRequest(jsonRequest, serverUrl, ToString(), 10000).Result;
+				response = ServerRequester.SendGetRequest(requestString, serverUrl, ToString(), 10000).Result;
 				if (response != null)
 				{
 					Engine.Instance.PersistenceFields.UseIpAddress = false;

@@ -18,11 +18,11 @@ namespace BackendLibrary.Backend.TasksFolder
 		public override void ExecuteTask()
 		{
 			SyncGeofencesRequest request = new SyncGeofencesRequest();
-			string jsonRequest = request.GenerateRequestAndCatchExceptions();
-			if (String.IsNullOrWhiteSpace(jsonRequest))
+			string requestString = request.GenerateRequestAndCatchExceptions();
+			if (String.IsNullOrWhiteSpace(requestString))
 				throw new LpEmptyRequestException();
 
-			string response = ServerRequester.SendPostRequest(jsonRequest, "sync-geofences", 1, null).Result;
+			string response = ServerRequester.SendPostRequest(requestString, "sync-geofences", 1, null).Result;
 			if (String.IsNullOrWhiteSpace(response))
 				throw new LpNoResponseException();
 

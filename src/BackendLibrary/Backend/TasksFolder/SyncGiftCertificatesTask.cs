@@ -17,11 +17,11 @@ namespace BackendLibrary.Backend.TasksFolder
 		public override void ExecuteTask()
 		{
 			SyncGiftCertificatesRequest request = new SyncGiftCertificatesRequest();
-			string jsonRequest = request.GenerateRequestAndCatchExceptions();
-			if (String.IsNullOrWhiteSpace(jsonRequest))
+			string requestString = request.GenerateRequestAndCatchExceptions();
+			if (String.IsNullOrWhiteSpace(requestString))
 				throw new LpEmptyRequestException();
 
-			string response = ServerRequester.SendPostRequest(jsonRequest, "sync-gift-certificates", 1, null).Result;
+			string response = ServerRequester.SendPostRequest(requestString, "sync-gift-certificates", 1, null).Result;
 			if (String.IsNullOrWhiteSpace(response))
 				throw new LpNoResponseException();
 

@@ -26,12 +26,12 @@ namespace BackendLibrary.Backend.TasksFolder
 			}
 
 			SyncMenuRequest request = new SyncMenuRequest();
-			string jsonRequest = request.GenerateRequestAndCatchExceptions();
-			if (String.IsNullOrWhiteSpace(jsonRequest))
+			string requestString = request.GenerateRequestAndCatchExceptions();
+			if (String.IsNullOrWhiteSpace(requestString))
 				throw new LpEmptyRequestException();
 
 			int attemptsCount = IsNecessaryTask ? 3 : 1;
-			string response = ServerRequester.SendPostRequest(jsonRequest, "sync-menu", attemptsCount, null).Result;
+			string response = ServerRequester.SendPostRequest(requestString, "sync-menu", attemptsCount, null).Result;
 			if (String.IsNullOrWhiteSpace(response))
 				throw new LpNoResponseException();
 

@@ -15,12 +15,12 @@ namespace BackendLibrary.Backend.ModelFolder.Cards
         [DataMember] public readonly string SecureTokenType;
         [DataMember] public readonly bool OpenInFullBrower;
 
-        public CardButton(string text, string actionText, string secureTokenType, bool openInFullBrower)
+        public CardButton(string text, string actionText, string secureTokenType, bool openInFullBrowser)
         {
             Text = text;
             ActionText = actionText;
             SecureTokenType = secureTokenType;
-            OpenInFullBrower = openInFullBrower;
+            OpenInFullBrower = openInFullBrowser;
         }
     }
 }

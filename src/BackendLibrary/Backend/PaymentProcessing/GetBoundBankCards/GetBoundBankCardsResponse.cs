@@ -30,9 +30,9 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetBoundBankCards
             {
                 var bankCardId = Convert.ToInt32(element.GetAttributeValue("bank-card-id"));
                 var cardMask = element.GetAttributeValue("card-mask");
-                var bkToken = element.GetAttributeValue("token");
+                var token = element.GetAttributeValue("token");
                 var need3ds = element.GetAttributeValue("token-status") == NEED_3DS;
-                var bankCard = new BankCard(bankCardId, cardMask, bkToken, need3ds, true);
+                var bankCard = new BankCard(bankCardId, cardMask, token, need3ds, true);
                 BankCards.Add(bankCard);
             }
         }

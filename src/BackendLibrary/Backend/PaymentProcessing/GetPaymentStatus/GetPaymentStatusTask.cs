@@ -41,7 +41,7 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus
             GetPaymentResultFromServer(response, requestString);
         }
 
-        private void GetPaymentResultFromServer(string responseString, string request)
+        private void GetPaymentResultFromServer(string responseString, string requestString)
         {
             if (responseString != null)
             {
@@ -82,10 +82,10 @@ namespace BackendLibrary.Backend.PaymentProcessing.GetPaymentStatus
                         {
                             Thread.Sleep(5000);
                             Task<string> getPaymentResponseTask =
-                                PPServerRequester.SendPostRequest(request, "get-payment-status");
-                            var response2 = getPaymentResponseTask.Result;
+                                PPServerRequester.SendPostRequest(requestString, "get-payment-status");
+                            var retryResponseString = getPaymentResponseTask.Result;
 
-                            GetPaymentResultFromServer(response2, request);
+                            GetPaymentResultFromServer(retryResponseString, requestString);
                         }
                         break;
                 }

@@ -44,7 +44,7 @@ namespace BackendLibrary.Backend.Utils.Messages
         [NonSerialized]
         public string NegativeButtonText;
 
-        protected Message(string text, string positiveButtonText, string negativeButtonText, PositiveButtonClick positiveButtonCallback, NegativeButtonClick negativeButtonCallback, MessageLogicType logicType, long expirationTimestamp = 0, string watermarkText = null, long id = -1)
+        protected Message(string text, string positiveButtonText, string negativeButtonText, PositiveButtonClick positiveButtonCallback, NegativeButtonClick negativeButtonCallback, MessageLogicType logicType, long expirationTimestamp = InfinityExpirationTime, string watermarkText = null, long id = -1)
         {
             ExpirationTimestamp = expirationTimestamp;
             LogicType = logicType;
@@ -72,7 +72,7 @@ namespace BackendLibrary.Backend.Utils.Messages
                     Engine.Instance.MessageCenter.IsMessageShowingOrPreparingToShow = true;
                 if (!String.IsNullOrWhiteSpace(Text))
                 {
-                    Engine.Instance.Analytics.MESSAGE_OPENED(LogicType, new AnalyticsOption("TEXT", Text), new AnalyticsOption("VISUAL_TYPE", VisualType));
+                    Engine.Instance.Analytics.MESSAGE_OPENED(LogicType, new AnalyticsOption(AnalyticsOption.Text, Text), new AnalyticsOption("VISUAL_TYPE", VisualType));
                 }
                 else
                 {
@@ -121,12 +121,12 @@ namespace BackendLibrary.Backend.Utils.Messages
 
         public bool IsExpired()
         {
-            return ExpirationTimestamp != 0 && LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) > ExpirationTimestamp;
+            return ExpirationTimestamp != InfinityExpirationTime && LpDateTime.DateTimeTotalMillis(LpDateTime.ServerUtcNow) > ExpirationTimestamp;
         }
 
         private void OnMessageClosed()
         {
-            Engine.Instance.Analytics.MESSAGE_CLOSED(LogicType, new AnalyticsOption("TEXT", Text), new AnalyticsOption("VISUAL_TYPE", VisualType));
+            Engine.Instance.Analytics.MESSAGE_CLOSED(LogicType, new AnalyticsOption(AnalyticsOption.Text, Text), new AnalyticsOption("VISUAL_TYPE", VisualType));
             Engine.Instance.MessageCenter.IsMessageShowing = false;
             if(LogicType == MessageLogicType.ForceUpdate) return;
             Engine.Instance.MessageCenter.TryToShowNextMessage();

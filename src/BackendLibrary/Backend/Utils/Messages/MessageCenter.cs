@@ -110,7 +110,7 @@ namespace BackendLibrary.Backend.Utils.Messages
                 {
                     return;
                 }
-                var message = Messages.FirstOrDefault(message1 => { return !message1.IsShowing && CanShowMessage(message1); });
+                var message = Messages.FirstOrDefault(m => { return !m.IsShowing && CanShowMessage(m); });
                 if (message != null)
                 {
                     ShowMessageIfCan(message);
@@ -208,16 +208,16 @@ namespace BackendLibrary.Backend.Utils.Messages
   
         private bool TryToShowHighPriorityMessage(MessageLogicType type)
         {
-            Message forceUpdateMessage = Messages.FirstOrDefault((mes) => { return mes.LogicType == type; });
-            if (forceUpdateMessage == null)
+            Message highPriorityMessage = Messages.FirstOrDefault((mes) => { return mes.LogicType == type; });
+            if (highPriorityMessage == null)
             {
                 return false;
             }
-            if (forceUpdateMessage.IsShowing)
+            if (highPriorityMessage.IsShowing)
             {
                 return false;
             }
-            ShowMessageIfCan(forceUpdateMessage);
+            ShowMessageIfCan(highPriorityMessage);
             return true;
         }
 

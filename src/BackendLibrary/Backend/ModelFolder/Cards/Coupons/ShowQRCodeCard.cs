@@ -14,11 +14,11 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
         [DataMember]
         public string QRCodeString { get; set; }
 
-        public ShowQRCodeCard(int id, long version, string previewText, int sectionId, int priority, string text, string qrCodeSrting, string imageUrl)
+        public ShowQRCodeCard(int id, long version, string previewText, int sectionId, int priority, string text, string qrCodeString, string imageUrl)
             : base(id, version, previewText, sectionId, priority, imageUrl)
         {
             Text = text;
-            QRCodeString = qrCodeSrting;
+            QRCodeString = qrCodeString;
         }
 
         public override string ToString()
@@ -27,7 +27,7 @@ namespace BackendLibrary.Backend.ModelFolder.Cards.Coupons
             sb.AppendLine("ShowQRCodeCard");
             sb.Append(base.ToString());
             sb.AppendLine(" - text: " + Text);
-            sb.AppendLine(" - qrCodeSrting: " + QRCodeString);
+            sb.AppendLine(" - qrCodeString: " + QRCodeString);
             return sb.ToString();
         }
     }
