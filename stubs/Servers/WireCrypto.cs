@@ -1,5 +1,5 @@
 // Stand-in for the loyalty, external-integration and payment-processing servers' side of the app's Crypto and Gzip
-// (src/Backend/EngineFolder/Crypto.cs): AES-256-CBC with the app's key over gzip of the UTF-8 text, random IV in front.
+// (src/BackendLibrary/Backend/EngineFolder/Crypto.cs): AES-256-CBC with the app's key over gzip of the UTF-8 text, random IV in front.
 using System;
 using System.IO;
 using System.IO.Compression;
