@@ -25,7 +25,7 @@ namespace Frontend
             activity.RunOnUiThread(() =>
             {
                 ShowDialog(activity);
-                activity.PreventQuitingOnMinimazeDailogIsShowingNow = true;
+                activity.PreventQuittingOnMinimizeDialogIsShowingNow = true;
                 LpBackend.Instance.OnMessageStartShowing(Message.Id);
             });
         }
@@ -55,7 +55,7 @@ namespace Frontend
 
         protected void Answer(BaseActivity activity, bool positive)
         {
-            activity.PreventQuitingOnMinimazeDailogIsShowingNow = false;
+            activity.PreventQuittingOnMinimizeDialogIsShowingNow = false;
             if (positive)
             {
                 Message.OkButtonClicked();

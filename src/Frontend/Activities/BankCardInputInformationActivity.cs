@@ -42,11 +42,11 @@ namespace Frontend.Activities
             _cvvInput = FindViewById<EditText>(Resource.Id.cvvInput);
             TextView aboutCvvText = FindViewById<TextView>(Resource.Id.aboutCvvText);
             CheckBox useAgain = FindViewById<CheckBox>(Resource.Id.useAgain);
-            TextView remeberCardTitle = FindViewById<TextView>(Resource.Id.rememberCardTitle);
-            TextView cardSecutiryTitle = FindViewById<TextView>(Resource.Id.cardSecutiryTitle);
+            TextView rememberCardTitle = FindViewById<TextView>(Resource.Id.rememberCardTitle);
+            TextView cardSecurityTitle = FindViewById<TextView>(Resource.Id.cardSecutiryTitle);
             aboutCvvText.Text = I18N.WHAT_IS_IT;
-            cardSecutiryTitle.Text = I18N.CREDIT_CARD_PCI_DSS_CERTIFIED;
-            remeberCardTitle.Text = I18N.REMEMBER_THIS_CARD;
+            cardSecurityTitle.Text = I18N.CREDIT_CARD_PCI_DSS_CERTIFIED;
+            rememberCardTitle.Text = I18N.REMEMBER_THIS_CARD;
             _cardNumberInput.Hint = I18N.CREDIT_CARD_NUMBER;
             _actualityPeriodInput.Hint = I18N.CREDIT_CARD_DATE;
             _cvvInput.Hint = I18N.CREDIT_CARD_CVV;
@@ -68,13 +68,13 @@ namespace Frontend.Activities
             {
                 cvvParent.Post(() =>
                 {
-                    Rect belpTextHitRect = new Rect();
-                    aboutCvvText.GetHitRect(belpTextHitRect);
-                    belpTextHitRect.Top -= 8;
-                    belpTextHitRect.Bottom += 8;
-                    belpTextHitRect.Left -= 8;
-                    belpTextHitRect.Right += 8;
-                    TouchDelegate touchArea = new TouchDelegate(belpTextHitRect, aboutCvvText);
+                    Rect cvvHintHitRect = new Rect();
+                    aboutCvvText.GetHitRect(cvvHintHitRect);
+                    cvvHintHitRect.Top -= 8;
+                    cvvHintHitRect.Bottom += 8;
+                    cvvHintHitRect.Left -= 8;
+                    cvvHintHitRect.Right += 8;
+                    TouchDelegate touchArea = new TouchDelegate(cvvHintHitRect, aboutCvvText);
                     cvvParent.TouchDelegate = touchArea;
                 });
             }
@@ -97,32 +97,32 @@ namespace Frontend.Activities
                 _cardNumberInput.Text = _prevCardNumberText.Remove(selectedTextPosition - 1, 2);
             }
             int position = selectedTextPosition - selectedTextPosition / 5;
-            string s = _cardNumberInput.Text.Replace(" ", "");
-            var s2 = "";
-            foreach (var c in s)
+            string typed = _cardNumberInput.Text.Replace(" ", "");
+            var formatted = "";
+            foreach (var c in typed)
             {
                 if (char.IsDigit(c))
-                    s2 += c.ToString();
+                    formatted += c.ToString();
             }
-            if (s2.Length > 4)
+            if (formatted.Length > 4)
             {
-                s2 = s2.Insert(4, " ");
+                formatted = formatted.Insert(4, " ");
             }
-            if (s2.Length > 9)
+            if (formatted.Length > 9)
             {
-                s2 = s2.Insert(9, " ");
+                formatted = formatted.Insert(9, " ");
             }
-            if (s2.Length > 14)
+            if (formatted.Length > 14)
             {
-                s2 = s2.Insert(14, " ");
+                formatted = formatted.Insert(14, " ");
             }
-            _cardNumberInput.Text = s2;
+            _cardNumberInput.Text = formatted;
             selectedTextPosition = position + position / 4;
             if (selectedTextPosition > _cardNumberInput.Text.Length)
                 selectedTextPosition = _cardNumberInput.Text.Length;
             if (_cardNumberInput.Text.EndsWith(" ") && textChangedEventArgs.AfterCount < textChangedEventArgs.BeforeCount && selectedTextPosition == _cardNumberInput.Text.Length)
             {
-                _cardNumberInput.Text = s2.TrimEnd(' ');
+                _cardNumberInput.Text = formatted.TrimEnd(' ');
                 selectedTextPosition = _cardNumberInput.Text.Length;
             }
             _cardNumberInput.SetSelection(selectedTextPosition);

@@ -20,7 +20,7 @@ namespace Frontend.Activities
     public partial class BankCardListActivity : BaseActivity
     {
         private RecyclerView _bankCardList;
-        private BackCardListAdapter2 _bankCardListAdapter;
+        private BankCardListAdapter _bankCardListAdapter;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -33,12 +33,12 @@ namespace Frontend.Activities
             NavigationButtons = FindViewById<NavigationButtonsView>(Resource.Id.navigationButtons);
             _bankCardList = FindViewById<RecyclerView>(Resource.Id.bankCardList);
             
-            _bankCardListAdapter = new BackCardListAdapter2(null);
+            _bankCardListAdapter = new BankCardListAdapter(null);
             _bankCardListAdapter.HasStableIds = true;
             _bankCardList.HasFixedSize = true;
-            GridLayoutManager lLayout = new GridLayoutManager(this, 2);
-            lLayout.SetSpanSizeLookup(new MySpanLookup());
-            _bankCardList.SetLayoutManager(lLayout);
+            GridLayoutManager layoutManager = new GridLayoutManager(this, 2);
+            layoutManager.SetSpanSizeLookup(new MySpanLookup());
+            _bankCardList.SetLayoutManager(layoutManager);
             _bankCardList.SetAdapter(_bankCardListAdapter);
 
             NavigationButtons.SetOneLongAccentButton(I18N.USE_OTHER_CREDIT_CARD.ToUpper(), (sender, args) => LpBackend.Instance.OnClickedUseOtherBankCardForPayment());
@@ -80,7 +80,7 @@ namespace Frontend.Activities
 
         #region auxiliary
 
-        private partial class BackCardListAdapter2 : UniversalRecyclerAdapter2<BankCard>
+        private partial class BankCardListAdapter : UniversalRecyclerAdapter<BankCard>
         {
             private int _cardWidth;
             private int _cardHeight;
@@ -131,8 +131,8 @@ namespace Frontend.Activities
                     var iconBankPs = viewHolder.FindViewById<ImageView>(Resource.Id.iconBankPs);
 
                     bankCardMaskView.Text = dataItem.CardMask;
-					deleteButton.SetTypeface (FontsLoader.LoadTypeface (deleteButton.Context, "icon_fonts.ttf"), TypefaceStyle.Normal);
-					deleteButton.Text = "l";
+					deleteButton.SetTypeface (FontsLoader.LoadTypeface (deleteButton.Context, FontsLoader.IconFontFilename), TypefaceStyle.Normal);
+					deleteButton.Text = FontsLoader.IconFontSymbols.Cross;
                     switch (LpBackendUtils.GetCardType(dataItem.CardMask))
                     {
                         case LpBackendUtils.CardType.Visa:

@@ -53,7 +53,7 @@ namespace Frontend.Activities
 
         protected NavigationButtonsView NavigationButtons { get; set; }
 
-        public bool PreventQuitingOnMinimazeDailogIsShowingNow { get; set; }
+        public bool PreventQuittingOnMinimizeDialogIsShowingNow { get; set; }
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -262,7 +262,7 @@ namespace Frontend.Activities
         /// <summary>
         /// Notifications of the last run that the user did not open are out of date now.
         /// </summary>
-        protected void CancellUnwatchedNotifications()
+        protected void CancelUnwatchedNotifications()
         {
             ((NotificationManager)GetSystemService(NotificationService)).CancelAll();
         }

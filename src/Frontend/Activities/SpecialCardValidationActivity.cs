@@ -68,7 +68,7 @@ namespace Frontend.Activities
             _autoModeSwitcherContainer = LayoutInflater.From (this).Inflate (Resource.Layout.autoswitcher_qrcode_digitalcode, null, false);
 
             _autoModeSwitcher = _autoModeSwitcherContainer.FindViewById<TextView> (Resource.Id.autoswitcher_qrcode_digitalcode); 
-            _autoModeSwitcher.SetTypeface (FontsLoader.LoadTypeface(this, "icon_fonts.ttf"), TypefaceStyle.Normal);
+            _autoModeSwitcher.SetTypeface (FontsLoader.LoadTypeface(this, FontsLoader.IconFontFilename), TypefaceStyle.Normal);
 
                 
             _autoModeSwitcher.Click += (object sender, System.EventArgs args) => {  
@@ -119,7 +119,7 @@ namespace Frontend.Activities
         }
 
         public void ShowDigitalCodeContainer(string code) {
-            _autoModeSwitcher.Text = "Z";
+            _autoModeSwitcher.Text = FontsLoader.IconFontSymbols.QrCode;
 
             _digitalCodeContainer.Visibility = ViewStates.Visible;
             _qrCodeContainer.Visibility = ViewStates.Gone;

@@ -31,9 +31,9 @@ namespace Frontend.Activities
         /// <summary>
         /// Loads the loading screen.
         /// </summary>
-        protected override void OnCreate(Bundle sis)
+        protected override void OnCreate(Bundle savedInstanceState)
         {
-            base.OnCreate (sis);
+            base.OnCreate (savedInstanceState);
 
             LpFrontend.Context = this;
 
@@ -65,7 +65,7 @@ namespace Frontend.Activities
                     Log.Error("[IPL]", "FlagStartApplication ");
 
                     Intent.RemoveExtra ("FLAG_START_APPLICATION");
-                    CancellUnwatchedNotifications ();
+                    CancelUnwatchedNotifications ();
                     LpBackend.Instance.OnApplicationStarted ();
 
                     LpApplication.UpdateGeofenceZonesAndInitGeofencing ();
@@ -83,12 +83,12 @@ namespace Frontend.Activities
                 if (Intent.GetBooleanExtra ("FLAG_RESTART_APPLICATION", false)) {
                     Log.Error("[IPL]", "FlagRestartApplication ");
                     Intent.RemoveExtra ("FLAG_RESTART_APPLICATION");
-                    CancellUnwatchedNotifications ();
+                    CancelUnwatchedNotifications ();
                     return;
                 }
 
-                if (PreventQuitingOnMinimazeDailogIsShowingNow) {
-                    Log.Error("[IPL]", "PreventQuitingOnMinimazeDailogIsShowingNow ");
+                if (PreventQuittingOnMinimizeDialogIsShowingNow) {
+                    Log.Error("[IPL]", "PreventQuittingOnMinimizeDialogIsShowingNow ");
                     return;
                 }
 
@@ -138,7 +138,7 @@ namespace Frontend.Activities
         /// </summary>
         public override void OnBackPressed()
         {
-	        if (!PreventQuitingOnMinimazeDailogIsShowingNow) {
+	        if (!PreventQuittingOnMinimizeDialogIsShowingNow) {
 		        LpBackend.Instance.OnApplicationClosed ();
 		        base.OnBackPressed ();
 	        }

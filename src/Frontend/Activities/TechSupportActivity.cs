@@ -34,10 +34,10 @@ namespace Frontend.Activities
                 LpBackend.Instance.MakeCallToTechsupport();
             });
 
-            var enhancedTextView2Phone = FindViewById<TextView> (Resource.Id.icon);
-            Typeface technicalsupportView2Typeface = FontsLoader.LoadTypeface(enhancedTextView2Phone.Context, "icon_fonts.ttf");
-            enhancedTextView2Phone.SetTypeface(technicalsupportView2Typeface, TypefaceStyle.Normal);
-            enhancedTextView2Phone.Text = "f";
+            var phoneIcon = FindViewById<TextView> (Resource.Id.icon);
+            Typeface iconTypeface = FontsLoader.LoadTypeface(phoneIcon.Context, FontsLoader.IconFontFilename);
+            phoneIcon.SetTypeface(iconTypeface, TypefaceStyle.Normal);
+            phoneIcon.Text = FontsLoader.IconFontSymbols.Headphones;
 
 
             FindViewById<TextView> (Resource.Id.identity_title_text_view).Text = I18N.INFO_SCREEN_YOUR_ID;

@@ -58,12 +58,12 @@ namespace Frontend.Helpers
             {
                 return false;
             }
-            var type = GetPackageName();
-            if (string.IsNullOrEmpty(type))
+            var packageName = GetPackageName();
+            if (string.IsNullOrEmpty(packageName))
             {
                 return false;
             }
-            if (infos.Any(info => info.ActivityInfo.PackageName.ToLower().Contains(type)))
+            if (infos.Any(info => info.ActivityInfo.PackageName.ToLower().Contains(packageName)))
             {
                 LpLogger.LOG_I("Detecting native social app: " + GetPackageName());
                 return true;
@@ -91,8 +91,8 @@ namespace Frontend.Helpers
                     break;
             }
 
-            Action emailAction = () => LpFrontend.Context.StartActivity(marketIntent);
-            return new Message.PositiveButtonClick(emailAction);
+            Action openStorePage = () => LpFrontend.Context.StartActivity(marketIntent);
+            return new Message.PositiveButtonClick(openStorePage);
         }
 
         public void PostMessageWithNativeApp(SocialMessage message)
@@ -114,10 +114,10 @@ namespace Frontend.Helpers
 
             var shareIntent = new Intent(Intent.ActionSend);
             shareIntent.SetType("text/plain");
-            string type = GetPackageName();
-            if (!string.IsNullOrEmpty(type))
+            string packageName = GetPackageName();
+            if (!string.IsNullOrEmpty(packageName))
             {
-                shareIntent.SetPackage(type);
+                shareIntent.SetPackage(packageName);
                 shareIntent.PutExtra(Intent.ExtraText, message.Message + " " + message.Link);
                 LpFrontend.Context.StartActivity(shareIntent);
                 switch (SocialType)

@@ -56,8 +56,8 @@ namespace Frontend.Activities.Billing
 
 
             var arrow = FindViewById<TextView> (Resource.Id.tvBillParTwoArrow);
-            arrow.SetTypeface (FontsLoader.LoadTypeface(this, "icon_fonts.ttf"), TypefaceStyle.Normal);
-            arrow.Text = "x";
+            arrow.SetTypeface (FontsLoader.LoadTypeface(this, FontsLoader.IconFontFilename), TypefaceStyle.Normal);
+            arrow.Text = FontsLoader.IconFontSymbols.SubIndicator;
             arrow.SetTag (Resource.Id.TagIsOpened, false);
 
             var detailsContainer = (ViewGroup)arrow.Parent.Parent;
@@ -65,18 +65,18 @@ namespace Frontend.Activities.Billing
 
             for(int i = 0; i < billItem.Detalization.Count; i++)
             {
-                var billParInDetails = billItem.Detalization [i];
-                var billParView = LayoutInflater.From (this).Inflate (Resource.Layout.bill_part_details_part, detailsContainer, false) as ViewGroup;
+                var billPart = billItem.Detalization [i];
+                var billPartView = LayoutInflater.From (this).Inflate (Resource.Layout.bill_part_details_part, detailsContainer, false) as ViewGroup;
 
                 if (i == billItem.Detalization.Count - 1)
                 {
-                    ((ViewGroup.MarginLayoutParams)(billParView.LayoutParameters as LinearLayout.LayoutParams)).BottomMargin = (int)Android.Util.TypedValue.ApplyDimension (Android.Util.ComplexUnitType.Dip, 16, Resources.DisplayMetrics);
+                    (billPartView.LayoutParameters as LinearLayout.LayoutParams).BottomMargin = (int)Android.Util.TypedValue.ApplyDimension (Android.Util.ComplexUnitType.Dip, 16, Resources.DisplayMetrics);
                 }
 
-                billParView.FindViewById<TextView> (Resource.Id.tvBillParName).Text = billParInDetails.BillPartName;
-                billParView.FindViewById<TextView> (Resource.Id.tvBillParAmount).Text = billParInDetails.GetFormattedBillPartValue();
+                billPartView.FindViewById<TextView> (Resource.Id.tvBillParName).Text = billPart.BillPartName;
+                billPartView.FindViewById<TextView> (Resource.Id.tvBillParAmount).Text = billPart.GetFormattedBillPartValue();
 
-                details.AddView (billParView);
+                details.AddView (billPartView);
             }
 
             arrow.Click += (sender, args) =>
@@ -91,7 +91,7 @@ namespace Frontend.Activities.Billing
                             leftNow.SetTextColor (Resources.GetColor (Resource.Color.dark_gray_shadow));
                             amountNow.SetTextColor (Resources.GetColor (Resource.Color.dark_gray_shadow));
                             if((int)Android.OS.Build.VERSION.SdkInt > 10)
-                                ((Animator)ObjectAnimator.OfFloat (arrow, "rotation", 0f)).SetDuration(300).Start();
+                                ObjectAnimator.OfFloat (arrow, "rotation", 0f).SetDuration(300).Start();
                         }
                         else
                         {
@@ -99,7 +99,7 @@ namespace Frontend.Activities.Billing
                             leftNow.SetTextColor (Resources.GetColor (Resource.Color.dark_gray));
 							amountNow.SetTextColor (Resources.GetColor (Resource.Color.dark_gray));
 							if((int)Android.OS.Build.VERSION.SdkInt > 10)
-								((Animator)ObjectAnimator.OfFloat (arrow, "rotation", 180f)).SetDuration(300).Start();
+								ObjectAnimator.OfFloat (arrow, "rotation", 180f).SetDuration(300).Start();
                         }
                         break;
                     }

@@ -17,7 +17,7 @@ namespace Frontend.Activities.Billing
     [Activity(Theme = "@style/SyveTorTheme", LaunchMode = LaunchMode.SingleTop, ScreenOrientation = ScreenOrientation.SensorPortrait)]
     public class BillsListActivity : BaseActivity
     {
-        private Android.Support.V7.Widget.RecyclerView _sectionContainer;
+        private Android.Support.V7.Widget.RecyclerView _billsList;
         private BillsListAdapter _billsListAdapter;
 
         protected override void OnCreate (Bundle bundle)
@@ -31,17 +31,17 @@ namespace Frontend.Activities.Billing
             SupportActionBar.Title = BackendLibrary.LpBackend.Instance.Billing.Header;
             SupportActionBar.SetDisplayHomeAsUpEnabled (true);
 
-            _sectionContainer = FindViewById<Android.Support.V7.Widget.RecyclerView> (Resource.Id.llCategoriesList);
+            _billsList = FindViewById<Android.Support.V7.Widget.RecyclerView> (Resource.Id.llCategoriesList);
 
             _billsListAdapter = new BillsListAdapter();
             _billsListAdapter.HasStableIds = true;
 
-            _sectionContainer.HasFixedSize = true;
-            var binsListLayoutManager = new LinearLayoutManager (this);
-            _sectionContainer.SetLayoutManager (binsListLayoutManager);
+            _billsList.HasFixedSize = true;
+            var billsListLayoutManager = new LinearLayoutManager (this);
+            _billsList.SetLayoutManager (billsListLayoutManager);
 
-            _sectionContainer.AddItemDecoration (new ApplicationCardsItemDecorator(this));
-            _sectionContainer.SetAdapter (_billsListAdapter);
+            _billsList.AddItemDecoration (new ApplicationCardsItemDecorator(this));
+            _billsList.SetAdapter (_billsListAdapter);
         }
 
         protected override void OnStart ()
@@ -73,7 +73,7 @@ namespace Frontend.Activities.Billing
                 return ApplicationScreenType.BillingsListScreen;
             }
 
-            public override void ProceedWithSectionHeaderElement(UniversalRecyclerAdapter2<IMainScreenElement>.AdapterViewHolder viewHolder, IMainScreenElement element)
+            public override void ProceedWithSectionHeaderElement(UniversalRecyclerAdapter<IMainScreenElement>.AdapterViewHolder viewHolder, IMainScreenElement element)
             {
                 var section = element as AbstractSection;
 
@@ -81,7 +81,7 @@ namespace Frontend.Activities.Billing
                 viewHolder.FindViewById<Button> (Resource.Id.btnSectionAction).Visibility = ViewStates.Gone;
             }
 
-            public override void ProceedWithCardTextElement(UniversalRecyclerAdapter2<IMainScreenElement>.AdapterViewHolder viewHolder, IMainScreenElement element)
+            public override void ProceedWithCardTextElement(UniversalRecyclerAdapter<IMainScreenElement>.AdapterViewHolder viewHolder, IMainScreenElement element)
             {
                 var billItem = element as BackendLibrary.Backend.ModelFolder.Billing.Bill;
 
@@ -92,11 +92,9 @@ namespace Frontend.Activities.Billing
                 viewHolder.FindViewById<TextView> (Resource.Id.tvBillDate).Text = billItem.Name;
             }
 
-            protected override IList<UniversalRecyclerAdapter2<IMainScreenElement>.AdapterItem> GetAdapterItemList()
+            protected override IList<UniversalRecyclerAdapter<IMainScreenElement>.AdapterItem> GetAdapterItemList()
             {
-                var listToShow = BackendLibrary.LpBackend.Instance.GetBillingsListCards ();
-
-                return ConvertToAdapterItems(listToShow);
+                return ConvertToAdapterItems(BackendLibrary.LpBackend.Instance.GetBillingsListCards ());
             }
 
             public override void OnClick(View v)

@@ -93,21 +93,21 @@ namespace Frontend.Activities.Billing
             }
         }
 
-        private partial class PaymentCardsAdapter : UniversalRecyclerAdapter2<BankCard>
+        private partial class PaymentCardsAdapter : UniversalRecyclerAdapter<BankCard>
         {
             private CardsPaymentActivity _paymentActivity;
 
-            protected override IList<UniversalRecyclerAdapter2<BankCard>.AdapterItem> GetAdapterItemList()
+            protected override IList<UniversalRecyclerAdapter<BankCard>.AdapterItem> GetAdapterItemList()
             {
-                var retVal = new List<AdapterItem> ();
+                var items = new List<AdapterItem> ();
                 foreach(var card in Engine.Instance.PaymentProcessingModel.BankCards)
                 {
-                    retVal.Add (new AdapterItem(card, Resource.Id.PaymentCardsCardDescription));
+                    items.Add (new AdapterItem(card, Resource.Id.PaymentCardsCardDescription));
                 }
 
-                retVal.Add (new AdapterItem(null, Resource.Id.PaymentAlternativeCardsCardDescription));
+                items.Add (new AdapterItem(null, Resource.Id.PaymentAlternativeCardsCardDescription));
 
-                return retVal;
+                return items;
             }
 
             protected override void ProceedWithItem(AdapterViewHolder viewHolder, int itemType, BankCard dataItem)
@@ -118,7 +118,7 @@ namespace Frontend.Activities.Billing
 
                     var arrow = viewHolder.FindViewById<TextView> (Resource.Id.tvSavedCardArrow);
 
-                    arrow.SetTypeface (FontsLoader.LoadTypeface(arrow.Context, "icon_fonts.ttf"), TypefaceStyle.Normal);
+                    arrow.SetTypeface (FontsLoader.LoadTypeface(arrow.Context, FontsLoader.IconFontFilename), TypefaceStyle.Normal);
                     arrow.Text = "l";
 
                     int iconResourceId = -1;

@@ -32,9 +32,9 @@ namespace Frontend.Activities.Delivery
             _cartBar.Visibility = ViewStates.Visible;
             FindViewById<TextView>( Resource.Id.cart_button_text ).Text = BackendLibrary.Utils.i18n.I18N.CHECKOUT.ToUpper ();
 
-            Typeface iconTypeface = FontsLoader.LoadTypeface(this, "icon_fonts.ttf");
+            Typeface iconTypeface = FontsLoader.LoadTypeface(this, FontsLoader.IconFontFilename);
             FindViewById<TextView>( Resource.Id.cart_icon ).SetTypeface(iconTypeface , TypefaceStyle.Normal);
-            FindViewById<TextView>( Resource.Id.cart_icon ).Text = "P";
+            FindViewById<TextView>( Resource.Id.cart_icon ).Text = FontsLoader.IconFontSymbols.Cart;
 
             if (this is CartActivity) {
                 _cartBar.Click += (object sender, EventArgs args) => {

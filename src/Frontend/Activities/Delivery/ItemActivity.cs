@@ -23,7 +23,7 @@ namespace Frontend.Activities.Delivery
         private TextView _itemPrice;
         private LinearLayout _itemsControlContainer;
 
-        private TextView _itemsAddToCartContainer;
+        private TextView _addToCartButton;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -52,9 +52,9 @@ namespace Frontend.Activities.Delivery
             _amount = FindViewById<TextView> (Resource.Id.ItemsCount);
             _amount.Text = _menuItem.OrderCount.ToString ();
 
-            _itemsAddToCartContainer = FindViewById<TextView> (Resource.Id.tvItemsAddToCartContainer);
-            _itemsAddToCartContainer.Text = BackendLibrary.Utils.i18n.I18N.MENU_ITEM_ADD_TO_CART.ToUpper ();
-            _itemsAddToCartContainer.Click+= delegate
+            _addToCartButton = FindViewById<TextView> (Resource.Id.tvItemsAddToCartContainer);
+            _addToCartButton.Text = BackendLibrary.Utils.i18n.I18N.MENU_ITEM_ADD_TO_CART.ToUpper ();
+            _addToCartButton.Click+= delegate
             {
                 BackendLibrary.LpBackend.Instance.OnClickedAddToCartButtonOnMenuItemScreen (_menuItem);
             };
@@ -140,13 +140,13 @@ namespace Frontend.Activities.Delivery
 
         public void ShowDeliveryAddToCartControl()
         {
-            _itemsAddToCartContainer.Visibility = Android.Views.ViewStates.Visible;
+            _addToCartButton.Visibility = Android.Views.ViewStates.Visible;
             _itemsControlContainer.Visibility = Android.Views.ViewStates.Gone;
         }
 
         public void ShowDeliveryAddRemoveControl()
         {
-            _itemsAddToCartContainer.Visibility = Android.Views.ViewStates.Gone;
+            _addToCartButton.Visibility = Android.Views.ViewStates.Gone;
             _itemsControlContainer.Visibility = Android.Views.ViewStates.Visible;
             _amount.Text = _menuItem.OrderCount.ToString ();
         }

@@ -42,11 +42,11 @@ namespace Frontend.Activities.ExternalRegistration
             var phoneInput = FindViewById<StyledEditText>( Resource.Id.phone_input );
             phoneInput.SetLpPhoneStyle();
 
-            TextView t = FindViewById<TextView>(Resource.Id.rules_link);
-            t.Text = ""; 
-            t.Append (Html.FromHtml (LpBackend.Instance.ExternalRegistrationSettings.EulaLink.Replace ("<html>", "").Replace ("</html>", "")));
-            t.SetLinkTextColor (Resources.GetColor (Resource.Color.accent));
-            t.MovementMethod = LinkMovementMethod.Instance;
+            TextView rulesLink = FindViewById<TextView>(Resource.Id.rules_link);
+            rulesLink.Text = ""; 
+            rulesLink.Append (Html.FromHtml (LpBackend.Instance.ExternalRegistrationSettings.EulaLink.Replace ("<html>", "").Replace ("</html>", "")));
+            rulesLink.SetLinkTextColor (Resources.GetColor (Resource.Color.accent));
+            rulesLink.MovementMethod = LinkMovementMethod.Instance;
 
             FindViewById<ViewGroup>( Resource.Id.check_rules_container ).Visibility = string.IsNullOrWhiteSpace(settings.CheckboxText) ? ViewStates.Gone : ViewStates.Visible;
 

@@ -16,7 +16,7 @@ namespace Frontend.Activities.Main
     /// <summary>
     /// The main screen's sections and cards; subclasses show other lists of main screen elements.
     /// </summary>
-    public class ApplicationCardsAdapter : UniversalRecyclerAdapter2<IMainScreenElement>
+    public class ApplicationCardsAdapter : UniversalRecyclerAdapter<IMainScreenElement>
     {
         public ApplicationCardsAdapter(object elementsPackId = null) : base(elementsPackId)
         {

@@ -52,7 +52,7 @@ namespace Frontend.Activities.SmsAuthorization
             _timeText = FindViewById<TextView>( Resource.Id.sms_timer_text );
             _codeInput = FindViewById<EditText>( Resource.Id.sms_code_input );
 
-            Typeface callTsTypeface = FontsLoader.LoadTypeface(this, "icon_fonts.ttf");
+            Typeface callTsTypeface = FontsLoader.LoadTypeface(this, FontsLoader.IconFontFilename);
             FindViewById<TextView>( Resource.Id.phone_ic ).SetTypeface(callTsTypeface, TypefaceStyle.Normal);
             FindViewById<TextView>( Resource.Id.phone_ic ).Text = "w";
 

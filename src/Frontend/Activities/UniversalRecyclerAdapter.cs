@@ -9,12 +9,12 @@ namespace Frontend.Activities
     /// <summary>
     /// A list of items, each shown by the view whose id is its item type; that view's layout is named after the id.
     /// </summary>
-    public abstract class UniversalRecyclerAdapter2<T> : RecyclerView.Adapter, View.IOnClickListener
+    public abstract class UniversalRecyclerAdapter<T> : RecyclerView.Adapter, View.IOnClickListener
     {
         protected readonly object _elementsPackId;
         protected IList<AdapterItem> _items;
 
-        protected UniversalRecyclerAdapter2(object elementsPackId)
+        protected UniversalRecyclerAdapter(object elementsPackId)
         {
             _elementsPackId = elementsPackId;
             _items = GetAdapterItemList();
